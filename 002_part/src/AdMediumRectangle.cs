@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+using com.adjust.sdk;
+using UnityEngine.SceneManagement;
+using PriveLio;
+
+/// <summary>
+/// It declares no members of its own, so everything it offers comes from SingletonMonoBehaviour.
+/// </summary>
+public class AdMediumRectangle : SingletonMonoBehaviour<AdMediumRectangle>
+{
+}
