@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using com.adjust.sdk;
-using UnityEngine.SceneManagement;
 using PriveLio;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using PriveLio.Diagnostics;
-using SeltaVex;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using Holoville.HOTween.Plugins;

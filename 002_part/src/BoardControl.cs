@@ -1392,7 +1392,7 @@ public class BoardControl : MonoBehaviour
                 {
                     blockItem = BlockControl.BLOCK_ITEM.SHOOTINGSTAR_COL;
                     animateBlockCountAtOnce = 2;
-                    bc.AnimationShootingStar( isAboveBigbang: true );
+                    bc.AnimationShootingStar( false, true, false );
                 }
             }
         }
@@ -1531,7 +1531,7 @@ public class BoardControl : MonoBehaviour
                      blockItem == BlockControl.BLOCK_ITEM.SHOOTINGSTAR_ROW )
                 {
                     // After 1.5 s of accumulated time the shooting star plays its weaker variant.
-                    cur.AnimationShootingStar( isGetWeak: this.accumulationAnimationTime > 1.5f );
+                    cur.AnimationShootingStar( false, false, this.accumulationAnimationTime > 1.5f );
                 }
                 else if ( blockItem == BlockControl.BLOCK_ITEM.UFO )
                 {

@@ -4,7 +4,6 @@ using BMCommon;
 using PriveLio;
 using PriveLio.Context;
 using PriveLio.Diagnostics;
-using PriveLio.Promotion;
 using PriveLio.Store;
 
 public class Director : MonoBehaviour {

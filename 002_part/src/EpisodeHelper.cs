@@ -8,6 +8,27 @@ using PriveLio.Diagnostics;
 
 public static class EpisodeHelper
 {
+	/// <summary>
+	/// The blocker codes of BlockControl.GetBlockType/GetBlockBlocker that the episode goals and
+	/// boards name: layered blocks are negated (bubble 1, cage 2), moons are 55 (half) and 56 (full),
+	/// the hard jellies are the shining cubes 45-49.
+	/// </summary>
+	enum BLOCK_CODE
+	{
+		BLOCK_BLOCKER_BUBBLE = -1,
+		BLOCK_BLOCKER_CAGE = -2,
+		BLOCK_BLOCKER_JELLY = 33,
+		BLOCK_BLOCKER_STAR = 35,
+		BLOCK_BLOCKER_HARDJELLY_BLUE = 45,
+		BLOCK_BLOCKER_HARDJELLY_RED = 46,
+		BLOCK_BLOCKER_HARDJELLY_PURPLE = 47,
+		BLOCK_BLOCKER_HARDJELLY_YELLOW = 48,
+		BLOCK_BLOCKER_HARDJELLY_GREEN = 49,
+		BLOCK_BLOCKER_SHINIGSTAR = 50,
+		BLOCK_BLOCKER_REGENERATOR_HALFMOON = 55,
+		BLOCK_BLOCKER_REGENERATOR_FULLMOON = 56,
+	}
+
 	static Dictionary<int, int> bonusScoreTable = new Dictionary<int, int >{{4,200},{5,250},{6,300},{7,400},{8,500}};
 	static Dictionary<int, int> bonusCoinTable = new Dictionary<int, int >{{4,1},{5,2},{6,3},{7,4},{8,5}};
 
@@ -466,25 +487,25 @@ public static class EpisodeHelper
 			goalBlockers.Add(iceCreamBlockNum, blockerCount);
 
 		} else if (episodeName == "jollyfish") {
-			goalBlockers.Add((int)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_JELLY, blockerCount);
+			goalBlockers.Add((int)BLOCK_CODE.BLOCK_BLOCKER_JELLY, blockerCount);
 
 		} else if (episodeName == "stardust1") {
-			goalBlockers.Add((int)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_STAR, blockerCount);
+			goalBlockers.Add((int)BLOCK_CODE.BLOCK_BLOCKER_STAR, blockerCount);
 			
 		} else if (episodeName == "bubble") {
-			goalBlockers.Add((int)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_BUBBLE, blockerCount);
+			goalBlockers.Add((int)BLOCK_CODE.BLOCK_BLOCKER_BUBBLE, blockerCount);
 
 		} else if (episodeName == "stardust2") {
-			goalBlockers.Add((int)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_STAR, blockerCount);
+			goalBlockers.Add((int)BLOCK_CODE.BLOCK_BLOCKER_STAR, blockerCount);
 
 		} else if (episodeName == "movebomb") {
-			goalBlockers.Add((int)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_JELLY, blockerCount);
+			goalBlockers.Add((int)BLOCK_CODE.BLOCK_BLOCKER_JELLY, blockerCount);
 
 		} else if (episodeName == "cage") {
-			goalBlockers.Add((int)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_CAGE, blockerCount);
+			goalBlockers.Add((int)BLOCK_CODE.BLOCK_BLOCKER_CAGE, blockerCount);
 
 		} else if (episodeName == "colorstardust") {
-			goalBlockers.Add((int)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_SHINIGSTAR, blockerCount);
+			goalBlockers.Add((int)BLOCK_CODE.BLOCK_BLOCKER_SHINIGSTAR, blockerCount);
 
 		} else if (episodeName == "fullmoon") {
 			int prevMoveCountIndex = episodePackage.record.prevMoveCountIndex;
@@ -492,16 +513,16 @@ public static class EpisodeHelper
 
 			int mv = fullmoonTableKeys[prevMoveCountIndex];
 			int count = fullmoonCountTable [mv][prevBlockerCountIndex];
-			goalBlockers.Add((int)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_REGENERATOR_HALFMOON, count);
-			goalBlockers.Add((int)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_STAR, blockerCount);
+			goalBlockers.Add((int)BLOCK_CODE.BLOCK_BLOCKER_REGENERATOR_HALFMOON, count);
+			goalBlockers.Add((int)BLOCK_CODE.BLOCK_BLOCKER_STAR, blockerCount);
 
 		} else if (episodeName == "shiningcube" || episodeName == "frozenstar") {
 			int[] blockers = new int[]{
-				(int)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_HARDJELLY_BLUE,
-				(int)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_HARDJELLY_RED,
-				(int)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_HARDJELLY_GREEN,
-				(int)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_HARDJELLY_PURPLE,
-				(int)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_HARDJELLY_YELLOW
+				(int)BLOCK_CODE.BLOCK_BLOCKER_HARDJELLY_BLUE,
+				(int)BLOCK_CODE.BLOCK_BLOCKER_HARDJELLY_RED,
+				(int)BLOCK_CODE.BLOCK_BLOCKER_HARDJELLY_GREEN,
+				(int)BLOCK_CODE.BLOCK_BLOCKER_HARDJELLY_PURPLE,
+				(int)BLOCK_CODE.BLOCK_BLOCKER_HARDJELLY_YELLOW
 			};
 
 			// Goals are split over 1 to 4 of the five colors; the int upper bound of 5 is
@@ -535,10 +556,10 @@ public static class EpisodeHelper
 			});
 
 		} else if (episodeName == "aurorabomb") {
-			goalBlockers.Add((int)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_BUBBLE, blockerCount);
+			goalBlockers.Add((int)BLOCK_CODE.BLOCK_BLOCKER_BUBBLE, blockerCount);
 
 		} else if (episodeName == "varietypopstar") {
-			goalBlockers.Add((int)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_CAGE, blockerCount);
+			goalBlockers.Add((int)BLOCK_CODE.BLOCK_BLOCKER_CAGE, blockerCount);
 
 		} else {
 			UnityEngine.Debug.Log(episodeName);
@@ -589,13 +610,13 @@ public static class EpisodeHelper
 			if (fullmoonCount > 0) {
 				deActivatedBlocks[i].Init(deActivatedBlocks[i].X, 
 				                          deActivatedBlocks[i].Y,
-				                          (byte)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_REGENERATOR_FULLMOON);
+				                          (byte)BLOCK_CODE.BLOCK_BLOCKER_REGENERATOR_FULLMOON);
 				fullmoonCount --;
 				return true;
 			} else if (halfmoonCount > 0) {
 				deActivatedBlocks[i].Init(deActivatedBlocks[i].X, 
 				                          deActivatedBlocks[i].Y,
-				                          (byte)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_REGENERATOR_HALFMOON);
+				                          (byte)BLOCK_CODE.BLOCK_BLOCKER_REGENERATOR_HALFMOON);
 				halfmoonCount --;
 				return true;
 			} else {
@@ -1518,10 +1539,10 @@ public static class EpisodeHelper
 						// skip empty
 						if (0 < blocks[fi] && blocks[fi] <= 5) {
 							if (regenable > 0) {
-								blocks[fi] = (byte)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_REGENERATOR_FULLMOON;
+								blocks[fi] = (byte)BLOCK_CODE.BLOCK_BLOCKER_REGENERATOR_FULLMOON;
 								regenable --;
 							} else {
-								blocks[fi] = (byte)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_REGENERATOR_HALFMOON;
+								blocks[fi] = (byte)BLOCK_CODE.BLOCK_BLOCKER_REGENERATOR_HALFMOON;
 								halfmoonGoal --;
 							}
 						} else {
@@ -1631,10 +1652,10 @@ public static class EpisodeHelper
 					// skip empty
 					if (0 < blocks[fi] && blocks[fi] <= 5) {
 						if (regenable > 0) {
-							blocks[fi] = (byte)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_REGENERATOR_FULLMOON;
+							blocks[fi] = (byte)BLOCK_CODE.BLOCK_BLOCKER_REGENERATOR_FULLMOON;
 							regenable --;
 						} else {
-							blocks[fi] = (byte)BlockControl.BLOCK_COLOR.BLOCK_BLOCKER_REGENERATOR_HALFMOON;
+							blocks[fi] = (byte)BLOCK_CODE.BLOCK_BLOCKER_REGENERATOR_HALFMOON;
 							halfmoonGoal --;
 						}
 					} else {

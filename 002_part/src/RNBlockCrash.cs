@@ -1,6 +1,5 @@
 using UnityEngine;
 using Holoville.HOTween;
-using UnityEngine.Rendering;
 
 public class RNBlockCrash : BMRecycler
 {

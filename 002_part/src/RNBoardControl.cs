@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using JsonFx;
 using PriveLio.Diagnostics;
 using Holoville.HOTween;
 using BMCommon;
@@ -1172,7 +1171,7 @@ public class RNBoardControl : MonoBehaviour
 				}
 				else if (_bc.IsDamagedByNeighbor)
 				{
-					_bc.AnimationNotMove();
+					_bc.AnimationNotMove(true);
 				}
 
 			}
@@ -1409,7 +1408,7 @@ public class RNBoardControl : MonoBehaviour
 		{
 			blockItem = RNBlockControl.BLOCK_ITEM.SHOOTINGSTAR_COL;
 			animateBlockCountAtOnce = 2;
-			bc.AnimationShootingStar(false);
+			bc.AnimationShootingStar(false, true, false);
 		}
 
 		waitTime = 0;
@@ -3201,7 +3200,7 @@ public class RNBoardControl : MonoBehaviour
 
 		if (bc.Life == 0 || isForce)
 		{
-			clearMission.UpdateBlocker(bc.BlockNum);
+			clearMission.UpdateBlocker(bc.BlockNum, 1);
 			ReduceAliveCount(bc.BlockNum);
 		}
 	}
@@ -3210,7 +3209,7 @@ public class RNBoardControl : MonoBehaviour
 	{
 		if (lbc.Life == 0 || isForce)
 		{
-			clearMission.UpdateLayer(lbc.BlockNum);
+			clearMission.UpdateLayer(lbc.BlockNum, 1);
 		}
 	}
 
@@ -3258,7 +3257,7 @@ public class RNBoardControl : MonoBehaviour
 		bcPos.z -= 0.1f;
 		for (int i = 0, cnt = _crushSet.Count; i < cnt; ++i)
 		{
-			clearMission.UpdateBlocker(_crushSet[i].BlockNum);
+			clearMission.UpdateBlocker(_crushSet[i].BlockNum, 1);
 			if (_crushSet[i] == bc)
 				continue;
 			++blockCount;
@@ -3305,11 +3304,11 @@ public class RNBoardControl : MonoBehaviour
 				if (_crushSet[i].BlockType == RNBlockControl.BLOCK_TYPE.BLOCKER)
 				{
 					if (_crushSet[i].BlockBlocker == RNBlockControl.BLOCK_BLOCKER.MOVEBOMB)
-						_crushSet[i].RemoveMoveBomb();
+						_crushSet[i].RemoveMoveBomb(true);
 					else if (_crushSet[i].BlockBlocker == RNBlockControl.BLOCK_BLOCKER.SHININGCUBE)
-						_crushSet[i].RemoveShiningCube();
+						_crushSet[i].RemoveShiningCube(true);
 					else if (_crushSet[i].BlockBlocker == RNBlockControl.BLOCK_BLOCKER.AURORABOMB)
-						_crushSet[i].RemoveAurora();
+						_crushSet[i].RemoveAurora(true);
 				}
 				++count;
 			}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PriveLio.RNLevelInfo;
 using Debugger = PriveLio.Diagnostics.Debugger;
 
 /// <summary>

@@ -1,9 +1,5 @@
 using UnityEngine;
-using PriveLio.RNLevelInfo;
 using PriveLio;
-using PriveLio.Sound;
-using PriveLio.EmbeddedServerDialog;
-using Game;
 
 /// <summary>
 /// In-game item button: shows its count or a buy icon, plus a lock overlay when deactivated.

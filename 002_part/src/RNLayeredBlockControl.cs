@@ -4,12 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using PriveLio;
-using PriveLio.RNLevelInfo;
-using PriveLio.Ad;
 using PriveLio.Diagnostics;
-using PriveLio.Sound;
-using PriveLio.PopupSystem;
-using Game;
 using Holoville.HOTween;
 using BMCommon;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using PriveLio.RNLevelInfo;
 
 /// <summary>
 /// Holds no behaviour; both Unity callbacks are empty.

@@ -241,7 +241,7 @@ public class ResultSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     {
         if (_score > currentBestScore)
         {
-            string leaderboardID = Context.SocialPlatformBase.leaderboards[0].id;
+            string leaderboardID = PriveLio.Context.SocialPlatformBase.leaderboards[0].id;
             SocialInfoReporter.ReportScore(_score, leaderboardID, null);
         }
     }
@@ -250,7 +250,7 @@ public class ResultSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     {
         if (_stage > currentBestStage)
         {
-            string leaderboardID = Context.SocialPlatformBase.leaderboards[1].id;
+            string leaderboardID = PriveLio.Context.SocialPlatformBase.leaderboards[1].id;
             SocialInfoReporter.ReportScore(_stage, leaderboardID, null);
         }
     }
@@ -293,7 +293,7 @@ public class ResultSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 		BMTool.ConvertToNonTransparent(originTexture);
         string url = "http://onelink.to/popstarice";       
         // Amazon builds get a store deep link instead of the generic web link.
-        if (Context.UncleBill.storeType == PlatformContext.StoreType.AmazonStore)
+        if (PriveLio.Store.UncleBill.storeType == PlatformContext.StoreType.AmazonStore)
         {
             url = "amzn://apps/android?p=com.privelio.az.popstarice";
         }
@@ -327,13 +327,13 @@ public class ResultSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         {
             SocialInfoReporter.SyncLeaderBoard();
             LeaderBoardReporter.SyncLeaderBoard();
-            Context.SocialPlatformBase.ShowLeaderboardUI();
+            PriveLio.Context.SocialPlatformBase.ShowLeaderboardUI();
         }
         else
         {
 			Scene.Lock(true, "Loading");
 
-			Context.SocialPlatformBase.Authenticate((success)=>{
+			PriveLio.Context.SocialPlatformBase.Authenticate((success)=>{
 				Scene.Unlock();
 
 				if (success)
@@ -341,8 +341,8 @@ public class ResultSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                     SocialInfoReporter.SyncLeaderBoard();
 
                     LeaderBoardReporter.SyncLeaderBoard();
-                    Context.SocialPlatformBase.ShowLeaderboardUI();
-                    Context.SocialPlatformBase.Authenticate(null);
+                    PriveLio.Context.SocialPlatformBase.ShowLeaderboardUI();
+                    PriveLio.Context.SocialPlatformBase.Authenticate(null);
                 }
                 else
                 {

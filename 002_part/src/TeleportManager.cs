@@ -1,5 +1,4 @@
 using UnityEngine;
-using Rule;
 
 /// <summary>
 /// Pooled teleporter tile holding an entrance and/or exit marker, each coloured by its number.

@@ -1,0 +1,9 @@
+namespace Data
+{
+    public class LimitCondition
+    {
+        public int touchLimit;
+        public int timeLimit;
+        public string key;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Data
+{
+    public class ModeData
+    {
+        public Adventure[] adventure;
+        public Puzzle[] puzzle;
+        public string key;
+    }
+}

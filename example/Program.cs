@@ -1,0 +1,80 @@
+// The engine's and the player's part: boots the game as Unity would (a boot object carrying
+// Director, then frames) and takes the player's actions, one a line, from standard input:
+//   frames N                      run N frames (1/60 s each)
+//   open SCENE                    open a scene directly, as a designer does in the editor
+//   click NAME[#i] METHOD [ARG]   a button press: the i-th active object NAME gets METHOD(ARG)
+//   tap X Y                       a press on board cell (X, Y) for one frame
+//   show                          what the screen holds, in text
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+static class Program
+{
+  static void Main()
+  {
+    if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_DATA_DIR")))
+      Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.GetFullPath("save"));
+    Engine.Reset();
+    new GameObject("Director").AddComponent<Director>();
+    Engine.RunFrames(70);
+
+    string line;
+    while ((line = Console.ReadLine()) != null)
+    {
+      var w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+      if (w.Length == 0 || w[0].StartsWith("#")) continue;
+      Console.WriteLine("> " + line.Trim());
+      try { Do(w); }
+      catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+    }
+  }
+
+  static void Do(string[] w)
+  {
+    switch (w[0])
+    {
+      case "frames": Engine.RunFrames(int.Parse(w[1])); break;
+      case "open": Scene.ChangeTo(w[1]); break;
+      case "click": Click(w); break;
+      case "tap": Tap(int.Parse(w[1]), int.Parse(w[2])); break;
+      case "show": Show(); break;
+      default: Console.WriteLine("commands: frames N | open SCENE | click NAME[#i] METHOD [ARG] | tap X Y | show"); break;
+    }
+  }
+
+  static void Click(string[] w)
+  {
+    var name = w[1].Split('#');
+    int index = name.Length > 1 ? int.Parse(name[1]) : 0;
+    var target = Engine.Objects.Where(g => g.name == name[0] && g.activeInHierarchy).ElementAt(index);
+    object arg = null;
+    if (w.Length > 3) { int n; arg = int.TryParse(w[3], out n) ? (object)n : w[3]; }
+    target.SendMessage(w[2], arg);
+    Engine.RunFrames(1);
+  }
+
+  static void Tap(int x, int y)
+  {
+    Camera cam;
+    Transform block;
+    if (RNBlockControl.blocks != null && Scene.CurrentSceneName == "RNPlayScene")
+    {
+      block = RNBlockControl.Get(x, y).transform;
+      cam = UnityEngine.Object.FindObjectOfType<RNBoardControl>().cam;
+    }
+    else
+    {
+      block = BlockControl.Get(x, y).transform;
+      cam = UnityEngine.Object.FindObjectOfType<BoardControl>().cam;
+    }
+    Input.Press(cam.WorldToScreenPoint(block.position));
+    Engine.RunFrames(1);
+  }
+
+  static void Show()
+  {
+    Console.WriteLine("scene: " + Scene.CurrentSceneName + (Scene.IsPopupOpen() ? ", popup: " + Scene.CurrentPopup() : ""));
+  }
+}

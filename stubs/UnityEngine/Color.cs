@@ -1,0 +1,19 @@
+// Stand-in for UnityEngine.Color.
+namespace UnityEngine
+{
+  public struct Color
+  {
+    public float r, g, b, a;
+
+    public Color(float r, float g, float b) : this(r, g, b, 1) { }
+    public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+    public static Color white { get { return new Color(1, 1, 1, 1); } }
+
+    public static Color operator *(Color x, Color y) { return new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a); }
+    public static Color operator *(Color x, float d) { return new Color(x.r * d, x.g * d, x.b * d, x.a * d); }
+    public static Color operator +(Color x, Color y) { return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a); }
+    public static Color operator -(Color x, Color y) { return new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a); }
+    public override string ToString() { return string.Format("RGBA({0:F2}, {1:F2}, {2:F2}, {3:F2})", r, g, b, a); }
+  }
+}

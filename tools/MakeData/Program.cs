@@ -1,0 +1,156 @@
+// Writes the game's data files, Resources/Data/RootA.bytes and RootB.bytes (the same data), with
+// the game's own DataBuilder. Run from the repository: dotnet run --project tools/MakeData
+using System.IO;
+using System.Linq;
+using Data;
+
+var root = new Root
+{
+    gameData = new GameData
+    {
+        // (touch count, slots of 100) pairs for the classic generator; the rest of the slots are
+        // random boards.
+        generatorParam = new[] { 6, 2, 12, 5, 18, 10, 25, 10, 30, 10, 35, 15, 39, 10, 50, 5 },
+        newbiePack = new[] { 8, 10, 12, 14, 16, 18, 20, 22, 24 },
+        key = "gameData",
+    },
+    modeData = new ModeData
+    {
+        puzzle = new[]
+        {
+            Puzzle(1, Picture(10, "1111122222",
+                                  "1111122222")),
+            Puzzle(2, Picture(10, "4444444444",
+                                  "3333333333",
+                                  "2222222222",
+                                  "1111111111")),
+            Puzzle(3, null, color: 3, touch: 6),
+            Puzzle(4, null, color: 4, touch: 10, special: true),
+        },
+        key = "modeData",
+    },
+    episodePackage = new[]
+    {
+        new EpisodePackage { num = 0, name = "classic", display = "Classic", isScoreGame = true, key = "episode0" },
+        // Locked behind stage 3 of episode 0. Ice-cream cells (codes above 30) among the generated
+        // colours: one layout per blocker count of EpisodeHelper's ice-cream table. As episode 1
+        // it takes groups of three (BoardControl.InitGameForEpisode).
+        new EpisodePackage
+        {
+            num = 1, name = "icecream", display = "Ice Cream", isClearBlockerGame = true, isRegeneration = true,
+            isLocked = true, episodeNumForUnlock = 0, clearStageForUnlock = 3,
+            blockerMapData = new[] { 8, 10, 13, 14, 15, 18, 20, 21, 24, 25, 26, 28, 30, 34, 35, 36, 38, 40, 42, 45, 48, 50, 55, 60 }
+                .Select(n => new BlockerMapData
+                {
+                    difficulty = n,
+                    mapDatas = new[] { new MapData { blockerCount = n, mapData = Bottom(10, n, 31) } },
+                })
+                .ToArray(),
+            key = "episode1",
+        },
+    },
+    groupData = new[]
+    {
+        new GroupData { num = 0, name = "group0", display = "Classic", episodeIndex = new[] { 0, 1 }, key = "group0" },
+    },
+    levelData = new[]
+    {
+        // Goals: 20 blue blocks (code 1); the 9 ice creams (31) of the bottom row; the 18 bubbles
+        // (layer 1) of the two bottom rows and 15 red blocks (2).
+        Level(1, 12, 20, new[] { 1000, 2500, 4000 }, new[] { Goal(GOAL_TYPE.CRUSH_BLOCK, 1, 20) }),
+        Level(2, 15, 20, new[] { 1500, 3000, 4500 }, new[] { Goal(GOAL_TYPE.CRUSH_BLOCK, 31, 9) },
+              blocker: Bottom(9, 9, 31)),
+        Level(3, 18, 25, new[] { 2000, 3500, 5000 },
+              new[] { Goal(GOAL_TYPE.CRUSH_LAYER, 1, 18), Goal(GOAL_TYPE.CRUSH_BLOCK, 2, 15) },
+              layer: Bottom(9, 18, 1)),
+    },
+};
+
+var dir = Directory.GetCurrentDirectory();
+while (!File.Exists(Path.Combine(dir, "Game.csproj")))
+    dir = Path.GetDirectoryName(dir);
+foreach (var name in new[] { "RootA", "RootB" })
+{
+    var path = Path.Combine(dir, "Resources", "Data", name + ".bytes");
+    Directory.CreateDirectory(Path.GetDirectoryName(path));
+    using (var file = File.Create(path))
+        new DataBuilder().Serialize(file, root);
+    System.Console.WriteLine(path + ": " + new FileInfo(path).Length + " bytes");
+}
+
+// A size x size map, column-major from the bottom, drawn as rows from the top down to row 0;
+// digits are cell codes, rows not drawn are 0.
+static byte[] Picture(int size, params string[] rows)
+{
+    var map = new byte[size * size];
+    for (int i = 0; i < rows.Length; i++)
+        for (int x = 0; x < size; x++)
+            map[x * size + rows.Length - 1 - i] = (byte)(rows[i][x] - '0');
+    return map;
+}
+
+// A size x size map whose `count` bottom-most cells, row by row, hold `code`.
+static byte[] Bottom(int size, int count, byte code)
+{
+    var map = new byte[size * size];
+    for (int k = 0; k < count; k++)
+        map[k % size * size + k / size] = code;
+    return map;
+}
+
+static Puzzle Puzzle(int stage, byte[] map, int color = 0, int touch = 0, bool special = false)
+{
+    var key = "puzzle" + stage;
+    return new Puzzle
+    {
+        stage = stage,
+        mapGenerated = map != null,
+        mapData = map,
+        createCondition = map != null ? null
+            : new CreateCondition { color = color, touch = touch, key = key + ".create" },
+        specialStage = special,
+        key = key,
+    };
+}
+
+static RNGoal Goal(GOAL_TYPE type, int detailType, int targetValue)
+{
+    return new RNGoal { type = (int)type, detailType = detailType, targetValue = targetValue };
+}
+
+// An RN level on the generator's board of five colours (four after more than four fails in a
+// row), with 81-cell maps: blocker codes (0 = a dealt colour), layer codes, no lives or teleports.
+static LevelData Level(int stage, int touch, int touchLimit, int[] stars, RNGoal[] goals,
+                       byte[] blocker = null, byte[] layer = null)
+{
+    var key = "level" + stage;
+    for (int i = 0; i < goals.Length; i++)
+        goals[i].key = key + ".goal" + i;
+    return new LevelData
+    {
+        stage = stage,
+        isRegeneration = true,
+        goal = goals,
+        limitCondition = new LimitCondition { touchLimit = touchLimit, key = key + ".limit" },
+        easyRegenProbability = new RegenProbability
+        {
+            blue = 25, red = 25, purple = 25, yellow = 25, key = key + ".easy",
+        },
+        normalRegenProbability = new RegenProbability
+        {
+            blue = 20, red = 20, purple = 20, yellow = 20, green = 20, key = key + ".normal",
+        },
+        starTakeCondition = new StarTakeCondition
+        {
+            oneStar = stars[0], twoStar = stars[1], threeStar = stars[2], key = key + ".stars",
+        },
+        createCondition = new CreateCondition { color = 5, touch = touch, key = key + ".create" },
+        blocker = new MapData { mapData = blocker ?? new byte[81] },
+        layer = new MapData { mapData = layer ?? new byte[81] },
+        blockerLife = new MapData { mapData = new byte[81] },
+        simpleShiningCubeColorList = new[] { 0, 1 },
+        inTelePorterMap = new MapData { mapData = new byte[81] },
+        outTelePorterMap = new MapData { mapData = new byte[81] },
+        key = key,
+    };
+}
