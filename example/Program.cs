@@ -19,6 +19,7 @@ static class Program
     Engine.Reset();
     new GameObject("Director").AddComponent<Director>();
     Engine.RunFrames(70);
+    ShowStart();
 
     string line;
     while ((line = Console.ReadLine()) != null)
@@ -71,6 +72,17 @@ static class Program
     }
     Input.Press(cam.WorldToScreenPoint(block.position));
     Engine.RunFrames(1);
+  }
+
+  /// <summary>What the start did: the data read, the save's migrations and the warmed pools.</summary>
+  static void ShowStart()
+  {
+    var data = DataContainer<Data.Root>.Data;
+    Console.WriteLine("data: Root" + DataContainer<Data.Root>.Postfix + ".bytes, " + data.modeData.puzzle.Length + " puzzle stages, "
+      + data.episodePackage.Length + " episodes, " + data.groupData.Length + " groups, " + data.levelData.Length + " RN levels");
+    Console.WriteLine("save: session " + data.gameData.record.sessionCnt + ", bestLevel_Classic " + data.gameData.record.bestLevel_Classic
+      + ", " + string.Join(", ", new[] { "wallet_balance_migration", "ep_to_group_migration", "is_user_before_ver_1.6.7" }.Select(k => k + " " + PlayerPrefs.GetInt(k, 0))));
+    Console.WriteLine("pools: " + string.Join(", ", new[] { "Block", "Stage", "Lightning" }.Select(n => n + " " + BMPool.Count(n))));
   }
 
   static void Show()

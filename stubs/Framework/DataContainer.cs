@@ -12,8 +12,12 @@ public class DataContainer<T> where T : class
   static string postfix = "A";
   static T data;
 
+  static DataContainer() { Engine.Resetting += Reset; }
+
   /// <summary>Chooses the data file (Director: "A" or "B") before the first read.</summary>
   public static void SetPostfix(string value) { postfix = value; }
+
+  public static string Postfix { get { return postfix; } }
 
   public static T Data
   {
@@ -32,7 +36,7 @@ public class DataContainer<T> where T : class
     }
   }
 
-  /// <summary>Host: drops the loaded data, as a new start of the program would.</summary>
+  /// <summary>Drops the loaded data, as a new start of the program does (Engine.Reset).</summary>
   public static void Reset() { data = null; }
 
   /// <summary>Saves a record under its key (the data objects' SaveContext).</summary>
