@@ -88,5 +88,29 @@ static class Program
   static void Show()
   {
     Console.WriteLine("scene: " + Scene.CurrentSceneName + (Scene.IsPopupOpen() ? ", popup: " + Scene.CurrentPopup() : ""));
+    switch (Scene.CurrentSceneName)
+    {
+      case "StageScene": ShowStageList(); break;
+      case "PlayScene": ShowClassicBoard(); break;
+      case "RNStageScene": ShowRNStageList(); break;
+      case "RNPlayScene": ShowRNBoard(); break;
+      case "GroupScene": ShowEpisodeMap(); break;
+      case "ResultScene": ShowResult(); break;
+      case "LevelEditorScene": ShowEditor(); break;
+    }
   }
+
+  static void ShowStageList() { }
+
+  static void ShowClassicBoard() { }
+
+  static void ShowRNStageList() { }
+
+  static void ShowRNBoard() { }
+
+  static void ShowEpisodeMap() { }
+
+  static void ShowResult() { }
+
+  static void ShowEditor() { }
 }
