@@ -98,19 +98,84 @@ static class Program
       case "ResultScene": ShowResult(); break;
       case "LevelEditorScene": ShowEditor(); break;
     }
+    if (Scene.CurrentPopup() == "GoogleGameServicePopup" || Scene.CurrentPopup() == "AppleGameCenterPopup") ShowRankPopup();
   }
 
-  static void ShowStageList() { }
+  /// <summary>The puzzle list: the clear count and each stage, open or locked, with its button's name.</summary>
+  static void ShowStageList()
+  {
+    var list = UnityEngine.Object.FindObjectOfType<StageSceneHandler>();
+    Console.WriteLine(list.title.text + ", cleared " + list.clearInfoText.text);
+    var items = Engine.Objects.Where(g => g.name == "Stage" && g.activeInHierarchy).Select(g => g.GetComponent<Stage>()).ToList();
+    foreach (var s in items.OrderBy(s => int.Parse(s.stageText.text)))
+      Console.WriteLine("stage " + s.stageText.text + (s.stageCollider.enabled ? " open" : " locked") + " (Stage#" + items.IndexOf(s) + ")");
+  }
 
-  static void ShowClassicBoard() { }
+  /// <summary>The classic board, top row first (cell codes, "." empty, "*" selected), score and moves.</summary>
+  static void ShowClassicBoard()
+  {
+    var board = UnityEngine.Object.FindObjectOfType<BoardControl>();
+    for (int y = AccessOption.CELL_Y - 1; y >= 0; y--)
+      Console.WriteLine(string.Concat(Enumerable.Range(0, AccessOption.CELL_X).Select(x => BlockControl.Get(x, y))
+        .Select(b => b == null ? "  ." : (b.selected.gameObject.activeSelf ? "*" : " ").PadLeft(3 - b.BlockNum.ToString().Length) + b.BlockNum)));
+    Console.WriteLine("score " + board.TotalScore + ", moves " + board.TouchCnt + ", state " + board.State);
+  }
 
-  static void ShowRNStageList() { }
+  static void ShowRNStageList()
+  {
+    Console.WriteLine("stars: " + UnityEngine.Object.FindObjectOfType<RNStageSceneHandler>().clearInfoText.shownText);
+    foreach (var item in Engine.Objects.Where(g => g.name == "RNStage" && g.activeInHierarchy).Select(g => g.GetComponent<RNStage>()))
+      Console.WriteLine("level " + item.stageText.shownText + ": " + (!item.stageCollider.enabled ? "locked"
+        : new string(item.stars.Take(3).Select(s => s.spriteName == "RN_star_sm" ? '*' : '-').ToArray())));
+  }
 
-  static void ShowRNBoard() { }
+  static void ShowRNBoard()
+  {
+    var handler = UnityEngine.Object.FindObjectOfType<RNPlaySceneHandler>();
+    var board = handler.board;
+    var mission = handler.clearMission;
+    bool layers = RNLayeredBlockControl.blocks != null && RNLayeredBlockControl.blocks.Cast<RNLayeredBlockControl>().Any(l => l != null);
+    for (int y = RNAccessOption.CELL_Y - 1; y >= 0; y--)
+      Console.WriteLine(string.Concat(Enumerable.Range(0, RNAccessOption.CELL_X).Select(x =>
+      {
+        var bc = RNBlockControl.Get(x, y);
+        var lbc = RNLayeredBlockControl.Get(x, y);
+        return ((bc == null ? "." : bc.BlockNum.ToString()) + (lbc == null ? "" : "/" + lbc.BlockNum)).PadLeft(layers ? 5 : 3);
+      })));
+    var goals = Enumerable.Range(0, 4).Where(i => mission.missionIcons[i].gameObject.activeSelf)
+      .Select(i => mission.missionIcons[i].spriteName + " " + (mission.missionCheck[i].gameObject.activeSelf ? "done" : mission.missionCounts[i].text + " left"));
+    Console.WriteLine("score " + board.StageScore + ", stars " + mission.GetStarCount() + ", moves left " + board.TouchCnt + ", goals: " + string.Join(", ", goals)
+      + (handler.continuePanel.activeSelf ? "; failed: continue offered" : ""));
+  }
 
   static void ShowEpisodeMap() { }
 
   static void ShowResult() { }
 
-  static void ShowEditor() { }
+  /// <summary>The current item, then each cell that holds something: blocker (its image), layer, life, teleports.</summary>
+  static void ShowEditor()
+  {
+    var item = LEHelper.CurrentItem;
+    if (item != null)
+      Console.WriteLine("item: " + item.name + (item.isTelePort ? " " + item.telePortType + " " + item.telePortNum : " " + item.TypeIndex + (item.isUseLife ? " life " + item.Life : "")));
+    foreach (var c in LevelEditorSceneHandler.Instance.cells)
+    {
+      var v = new[] {
+        c.blockIndex != 0 ? "blocker " + c.blockIndex + " (" + c.blockImage.sprite.name + ")" : null,
+        c.layerIndex != 0 ? "layer " + c.layerIndex : null,
+        c.life != 0 ? "life " + c.life : null,
+        c.teleportNumberArray[0] != 0 ? "in " + c.teleportNumberArray[0] : null,
+        c.teleportNumberArray[1] != 0 ? "out " + c.teleportNumberArray[1] : null }.Where(s => s != null);
+      if (v.Any()) Console.WriteLine("cell " + c.Index + " (" + c.X + "," + c.Y + "): " + string.Join(", ", v));
+    }
+  }
+
+  /// <summary>The rank popup: the sign-in and what the social platform was sent (ids without their prefix).</summary>
+  static void ShowRankPopup()
+  {
+    Console.WriteLine("signed in: " + PriveLio.Context.SocialPlatformBase.Authenticated + ", leaderboards shown " + PriveLio.Context.SocialPlatformBase.LeaderboardUIShown
+      + ", achievements shown " + PriveLio.Context.SocialPlatformBase.AchievementsUIShown);
+    Console.WriteLine("scores: " + string.Join(", ", PriveLio.SocialInfoReporter.Scores.Select(s => s.Key.Substring(s.Key.LastIndexOf('.') + 1) + " " + s.Value)));
+    Console.WriteLine("achievements: " + string.Join(", ", PriveLio.SocialInfoReporter.Achievements.Keys.Select(k => k.Substring(k.LastIndexOf('.') + 1))));
+  }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -18,14 +19,31 @@ public static class TestHost
     {
         SaveFolder = Directory.CreateTempSubdirectory("game-test").FullName;
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", SaveFolder);
+        Restart();
+    }
+
+    /// <summary>
+    /// A new process: the engine starts afresh, and nothing is subscribed to the game's static
+    /// events and callbacks any more (the board's events, the wallet's and the ads' callbacks).
+    /// </summary>
+    static void Restart()
+    {
         Engine.Reset();
+        foreach (var type in typeof(Director).Assembly.GetTypes())
+        {
+            if (type.ContainsGenericParameters || (type.Namespace ?? "").StartsWith("UnityEngine") || (type.Namespace ?? "").StartsWith("Holoville"))
+                continue;
+            foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (!f.IsInitOnly && typeof(Delegate).IsAssignableFrom(f.FieldType))
+                    f.SetValue(null, null);
+        }
     }
 
     public static void Start(bool sameSaveFolder = false)
     {
         if (!sameSaveFolder || SaveFolder == null)
             NewSaveFolder();
-        Engine.Reset();
+        Restart();
         new GameObject("Director").AddComponent<Director>();
         Engine.RunFrames(70);
     }

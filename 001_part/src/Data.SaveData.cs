@@ -24,7 +24,8 @@ namespace Data
         public int sessionCnt;
         /// <summary>-2 until Director computes it from the cleared RN levels.</summary>
         public int bestLevel_Classic = -2;
-        public bool enableOneTouch;
+        /// <summary>A tap crushes its group at once (the settings' one-touch option, on for a new player).</summary>
+        public bool enableOneTouch = true;
         public int rnTotalStarCount;
         public int totalPuzzleClearCount;
         public int totalPuzzleScore;

@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// A collected block or blocker flying from its cell to its mission counter, pooled as
-/// "GainedMission". The callback runs when it lands, then it goes back to the pool.
+/// "GainedMission". The callback runs when it lands, then it goes back to the pool; on the RN board
+/// (isNewMode) the landing also refreshes the RN play scene's goal counts.
 /// </summary>
 public class GainedMission : BMRecycler
 {
@@ -23,12 +24,12 @@ public class GainedMission : BMRecycler
     {
         if (spriteNames != null && spriteNames.Length > 0)
             icon.spriteName = spriteNames[0];
-        TaskManager.StartCoroutine(CoFly(targetPos, size, collectSound, callback));
+        TaskManager.StartCoroutine(CoFly(targetPos, size, collectSound, callback, isNewMode));
     }
 
     public void PlayJollyFish(Vector3 targetPos, Action callback, bool isNewMode)
     {
-        TaskManager.StartCoroutine(CoFly(targetPos, transform.localScale.y, "goal_get", callback));
+        TaskManager.StartCoroutine(CoFly(targetPos, transform.localScale.y, "goal_get", callback, isNewMode));
     }
 
     /// <summary>
@@ -48,7 +49,7 @@ public class GainedMission : BMRecycler
         }, delay);
     }
 
-    private IEnumerator CoFly(Vector3 targetPos, float size, string collectSound, Action callback)
+    private IEnumerator CoFly(Vector3 targetPos, float size, string collectSound, Action callback, bool isNewMode)
     {
         Vector3 from = transform.position;
         Vector3 fromScale = transform.localScale;
@@ -62,6 +63,8 @@ public class GainedMission : BMRecycler
         transform.position = targetPos;
         BMSoundHelper.Play(collectSound);
         callback();
+        if (isNewMode)
+            Scene.SendMessage<RNPlaySceneHandler>("UpdateClearMissionUI");
         BMPool.Abandon(gameObject);
     }
 }

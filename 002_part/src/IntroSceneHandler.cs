@@ -37,6 +37,18 @@ public class IntroSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     }
 
     /// <summary>
+    /// The sign-in, leaderboard and achievement popup of the platform the store implies.
+    /// </summary>
+    private void OnClickRank()
+    {
+        BMSoundHelper.Play("button_click");
+        if (PriveLio.Store.UncleBill.storeType == PlatformContext.StoreType.AppStore)
+            Scene.ShowPopup("AppleGameCenterPopup", null, null);
+        else
+            Scene.ShowPopup("GoogleGameServicePopup", null, null);
+    }
+
+    /// <summary>
     /// The device back key asks before the game quits.
     /// </summary>
     private void OnEscape()

@@ -3178,7 +3178,7 @@ public class RNBoardControl : MonoBehaviour
 		
 		if (bc.Life == 0 || isForce)
 		{
-			clearMission.UpdateBlockWithScore(score, bc.BlockNum);
+			clearMission.UpdateBlockWithScore(score, bc.BlockNum, 1);
 			ReduceAliveCount(bc.BlockNum);
 		}
 	}

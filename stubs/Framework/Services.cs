@@ -2,7 +2,7 @@
 // nothing is shown; the banner's height counts once ads run), billing (PriveLio.Store.UncleBill:
 // always unpaid unless a test's own call says otherwise; OpenStore opens nothing), analytics
 // (DWATTLight, DWATTHelper: log to the console), native sharing (NativeInterface) and the
-// platform's store kind (PlatformContext).
+// platform's store kind (PlatformContext). A new start (Engine.Reset) starts ads and billing afresh.
 using System;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -21,6 +21,8 @@ public static class AdManager
   public static int ImpressionCount { get; private set; }
   public static float SkipInterstitialUntil { get; private set; }
 
+  static AdManager() { Engine.Resetting += () => { IsRunning = false; OnShown = null; ImpressionCount = 0; SkipInterstitialUntil = 0; }; }
+
   public static void Run(int code) { IsRunning = true; }
   public static void Stop() { IsRunning = false; }
   public static void SkipInterstitial(int seconds) { SkipInterstitialUntil = Time.time + seconds; }
@@ -35,6 +37,8 @@ namespace PriveLio.Store
   {
     /// <summary>Whether the player has paid (no ads): no purchase is ever made here.</summary>
     public static bool IsRich { get; internal set; }
+
+    static UncleBill() { Engine.Resetting += () => IsRich = false; }
     public static PlatformContext.StoreType storeType { get { return PlatformContext.StoreType.GooglePlay; } }
 
     public static void OpenStore() { Debug.Log("UncleBill.OpenStore: no store here"); }

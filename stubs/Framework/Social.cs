@@ -1,6 +1,7 @@
 // Stand-ins for the social platform (sign-in, leaderboards, achievements): PriveLio.Context's
 // SocialPlatformBase and LeaderboardInfo, and PriveLio.SocialInfoReporter.
-// Nothing leaves the machine: every score and achievement reported is kept here.
+// Nothing leaves the machine: every score and achievement reported is kept here; not signed in
+// until the player signs in. A new start (Engine.Reset) forgets both.
 using System;
 using System.Collections.Generic;
 
@@ -20,15 +21,30 @@ namespace PriveLio.Context
       new LeaderboardInfo { id = "leaderboard.puzzlescore" } };
 
     public static bool Authenticated { get; internal set; }
+    public static int SignInRequests { get; private set; }
     public static int LeaderboardUIShown { get; private set; }
     public static int AchievementsUIShown { get; private set; }
 
-    /// <summary>Signs the player in; the stand-in's sign-in accepts.</summary>
+    static SocialPlatformBase()
+    {
+      UnityEngine.Engine.Resetting += () => { Authenticated = false; SignInRequests = LeaderboardUIShown = AchievementsUIShown = 0; };
+    }
+
+    /// <summary>
+    /// Answers at once when signed in. Otherwise it asks the player to sign in, as the platform's
+    /// sign-in screen does: the player signs in there, and the answer comes on the next frame.
+    /// </summary>
     public static void Authenticate(Action<bool> callback)
     {
-      Authenticated = true;
-      if (callback != null) callback(true);
+      if (!Authenticated)
+      {
+        SignInRequests++;
+        TaskManager.DoSecondsAfter(() => { Authenticated = true; if (callback != null) callback(true); }, 0f);
+      }
+      else if (callback != null) callback(true);
     }
+
+    public static void SignOut() { Authenticated = false; }
 
     public static void ShowLeaderboardUI() { LeaderboardUIShown++; }
     public static void ShowAchievementsUI() { AchievementsUIShown++; }
@@ -41,6 +57,8 @@ namespace PriveLio
   {
     public static readonly Dictionary<string, long> Scores = new Dictionary<string, long>();
     public static readonly Dictionary<string, double> Achievements = new Dictionary<string, double>();
+
+    static SocialInfoReporter() { UnityEngine.Engine.Resetting += () => { Scores.Clear(); Achievements.Clear(); }; }
 
     public static void ReportScore(long score, string leaderboardId, Action<bool> callback)
     {

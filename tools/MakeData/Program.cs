@@ -48,7 +48,11 @@ var root = new Root
                 .ToArray(),
             key = "episode1",
         },
-    },
+    }
+    // Hidden episodes 2..19: LeaderBoardReporter reports a best stage for every episode index up to
+    // 19. They are in no group and never open.
+    .Concat(Enumerable.Range(2, 18).Select(n => new EpisodePackage { num = n, name = "hidden" + n, isHidden = true, isLocked = true, key = "episode" + n }))
+    .ToArray(),
     groupData = new[]
     {
         new GroupData { num = 0, name = "group0", display = "Classic", episodeIndex = new[] { 0, 1 }, key = "group0" },
