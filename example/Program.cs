@@ -52,6 +52,10 @@ static class Program
     var target = Engine.Objects.Where(g => g.name == name[0] && g.activeInHierarchy).ElementAt(index);
     object arg = null;
     if (w.Length > 3) { int n; arg = int.TryParse(w[3], out n) ? (object)n : w[3]; }
+    // A handler that takes the pressed tk2dUIItem gets the button's own, as tk2d sends it.
+    else if (target.GetComponents<MonoBehaviour>().Select(c => c.GetType().GetMethod(w[2], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+      .Any(m => m != null && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(tk2dUIItem)))
+      arg = target.GetComponent<tk2dUIItem>();
     target.SendMessage(w[2], arg);
     Engine.RunFrames(1);
   }
@@ -111,7 +115,7 @@ static class Program
       Console.WriteLine("stage " + s.stageText.text + (s.stageCollider.enabled ? " open" : " locked") + " (Stage#" + items.IndexOf(s) + ")");
   }
 
-  /// <summary>The classic board, top row first (cell codes, "." empty, "*" selected), score and moves.</summary>
+  /// <summary>The classic board, top row first (cell codes, "." empty, "*" selected), score and moves; in an episode the stage, its target and the blocker mission.</summary>
   static void ShowClassicBoard()
   {
     var board = UnityEngine.Object.FindObjectOfType<BoardControl>();
@@ -119,6 +123,10 @@ static class Program
       Console.WriteLine(string.Concat(Enumerable.Range(0, AccessOption.CELL_X).Select(x => BlockControl.Get(x, y))
         .Select(b => b == null ? "  ." : (b.selected.gameObject.activeSelf ? "*" : " ").PadLeft(3 - b.BlockNum.ToString().Length) + b.BlockNum)));
     Console.WriteLine("score " + board.TotalScore + ", moves " + board.TouchCnt + ", state " + board.State);
+    if (board.PlayMode != PlaySceneHandler.PLAY_MODE.EPISODE) return;
+    var mission = UnityEngine.Object.FindObjectOfType<PlaySceneHandler>().blockerMission.blockers;
+    Console.WriteLine("stage " + board.StageNum + ", target " + board.TargetScore
+      + (mission == null ? "" : ", mission " + string.Join(", ", mission.Select(m => m.Key + ": " + m.Value[1] + "/" + m.Value[0]))));
   }
 
   static void ShowRNStageList()
@@ -127,6 +135,9 @@ static class Program
     foreach (var item in Engine.Objects.Where(g => g.name == "RNStage" && g.activeInHierarchy).Select(g => g.GetComponent<RNStage>()))
       Console.WriteLine("level " + item.stageText.shownText + ": " + (!item.stageCollider.enabled ? "locked"
         : new string(item.stars.Take(3).Select(s => s.spriteName == "RN_star_sm" ? '*' : '-').ToArray())));
+    var ready = UnityEngine.Object.FindObjectOfType<RNReadyPopupHandler>();
+    if (ready != null)
+      Console.WriteLine("ready: " + ready.stageText.shownText + ", " + ready.goalText.shownText + ", boosters " + string.Join(" ", ready.boosters.Take(3).Select(b => b.IsOn ? "on" : "off")));
   }
 
   static void ShowRNBoard()
@@ -148,9 +159,25 @@ static class Program
       + (handler.continuePanel.activeSelf ? "; failed: continue offered" : ""));
   }
 
-  static void ShowEpisodeMap() { }
+  /// <summary>The map: each episode tile, open (its best stage) or locked (what opens it), with its name to click.</summary>
+  static void ShowEpisodeMap()
+  {
+    var tiles = Engine.Objects.Where(g => g.name == "Episode" && g.activeInHierarchy).Select(g => g.GetComponent<Episode>()).ToList();
+    foreach (var e in tiles.Where(e => e.episodeName.gameObject.activeSelf))
+      Console.WriteLine(e.episodeName.text + (e.playButton.activeSelf ? ": open, best stage " + e.bestStage.shownText
+        : ": locked until " + e.unlockCondition.unlockText.text + " of " + e.unlockCondition.unlockIcon.spriteName.Replace("icon_ep_", ""))
+        + " (Episode#" + tiles.IndexOf(e) + ")");
+  }
 
-  static void ShowResult() { }
+  /// <summary>The result: score, stage and best (a score episode) or the stage reached (a blocker episode), and the coins.</summary>
+  static void ShowResult()
+  {
+    var r = UnityEngine.Object.FindObjectOfType<ResultSceneHandler>();
+    Console.WriteLine(r.episodeName.shownText + ": " + (r.result.activeSelf
+      ? "score " + r.scoreText.shownText + ", " + r.stageText.shownText + ", " + r.bestScoreText.shownText
+      : r.blockerTitle.shownText + " " + r.blockerStage.shownText + (r.blockerBestScore.gameObject.activeSelf ? ", " + r.blockerBestScore.shownText : ""))
+      + ", coins " + PriveLio.Wallet.GetItemCount("coin"));
+  }
 
   /// <summary>The current item, then each cell that holds something: blocker (its image), layer, life, teleports.</summary>
   static void ShowEditor()
@@ -175,7 +202,9 @@ static class Program
   {
     Console.WriteLine("signed in: " + PriveLio.Context.SocialPlatformBase.Authenticated + ", leaderboards shown " + PriveLio.Context.SocialPlatformBase.LeaderboardUIShown
       + ", achievements shown " + PriveLio.Context.SocialPlatformBase.AchievementsUIShown);
-    Console.WriteLine("scores: " + string.Join(", ", PriveLio.SocialInfoReporter.Scores.Select(s => s.Key.Substring(s.Key.LastIndexOf('.') + 1) + " " + s.Value)));
+    var boards = PriveLio.Context.SocialPlatformBase.leaderboards.Select(b => b.id).ToList();
+    var scores = PriveLio.SocialInfoReporter.Scores.OrderBy(s => boards.Contains(s.Key) ? boards.IndexOf(s.Key) : boards.Count);
+    Console.WriteLine("scores: " + string.Join(", ", scores.Select(s => s.Key.Substring(s.Key.LastIndexOf('.') + 1) + " " + s.Value)));
     Console.WriteLine("achievements: " + string.Join(", ", PriveLio.SocialInfoReporter.Achievements.Keys.Select(k => k.Substring(k.LastIndexOf('.') + 1))));
   }
 }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -23,20 +26,73 @@ public static class TestHost
     }
 
     /// <summary>
-    /// A new process: the engine starts afresh, and nothing is subscribed to the game's static
-    /// events and callbacks any more (the board's events, the wallet's and the ads' callbacks).
+    /// A new process: the engine starts afresh, and so does every static field of the game (board
+    /// events, caches of the data, lists of live blocks), back to the value it had at first.
     /// </summary>
     static void Restart()
     {
         Engine.Reset();
+        foreach (var (field, value) in initialStatics)
+        {
+            var fresh = Copy(value);
+            if (!field.IsInitOnly)
+                field.SetValue(null, fresh);
+            else if (fresh is IList list && field.GetValue(null) is IList now && !now.IsFixedSize)
+            {
+                now.Clear();
+                foreach (var item in list) now.Add(item);
+            }
+            else if (fresh is IDictionary map && field.GetValue(null) is IDictionary current)
+            {
+                current.Clear();
+                foreach (DictionaryEntry e in map) current.Add(e.Key, e.Value);
+            }
+        }
+    }
+
+    static readonly List<(FieldInfo, object)> initialStatics = SnapshotStatics();
+
+    static List<(FieldInfo, object)> SnapshotStatics()
+    {
+        var list = new List<(FieldInfo, object)>();
         foreach (var type in typeof(Director).Assembly.GetTypes())
         {
-            if (type.ContainsGenericParameters || (type.Namespace ?? "").StartsWith("UnityEngine") || (type.Namespace ?? "").StartsWith("Holoville"))
+            var ns = type.Namespace ?? "";
+            if (type.ContainsGenericParameters || ns.StartsWith("UnityEngine") || ns.StartsWith("Holoville"))
                 continue;
+            RuntimeHelpers.RunClassConstructor(type.TypeHandle);
             foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if (!f.IsInitOnly && typeof(Delegate).IsAssignableFrom(f.FieldType))
-                    f.SetValue(null, null);
+                if (!f.IsLiteral)
+                    list.Add((f, Copy(f.GetValue(null))));
         }
+        return list;
+    }
+
+    /// <summary>A copy of arrays and collections (deep), the value itself otherwise.</summary>
+    static object Copy(object value)
+    {
+        if (value is Array array)
+        {
+            var copy = (Array)array.Clone();
+            for (int i = 0; array.Rank == 1 && i < copy.Length; i++)
+                copy.SetValue(Copy(array.GetValue(i)), i);
+            return copy;
+        }
+        if (value is IDictionary map)
+        {
+            var copy = (IDictionary)Activator.CreateInstance(value.GetType());
+            foreach (DictionaryEntry e in map)
+                copy.Add(e.Key, Copy(e.Value));
+            return copy;
+        }
+        if (value is IEnumerable items && !(value is string) && value.GetType().GetMethod("Add") is MethodInfo add && value.GetType().GetConstructor(Type.EmptyTypes) != null)
+        {
+            var copy = Activator.CreateInstance(value.GetType());
+            foreach (var item in items)
+                add.Invoke(copy, new[] { Copy(item) });
+            return copy;
+        }
+        return value;
     }
 
     public static void Start(bool sameSaveFolder = false)

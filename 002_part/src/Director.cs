@@ -358,7 +358,7 @@ public class Director : MonoBehaviour {
   /// Opens every episode after index 0, not yet entered, that unlocks from this one and needs at
   /// most bestStage + 1. For example, bestStage 9 opens those needing 10 or less.
   /// </summary>
-  void UnlockEpisodeFromMe(Data.EpisodePackage episodePackage) {
+  public static void UnlockEpisodeFromMe(Data.EpisodePackage episodePackage) {
     int episodeLength = DataContainer<Data.Root>.Data.episodePackage.Length;
     Data.EpisodePackage tmpPackage = null;
 

@@ -1,9 +1,12 @@
+using System.Collections;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
 /// The play scene of the classic board ("PlayScene"): puzzle stages and episodes. The parameter is
-/// object[]{ PLAY_CONDITION, PLAY_MODE, then an int stage for PUZZLE }. The board's events and
-/// messages come here in both modes; each reaction picks its mode.
+/// object[]{ PLAY_CONDITION, PLAY_MODE, then an int stage for PUZZLE, the EpisodePackage for an
+/// EPISODE (none for a LOAD: the saved episode) }. The board's events and messages come here in
+/// both modes; each reaction picks its mode.
 /// </summary>
 public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 {
@@ -19,10 +22,16 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     public tk2dTextMesh scoreLabel;
     /// <summary>"No more moves", with the retry and exit buttons.</summary>
     public GameObject failInfo;
+    public BlockerMission blockerMission;
+    /// <summary>The bonus goal of the stage (a chain of one colour), when it has one.</summary>
+    public EpisodeMission episodeMission;
+    /// <summary>Shown when a move-limited episode has few moves left.</summary>
+    public GameObject moveWarning;
 
     private PLAY_CONDITION condition;
     private PLAY_MODE mode;
     private int stage;
+    private Data.EpisodePackage package;
 
     public void DoDataExchange()
     {
@@ -53,7 +62,16 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
             case PLAY_MODE.PUZZLE:
                 EnterPuzzle((int)parameters[2]);
                 break;
+            case PLAY_MODE.EPISODE:
+                EnterEpisode(parameters.Length > 2 ? (Data.EpisodePackage)parameters[2] : GetSavedEpisode());
+                break;
         }
+    }
+
+    /// <summary>The episode whose game was left unfinished, or null.</summary>
+    public static Data.EpisodePackage GetSavedEpisode()
+    {
+        return DataContainer<Data.Root>.Data.episodePackage.FirstOrDefault(p => p.record.bakedBlocks != null);
     }
 
     public void OnLeaveScene()
@@ -80,6 +98,33 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         startInfo.Set("Clear all the blocks", stage);
     }
 
+    private void EnterEpisode(Data.EpisodePackage _package)
+    {
+        package = _package;
+        board.SetBlockerMission(blockerMission);
+        board.PrevBestStage = package.record.bestStage;
+        board.InitGameForEpisode(condition, package);
+        if (condition == PLAY_CONDITION.LOAD)
+            board.LoadGame(false);
+        else
+            board.NewGame(condition == PLAY_CONDITION.CONTINUE);
+        StartEpisodeStage();
+    }
+
+    /// <summary>The stage's goals and intro; the blocks march in after it.</summary>
+    private void StartEpisodeStage()
+    {
+        board.CreateClearConditionForEpisode(condition);
+        var chain = board.clearConditions.OfType<CrushChainBlock>().FirstOrDefault();
+        episodeMission.gameObject.SetActive(chain != null);
+        if (chain != null)
+            episodeMission.Set(chain.Color.ToString(), chain.Count);
+        moveWarning.SetActive(false);
+        ShowScore();
+        startInfo.Init();
+        startInfo.SetEpisode(string.Format("Target {0:N0}", board.TargetScore), board.StageNum, package, board.touchLimit, blockerMission);
+    }
+
     private void ShowScore()
     {
         scoreText.text = board.TotalScore.ToString();
@@ -99,7 +144,28 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
     private void OnTouchedBlock(int blockCount)
     {
+        if (mode == PLAY_MODE.EPISODE)
+            CheckGoals();
         ShowScore();
+    }
+
+    /// <summary>
+    /// A goal reached by the last pop is done; a chain goal pays its score and coin bonus.
+    /// </summary>
+    private void CheckGoals()
+    {
+        foreach (var goal in board.clearConditions.Where(g => !g.Completed && g.IsClear(board.clearInfo)))
+        {
+            goal.Complete();
+            var chain = goal as CrushChainBlock;
+            if (chain != null)
+            {
+                board.TotalScore += EpisodeHelper.GetScoreBonus(chain.Count);
+                PriveLio.Wallet.Gain("coin", EpisodeHelper.GetCoinBonus(chain.Count));
+                PriveLio.Wallet.Save();
+                episodeMission.ShowBurn(true);
+            }
+        }
     }
 
     private void OnCompletePopAnimation(int blockCount)
@@ -108,10 +174,62 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     }
 
     /// <summary>
-    /// Raised by the board in episodes only (BoardControl.BecomeStable).
+    /// Raised by the board in episodes only (BoardControl.BecomeStable), after each move has
+    /// settled: the game in progress is saved so that it can be resumed (LOAD), and the stage's
+    /// score is kept under the keys that BoardControl (CONTINUE) and StartInfo (best) read.
     /// </summary>
     private void OnBecomeStable(bool isStable)
     {
+        var record = package.record;
+        var baked = board.Board2Byte();
+        record.bakedBlocks = (byte[])baked[0];
+        record.bakedBlockerLifes = (byte[])baked[1];
+        record.bakedLayeredBlocks = board.LayeredBoard2Byte();
+        record.blockerMissions = blockerMission.BlockerMissionToString();
+        record.usedTouchCnt = board.UsedTouchCnt;
+        record.usedTime = board.UsedTimerCntForLog;
+        record.usedItems = board.usedItems;
+        record.stageScore = board.StageScore;
+        record.score = board.TotalScore;
+        record.stage = board.StageNum;
+        record.goal = OpenGoals();
+        package.SaveContext();
+
+        string key = package.num == 0 ? string.Format("Stage{0}", board.StageNum)
+            : string.Format("Episode{0}_Stage{1}", package.num, board.StageNum);
+        PlayerPrefs.SetInt(key + "_Score", board.TotalScore);
+        if (board.TotalScore > PlayerPrefs.GetInt(key + "_BestScore", 0))
+            PlayerPrefs.SetInt(key + "_BestScore", board.TotalScore);
+        PlayerPrefs.Save();
+    }
+
+    /// <summary>The goals not reached yet, as BoardControl.CreateClearCondition reads them back.</summary>
+    private Data.Goal OpenGoals()
+    {
+        var goal = new Data.Goal();
+        foreach (var c in board.clearConditions.Where(g => !g.Completed))
+        {
+            if (c is ClearScore score)
+                goal.targetScore = score.Score;
+            else if (c is CrushChainBlock chain)
+                SetColorCount(chain.Color, chain.Count, ref goal.redBlock, ref goal.blueBlock, ref goal.yellowBlock, ref goal.purpleBlock, ref goal.greenBlock);
+            else if (c is AccumulationBlock sum)
+                SetColorCount(sum.Color, sum.Count, ref goal.accumulationRedBlock, ref goal.accumulationBlueBlock,
+                    ref goal.accumulationYellowBlock, ref goal.accumulationPurpleBlock, ref goal.accumulationGreenBlock);
+        }
+        return goal;
+    }
+
+    private static void SetColorCount(BlockControl.BLOCK_COLOR color, int count, ref int red, ref int blue, ref int yellow, ref int purple, ref int green)
+    {
+        switch (color)
+        {
+            case BlockControl.BLOCK_COLOR.RED: red = count; break;
+            case BlockControl.BLOCK_COLOR.BLUE: blue = count; break;
+            case BlockControl.BLOCK_COLOR.YELLOW: yellow = count; break;
+            case BlockControl.BLOCK_COLOR.PURPLE: purple = count; break;
+            case BlockControl.BLOCK_COLOR.GREEN: green = count; break;
+        }
     }
 
     /// <summary>
@@ -119,14 +237,63 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     /// </summary>
     private void OnClearStage(bool isClear)
     {
-        if (mode != PLAY_MODE.PUZZLE)
+        if (mode == PLAY_MODE.EPISODE)
+        {
+            EndEpisodeStage(isClear);
             return;
+        }
 
         board.QuitGame(isClear);
         if (isClear)
             ClearPuzzle();
         else
             failInfo.SetActive(true);
+    }
+
+    /// <summary>
+    /// An episode stage ends when a score stage has no move left (cleared when the score reached
+    /// the stage's target), when a blocker mission is complete, or when the moves run out or a move
+    /// bomb goes off. The first outcome ends the stage (QuitGame leaves the board at NONE).
+    /// </summary>
+    private void EndEpisodeStage(bool isClear)
+    {
+        if (board.State == BoardControl.STATE.NONE)
+            return;
+        if (isClear && package.isScoreGame)
+            isClear = board.TotalScore >= board.TargetScore;
+        board.QuitGame(isClear);
+        StartCoroutine(isClear ? CoNextStage() : CoGameOver());
+    }
+
+    private IEnumerator CoNextStage()
+    {
+        BMSoundHelper.Play("stage_clear");
+        yield return new WaitForSeconds(1f);
+        board.EnableInput = false;
+        condition = PLAY_CONDITION.NEXT;
+        board.InitGameForEpisode(condition, package);
+        board.NewGame();
+        StartEpisodeStage();
+    }
+
+    /// <summary>
+    /// Records the best score and stage (a new best stage opens the episodes that unlock from this
+    /// one) and the game over, then shows the result.
+    /// </summary>
+    private IEnumerator CoGameOver()
+    {
+        BMSoundHelper.Play("gameover");
+        yield return new WaitForSeconds(1f);
+        var record = package.record;
+        int prevBestScore = record.bestScore;
+        int prevBestStage = record.bestStage;
+        record.gameOverCnt++;
+        record.bestScore = Mathf.Max(prevBestScore, board.TotalScore);
+        record.bestStage = Mathf.Max(prevBestStage, board.StageNum);
+        package.SaveContext();
+        if (record.bestStage > prevBestStage)
+            Director.UnlockEpisodeFromMe(package);
+        Scene.ChangeTo("ResultScene", new object[] { board.TotalScore, board.StageNum, prevBestScore, prevBestStage, package });
     }
 
     /// <summary>
@@ -200,6 +367,27 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         board.SetItemMode(BoardControl.ITEM_MODE.NONE);
     }
 
+    /// <summary>After each move of a move-limited episode: the moves left, and a warning near the end.</summary>
+    private void EpisodeShowWarning()
+    {
+        ShowScore();
+        moveWarning.SetActive(board.TouchCnt <= 5);
+    }
+
+    /// <summary>
+    /// parm: [0] the coins a penguin brought to the bottom row, [1] where it stands.
+    /// </summary>
+    private void OnGetCoin(object[] parm)
+    {
+        int coin = (int)parm[0];
+        PriveLio.Wallet.Gain("coin", coin);
+        PriveLio.Wallet.Save();
+        GameObject popCoin = BMPool.GetItem("PopCoin", transform);
+        popCoin.transform.position = (Vector3)parm[1];
+        popCoin.GetComponent<PopCoin>().SetText(coin);
+        TaskManager.DoSecondsAfter(() => BMPool.Abandon(popCoin), 1f);
+    }
+
     // =============================================================================== //
     // Buttons
     // =============================================================================== //
@@ -224,6 +412,8 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         BMSoundHelper.Play("button_click");
         if (mode == PLAY_MODE.PUZZLE)
             Scene.ChangeTo("StageScene", new object[] { PLAY_CONDITION.NEW, PLAY_MODE.PUZZLE });
+        else
+            Scene.ChangeTo("GroupScene");
     }
 
     private void OnEscape()

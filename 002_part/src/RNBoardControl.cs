@@ -3459,7 +3459,7 @@ public class RNBoardControl : MonoBehaviour
 					if (_crushSet.Count == 0)
 						crushSpeed = 0f;
 				}
-				spreadList = nextSpreadList.ToList();
+				spreadList = nextSpreadList.Distinct().ToList();
 				nextSpreadList.Clear();
 				++spreadStep;
 				yield return new WaitForSeconds(crushSpeed);
@@ -3703,8 +3703,8 @@ public class RNBoardControl : MonoBehaviour
 
 	/// <summary>
 	/// Runs when the board settles into IDLE. It checks for a clear only after at least one move,
-	/// and reports out of moves once touchLimit is used up. Cake managers are reset to 2 hits each,
-	/// and a null entry stops the reset.
+	/// and ends the stage once touchLimit is used up; CoWaitAnimationTime reports the outcome. Cake
+	/// managers are reset to 2 hits each, and a null entry stops the reset.
 	/// </summary>
 	public void BecomeStable(bool _state)
 	{
@@ -3723,14 +3723,10 @@ public class RNBoardControl : MonoBehaviour
 		if (isClear)
 		{
 			endStage = true;
-			if (onClearStage != null)
-				onClearStage(true, FAIL_TYPE.NONE);
 		}
 		else if (touchLimit > 0 && TouchCnt <= 0 && !isClear)
 		{
 			endStage = true;
-			if (onClearStage != null)
-				onClearStage(false, FAIL_TYPE.MOVE_COUNT);
 		}
 		if (cakeManagerList.Count > 0)
 		{
@@ -4542,7 +4538,7 @@ public class RNBoardControl : MonoBehaviour
 		int cnt;
 
 		if (spawnData.allowMultiColor)
-			baseBlockNum = RNBlockControl.ConvertMultiColorTypeToBlockNum(blockNum);
+			baseBlockNum = RNBlockControl.ConvertMultiColorTypeToBlockNum(blockNum, true);
 		else if (blockNum == 34 || blockNum == 78)
 		{
 			baseBlockNum = blockNum;

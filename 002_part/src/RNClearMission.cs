@@ -75,6 +75,9 @@ public class RNClearMission : MonoBehaviour {
         else if (goal.Type == Data.GOAL_TYPE.CRUSH_LAYER) {
             return RNLayeredBlockControl.GetSprite(-goal.detailType);
         }
+        else if (goal.Type == Data.GOAL_TYPE.SCORE) {
+            return new RNClearScore(goal.targetValue).GetSprite();
+        }
 
         return null;
     }

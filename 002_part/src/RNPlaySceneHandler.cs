@@ -28,6 +28,7 @@ public class RNPlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     private LevelData levelData;
     private bool[] boosters = new bool[3];
     private bool isEnd;
+    private int movesSeen;
     private RNBoardControl.FAIL_TYPE failType;
 
     private RNItemInfo[] Items
@@ -119,8 +120,14 @@ public class RNPlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         board.SetItemMode(select ? item.itemMode : RNBoardControl.ITEM_MODE.NONE);
     }
 
+    /// <summary>
+    /// An item was used: one fewer in the wallet. The board also sends this, with NONE, after a
+    /// shuffle.
+    /// </summary>
     private void OnCompleteItemUse(RNBoardControl.ITEM_MODE mode)
     {
+        if (mode == RNBoardControl.ITEM_MODE.NONE)
+            return;
         RNItemInfo item = Items[(int)mode - 1];
         Wallet.Gain(item.invenId, -1);
         Wallet.Save();
@@ -139,10 +146,15 @@ public class RNPlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         clearMission.UpdateMissionUI();
     }
 
+    /// <summary>
+    /// After each move the board settles: the shining cubes change colour and the frozen stars
+    /// spread.
+    /// </summary>
     private void OnBecomeStable(bool state)
     {
-        if (isEnd)
+        if (isEnd || board.UsedTouchCnt == movesSeen)
             return;
+        movesSeen = board.UsedTouchCnt;
         board.RefreshShiningCube();
         board.RefreshFrozenStar();
     }

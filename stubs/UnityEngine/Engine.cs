@@ -17,8 +17,8 @@ namespace UnityEngine
     public const int PlaceholderArrayLength = 10;
 
     internal static readonly List<GameObject> objects = new List<GameObject>();
-    static readonly List<Component> awakened = new List<Component>();
-    static readonly List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
+    static readonly HashSet<Component> awakened = new HashSet<Component>();
+    static readonly HashSet<MonoBehaviour> pendingStart = new HashSet<MonoBehaviour>();
     static readonly List<Coroutine> coroutines = new List<Coroutine>();
     static readonly List<Timer> timers = new List<Timer>();
     static readonly List<Object> toDestroy = new List<Object>();
@@ -100,12 +100,21 @@ namespace UnityEngine
       FlushDestroyed();
     }
 
+    /// <summary>The live components of type T on active objects, walking down from the roots.</summary>
     static List<T> Live<T>() where T : Component
     {
       var list = new List<T>();
       foreach (var go in objects.ToList())
-        if (go.activeInHierarchy) list.AddRange(go.components.OfType<T>().Where(c => !c.destroyed));
+        if (go.transform.parent == null) Collect(go, list);
       return list;
+    }
+
+    static void Collect<T>(GameObject go, List<T> list) where T : Component
+    {
+      if (!go.activeSelf || go.destroyed) return;
+      foreach (var c in go.components)
+        if (c is T t && !c.destroyed) list.Add(t);
+      foreach (Transform child in go.transform) Collect(child.gameObject, list);
     }
 
     internal static void Register(GameObject go) { objects.Add(go); }
@@ -276,6 +285,12 @@ namespace UnityEngine
 
     internal static void Invoke(MonoBehaviour owner, string method, float time)
     {
+      // As Unity: a method the object lacks is an error in the log, and nothing is scheduled.
+      if (Find(owner.GetType(), method) == null)
+      {
+        Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + method + " couldn't be called.");
+        return;
+      }
       timers.Add(new Timer { owner = owner, method = method, due = Time.time + time });
     }
 

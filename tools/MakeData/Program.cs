@@ -11,7 +11,9 @@ var root = new Root
         // (touch count, slots of 100) pairs for the classic generator; the rest of the slots are
         // random boards.
         generatorParam = new[] { 6, 2, 12, 5, 18, 10, 25, 10, 30, 10, 35, 15, 39, 10, 50, 5 },
-        newbiePack = new[] { 8, 10, 12, 14, 16, 18, 20, 22, 24 },
+        // A new player's stages 1-9 of episode 0: a board made to clear in that many touches, or a
+        // random board (0; stage 1, so a first game can end below its target in a few taps).
+        newbiePack = new[] { 0, 10, 12, 14, 16, 18, 20, 22, 24 },
         key = "gameData",
     },
     modeData = new ModeData

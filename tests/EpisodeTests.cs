@@ -1,0 +1,149 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Episodes: the map ("GroupScene"), the play scene in EPISODE mode, the result scene, and
+/// resuming a saved game.
+/// </summary>
+public class EpisodeTests
+{
+    static Data.Root Data { get { return DataContainer<Data.Root>.Data; } }
+    static BoardControl Board { get { return Object.FindObjectOfType<BoardControl>(); } }
+    static PlaySceneHandler Play { get { return Object.FindObjectOfType<PlaySceneHandler>(); } }
+
+    static void Crush(int x, int y)
+    {
+        Input.Press(Board.cam.WorldToScreenPoint(BlockControl.Get(x, y).transform.position));
+        Engine.RunFrames(61);
+    }
+
+    static void Press(string name, string method, object arg = null)
+    {
+        Engine.Objects.First(g => g.name == name && g.activeInHierarchy).SendMessage(method, arg);
+        Engine.RunFrames(1);
+    }
+
+    /// <summary>A tap on the map's tile of that episode, as its button sends it.</summary>
+    static void ClickEpisode(string display)
+    {
+        var tile = Engine.Objects.First(g => g.name == "Episode" && g.activeInHierarchy && g.GetComponent<Episode>().episodeName.text == display);
+        tile.SendMessage("OnClickEpisode", tile.GetComponent<tk2dUIItem>());
+        Engine.RunFrames(300);
+    }
+
+    /// <summary>Replaces the blocks on the board (cell codes, column-major: x * 10 + y).</summary>
+    static void SetBoard(byte[] map)
+    {
+        Board.ResetBoard();
+        Board.Byte2Board(map, null);
+    }
+
+    /// <summary>A board of one colour: `count` blocks filling the columns from the left.</summary>
+    static byte[] Column(int count, byte color)
+    {
+        var map = new byte[100];
+        for (int i = 0; i < count; i++)
+            map[i] = color;
+        return map;
+    }
+
+    [Fact]
+    public void AScoreEpisodeClearsAStageCarriesTheScoreAndEndsOnTheResultWithItsBests()
+    {
+        TestHost.Start();
+        Press("IntroScene", "OnClickEpisode");
+        ClickEpisode("Classic");
+        Assert.Equal("PlayScene", Scene.CurrentSceneName);
+
+        // Stage 1 (target 1000): one group of 15 pops for 1125 and leaves no move.
+        SetBoard(Column(15, 1));
+        Crush(0, 0);
+        Engine.RunFrames(400);
+        Assert.Equal(2, Board.StageNum);
+        Assert.Equal(1125, Board.TotalScore);
+        Assert.Equal(2500, Board.TargetScore);
+        Assert.Equal(1125, PlayerPrefs.GetInt("Stage1_Score"));
+        Assert.Equal(1125, PlayerPrefs.GetInt("Stage1_BestScore"));
+        Assert.Equal((2, 1125), (Data.episodePackage[0].record.stage, Data.episodePackage[0].record.score));
+
+        // Stage 2: a pair and a lone block: 1145 < 2500 ends the game.
+        var map = Column(2, 2);
+        map[10] = 3;
+        SetBoard(map);
+        Crush(0, 0);
+        Engine.RunFrames(60);
+        Assert.Equal("ResultScene", Scene.CurrentSceneName);
+
+        var record = Data.episodePackage[0].record;
+        Assert.Equal((1145, 2, 1), (record.bestScore, record.bestStage, record.gameOverCnt));
+        Assert.Equal(50, PriveLio.Wallet.GetItemCount("coin"));
+        Assert.Null(PlaySceneHandler.GetSavedEpisode());
+        // Best stage 2 opens what unlocks at stage 3 of this episode (Director.UnlockEpisodeFromMe).
+        Assert.True(Data.episodePackage[1].record.isOpen);
+
+        // No new best: no coins.
+        Scene.ChangeTo("ResultScene", new object[] { 900, 1, 1145, 2, Data.episodePackage[0] });
+        Assert.Equal(50, PriveLio.Wallet.GetItemCount("coin"));
+
+        Press("ResultScene", "OnClickExit");
+        Assert.Equal("GroupScene", Scene.CurrentSceneName);
+        Assert.False(Scene.IsPopupOpen());
+    }
+
+    [Fact]
+    public void ALockedEpisodeDoesNotStart()
+    {
+        TestHost.Start();
+        Press("IntroScene", "OnClickEpisode");
+        ClickEpisode("Ice Cream");
+
+        Assert.Equal("GroupScene", Scene.CurrentSceneName);
+        Assert.False(Data.episodePackage[1].record.isOpen);
+        Assert.False(Data.episodePackage[1].record.isEntered);
+    }
+
+    [Fact]
+    public void ABlockerEpisodeCountsACrushedBlockerAndTheGameSavedAfterAMoveIsResumedOrDropped()
+    {
+        TestHost.Start();
+        Scene.ChangeTo("PlayScene", new object[] { PlaySceneHandler.PLAY_CONDITION.NEW, PlaySceneHandler.PLAY_MODE.EPISODE, Data.episodePackage[1] });
+        Engine.RunFrames(300);
+        int moves = Board.TouchCnt;
+        int key = Play.blockerMission.blockers.Keys.Single();
+        int target = Play.blockerMission.blockers[key][0];
+
+        // Ice creams fill the bottom: a group of three (episode 1's minimum) on top of one.
+        var map = Column(4, 1);
+        map[0] = (byte)key;
+        for (int x = 1; x < 10; x++)
+            map[x * 10] = (byte)(2 + x % 2);
+        SetBoard(map);
+        Crush(0, 1);
+        Engine.RunFrames(60);
+        Assert.Equal(new[] { target, 1 }, Play.blockerMission.blockers[key]);
+        Assert.Equal(moves - 1, Board.TouchCnt);
+
+        var board = (byte[])Board.Board2Byte()[0];
+        int score = Board.TotalScore;
+        Press("PlayScene", "OnClickExit");
+        Assert.Equal("AlertPopup", Scene.CurrentPopup());
+
+        // A new start of the game: the map offers the saved game, and LOAD puts it back.
+        TestHost.Start(sameSaveFolder: true);
+        Press("IntroScene", "OnClickEpisode");
+        Press("AlertPopup", "OnClickConfirm");
+        Engine.RunFrames(300);
+        Assert.Equal(board, (byte[])Board.Board2Byte()[0]);
+        Assert.Equal((score, 1, moves - 1), (Board.TotalScore, Board.StageNum, Board.TouchCnt));
+        Assert.Equal(new[] { target, 1 }, Play.blockerMission.blockers[key]);
+
+        // Declining, then confirming the second prompt, drops it.
+        Press("PlayScene", "OnClickExit");
+        Press("AlertPopup", "OnClickNo");
+        Assert.Equal("ConfirmPopup", Scene.CurrentPopup());
+        Press("ConfirmPopup", "OnClickConfirm");
+        Assert.False(Scene.IsPopupOpen());
+        Assert.Null(PlaySceneHandler.GetSavedEpisode());
+    }
+}
