@@ -80,7 +80,7 @@ public class EpisodeTests
         Assert.Equal(50, PriveLio.Wallet.GetItemCount("coin"));
         Assert.Null(PlaySceneHandler.GetSavedEpisode());
         // Best stage 2 opens what unlocks at stage 3 of this episode (Director.UnlockEpisodeFromMe).
-        Assert.True(Data.episodePackage[1].record.isOpen);
+        Assert.True(Data.episodePackage[7].record.isOpen);
 
         // No new best: no coins.
         Scene.ChangeTo("ResultScene", new object[] { 900, 1, 1145, 2, Data.episodePackage[0] });
@@ -99,21 +99,21 @@ public class EpisodeTests
         ClickEpisode("Ice Cream");
 
         Assert.Equal("GroupScene", Scene.CurrentSceneName);
-        Assert.False(Data.episodePackage[1].record.isOpen);
-        Assert.False(Data.episodePackage[1].record.isEntered);
+        Assert.False(Data.episodePackage[7].record.isOpen);
+        Assert.False(Data.episodePackage[7].record.isEntered);
     }
 
     [Fact]
     public void ABlockerEpisodeCountsACrushedBlockerAndTheGameSavedAfterAMoveIsResumedOrDropped()
     {
         TestHost.Start();
-        Scene.ChangeTo("PlayScene", new object[] { PlaySceneHandler.PLAY_CONDITION.NEW, PlaySceneHandler.PLAY_MODE.EPISODE, Data.episodePackage[1] });
+        Scene.ChangeTo("PlayScene", new object[] { PlaySceneHandler.PLAY_CONDITION.NEW, PlaySceneHandler.PLAY_MODE.EPISODE, Data.episodePackage[7] });
         Engine.RunFrames(300);
         int moves = Board.TouchCnt;
         int key = Play.blockerMission.blockers.Keys.Single();
         int target = Play.blockerMission.blockers[key][0];
 
-        // Ice creams fill the bottom: a group of three (episode 1's minimum) on top of one.
+        // Ice creams fill the bottom: a group of three blues on top of one.
         var map = Column(4, 1);
         map[0] = (byte)key;
         for (int x = 1; x < 10; x++)

@@ -278,7 +278,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
     /// <summary>
     /// Records the best score and stage (a new best stage opens the episodes that unlock from this
-    /// one) and the game over, then shows the result.
+    /// one) and the game over, reports the achievements not reported yet, then shows the result.
     /// </summary>
     private IEnumerator CoGameOver()
     {
@@ -293,6 +293,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         package.SaveContext();
         if (record.bestStage > prevBestStage)
             Director.UnlockEpisodeFromMe(package);
+        AchievementReporter.Report(false);
         Scene.ChangeTo("ResultScene", new object[] { board.TotalScore, board.StageNum, prevBestScore, prevBestStage, package });
     }
 

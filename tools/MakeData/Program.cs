@@ -31,33 +31,19 @@ var root = new Root
         },
         key = "modeData",
     },
-    episodePackage = new[]
-    {
-        new EpisodePackage { num = 0, name = "classic", display = "Classic", isScoreGame = true, key = "episode0" },
-        // Locked behind stage 3 of episode 0. Ice-cream cells (codes above 30) among the generated
-        // colours: one layout per blocker count of EpisodeHelper's ice-cream table. As episode 1
-        // it takes groups of three (BoardControl.InitGameForEpisode).
-        new EpisodePackage
-        {
-            num = 1, name = "icecream", display = "Ice Cream", isClearBlockerGame = true, isRegeneration = true,
-            isLocked = true, episodeNumForUnlock = 0, clearStageForUnlock = 3,
-            blockerMapData = new[] { 8, 10, 13, 14, 15, 18, 20, 21, 24, 25, 26, 28, 30, 34, 35, 36, 38, 40, 42, 45, 48, 50, 55, 60 }
-                .Select(n => new BlockerMapData
-                {
-                    difficulty = n,
-                    mapDatas = new[] { new MapData { blockerCount = n, mapData = Bottom(10, n, 31) } },
-                })
-                .ToArray(),
-            key = "episode1",
-        },
-    }
-    // Hidden episodes 2..19: LeaderBoardReporter reports a best stage for every episode index up to
-    // 19. They are in no group and never open.
-    .Concat(Enumerable.Range(2, 18).Select(n => new EpisodePackage { num = n, name = "hidden" + n, isHidden = true, isLocked = true, key = "episode" + n }))
-    .ToArray(),
+    // The episodes sit at the indexes the game's tables give them (LeaderBoardReporter's best-stage
+    // boards, BoardControl's rules by episode number): 0 the classic score game, open; 7 the ice
+    // creams, locked behind stage 3 of episode 0, with ice-cream cells (code 31) among the
+    // generated colours, one layout per blocker count of EpisodeHelper's ice-cream table. The
+    // others are hidden: in no group, never open.
+    episodePackage = new[] { "classic", "3poppingstar", "bonusmatch", "penguinrescue", "shootingstar", "bigbang", "ufo",
+                             "icecream", "jollyfish", "stardust1", "bubble", "stardust2", "movebomb", "cage", "shiningcube",
+                             "colorstardust", "fullmoon", "aurorabomb", "frozenstar", "varietypopstar" }
+        .Select((name, n) => new EpisodePackage { num = n, name = name, isHidden = true, isLocked = true, key = "episode" + n })
+        .ToArray(),
     groupData = new[]
     {
-        new GroupData { num = 0, name = "group0", display = "Classic", episodeIndex = new[] { 0, 1 }, key = "group0" },
+        new GroupData { num = 0, name = "group0", display = "Classic", episodeIndex = new[] { 0, 7 }, key = "group0" },
     },
     levelData = new[]
     {
@@ -71,6 +57,15 @@ var root = new Root
               layer: Bottom(9, 18, 1)),
     },
 };
+
+var classic = root.episodePackage[0];
+(classic.display, classic.isScoreGame, classic.isHidden, classic.isLocked) = ("Classic", true, false, false);
+var icecream = root.episodePackage[7];
+(icecream.display, icecream.isClearBlockerGame, icecream.isRegeneration, icecream.isHidden) = ("Ice Cream", true, true, false);
+(icecream.episodeNumForUnlock, icecream.clearStageForUnlock) = (0, 3);
+icecream.blockerMapData = new[] { 8, 10, 13, 14, 15, 18, 20, 21, 24, 25, 26, 28, 30, 34, 35, 36, 38, 40, 42, 45, 48, 50, 55, 60 }
+    .Select(n => new BlockerMapData { difficulty = n, mapDatas = new[] { new MapData { blockerCount = n, mapData = Bottom(10, n, 31) } } })
+    .ToArray();
 
 var dir = Directory.GetCurrentDirectory();
 while (!File.Exists(Path.Combine(dir, "Game.csproj")))
