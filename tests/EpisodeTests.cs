@@ -18,11 +18,6 @@ public class EpisodeTests
         Engine.RunFrames(61);
     }
 
-    static void Press(string name, string method, object arg = null)
-    {
-        Engine.Objects.First(g => g.name == name && g.activeInHierarchy).SendMessage(method, arg);
-        Engine.RunFrames(1);
-    }
 
     /// <summary>A tap on the map's tile of that episode, as its button sends it.</summary>
     static void ClickEpisode(string display)
@@ -52,7 +47,7 @@ public class EpisodeTests
     public void AScoreEpisodeClearsAStageCarriesTheScoreAndEndsOnTheResultWithItsBests()
     {
         TestHost.Start();
-        Press("IntroScene", "OnClickEpisode");
+        TestHost.Press("IntroScene", "OnClickEpisode");
         ClickEpisode("Classic");
         Assert.Equal("PlayScene", Scene.CurrentSceneName);
 
@@ -86,7 +81,7 @@ public class EpisodeTests
         Scene.ChangeTo("ResultScene", new object[] { 900, 1, 1145, 2, Data.episodePackage[0] });
         Assert.Equal(50, PriveLio.Wallet.GetItemCount("coin"));
 
-        Press("ResultScene", "OnClickExit");
+        TestHost.Press("ResultScene", "OnClickExit");
         Assert.Equal("GroupScene", Scene.CurrentSceneName);
         Assert.False(Scene.IsPopupOpen());
     }
@@ -95,7 +90,7 @@ public class EpisodeTests
     public void ALockedEpisodeDoesNotStart()
     {
         TestHost.Start();
-        Press("IntroScene", "OnClickEpisode");
+        TestHost.Press("IntroScene", "OnClickEpisode");
         ClickEpisode("Ice Cream");
 
         Assert.Equal("GroupScene", Scene.CurrentSceneName);
@@ -126,23 +121,23 @@ public class EpisodeTests
 
         var board = (byte[])Board.Board2Byte()[0];
         int score = Board.TotalScore;
-        Press("PlayScene", "OnClickExit");
+        TestHost.Press("PlayScene", "OnClickExit");
         Assert.Equal("AlertPopup", Scene.CurrentPopup());
 
         // A new start of the game: the map offers the saved game, and LOAD puts it back.
         TestHost.Start(sameSaveFolder: true);
-        Press("IntroScene", "OnClickEpisode");
-        Press("AlertPopup", "OnClickConfirm");
+        TestHost.Press("IntroScene", "OnClickEpisode");
+        TestHost.Press("AlertPopup", "OnClickConfirm");
         Engine.RunFrames(300);
         Assert.Equal(board, (byte[])Board.Board2Byte()[0]);
         Assert.Equal((score, 1, moves - 1), (Board.TotalScore, Board.StageNum, Board.TouchCnt));
         Assert.Equal(new[] { target, 1 }, Play.blockerMission.blockers[key]);
 
         // Declining, then confirming the second prompt, drops it.
-        Press("PlayScene", "OnClickExit");
-        Press("AlertPopup", "OnClickNo");
+        TestHost.Press("PlayScene", "OnClickExit");
+        TestHost.Press("AlertPopup", "OnClickNo");
         Assert.Equal("ConfirmPopup", Scene.CurrentPopup());
-        Press("ConfirmPopup", "OnClickConfirm");
+        TestHost.Press("ConfirmPopup", "OnClickConfirm");
         Assert.False(Scene.IsPopupOpen());
         Assert.Null(PlaySceneHandler.GetSavedEpisode());
     }

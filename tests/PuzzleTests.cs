@@ -34,11 +34,6 @@ public class PuzzleTests
         Engine.RunFrames(60);
     }
 
-    static void Press(string name, string method, object arg = null)
-    {
-        GameObject.Find(name).SendMessage(method, arg);
-        Engine.RunFrames(1);
-    }
 
     /// <summary>Stage 1 with the given map (column-major, x * 10 + y), played from its start.</summary>
     void PlayStageOne(byte[] map = null)
@@ -54,7 +49,7 @@ public class PuzzleTests
     public void StageOneFromTheListIsClearedUnlocksStageTwoAndCountsTheClear()
     {
         Start();
-        Press("IntroScene", "OnClickPuzzle");
+        TestHost.Press("IntroScene", "OnClickPuzzle");
         Engine.Objects.Where(g => g.name == "Stage" && g.activeInHierarchy)
             .First(g => g.GetComponent<Stage>().stageText.text == "1").SendMessage("OnClickStage");
         Engine.RunFrames(300);
@@ -69,7 +64,7 @@ public class PuzzleTests
         Assert.False(data.modeData.puzzle[1].record.locked);
         Assert.Equal(1, data.gameData.record.totalPuzzleClearCount);
 
-        Press("ClearPopup", "OnClickOk");
+        TestHost.Press("ClearPopup", "OnClickOk");
         Assert.Equal("StageScene", Scene.CurrentSceneName);
         Assert.Null(Scene.CurrentPopup());
         Assert.Equal("1/4", UnityEngine.Object.FindObjectOfType<StageSceneHandler>().clearInfoText.text);
@@ -107,7 +102,7 @@ public class PuzzleTests
         Assert.Equal(0, DataContainer<Data.Root>.Data.gameData.record.totalPuzzleClearCount);
         Assert.True(DataContainer<Data.Root>.Data.modeData.puzzle[1].record.locked);
 
-        Press("PlayScene", "OnClickRetry");
+        TestHost.Press("PlayScene", "OnClickRetry");
         Engine.RunFrames(300);
         Assert.Equal(0, Board.TotalScore);
         Assert.Equal(1, BlockControl.Get(0, 2).ColorType);
@@ -118,17 +113,17 @@ public class PuzzleTests
     {
         PlayStageOne();
 
-        Press("PlayScene", "OnClickPaint");
+        TestHost.Press("PlayScene", "OnClickPaint");
         Tap(2, 1);
         Assert.Equal("PaintPopup", Scene.CurrentPopup());
-        Press("PaintPopup", "OnClickColor", 3);
+        TestHost.Press("PaintPopup", "OnClickColor", 3);
         Assert.Equal(3, BlockControl.Get(2, 1).ColorType);
         Assert.Equal(BoardControl.ITEM_MODE.NONE, Board.ItemMode);
 
         // The same colour cancels.
-        Press("PlayScene", "OnClickPaint");
+        TestHost.Press("PlayScene", "OnClickPaint");
         Tap(3, 1);
-        Press("PaintPopup", "OnClickColor", 1);
+        TestHost.Press("PaintPopup", "OnClickColor", 1);
         Assert.Equal(1, BlockControl.Get(3, 1).ColorType);
         Assert.Equal(BoardControl.ITEM_MODE.NONE, Board.ItemMode);
         Assert.False(Scene.IsPopupOpen());

@@ -28,11 +28,6 @@ public class RNPlayTests
         Engine.RunFrames(120);
     }
 
-    static void Press(string name, string method, object arg = null)
-    {
-        GameObject.Find(name).SendMessage(method, arg);
-        Engine.RunFrames(1);
-    }
 
     static RNGoal Goal(int code, int count)
     {
@@ -77,9 +72,9 @@ public class RNPlayTests
         RNBoardControl.onClearStage += (isClear, type) => outcomes.Add(isClear);
         int bonuses = 0;
         RNBoardControl.onCompleteClearBonus += (stage, score, stars) => bonuses++;
-        Press("IntroScene", "OnClickRNStage");
-        Press("RNStage", "OnClickStage");
-        Press("RNReadyPopup", "OnClickPlay");
+        TestHost.Press("IntroScene", "OnClickRNStage");
+        TestHost.Press("RNStage", "OnClickStage");
+        TestHost.Press("RNReadyPopup", "OnClickPlay");
         Engine.RunFrames(120);
         for (int taps = 0; taps < 20 && Board.EnableInput; taps++)
         {
@@ -160,7 +155,7 @@ public class RNPlayTests
         Assert.True(play.continuePanel.activeSelf);
         Assert.Equal(RNBoardControl.STATE.PAUSE, Board.State);
 
-        Press("RNPlayScene", "OnClickContinue");
+        TestHost.Press("RNPlayScene", "OnClickContinue");
         Assert.Equal(5, Board.TouchCnt);
         Crush(7, 0);
         Assert.Equal(4, Board.TouchCnt);
@@ -168,7 +163,7 @@ public class RNPlayTests
 
         Enter(level);
         Crush(0, 0);
-        Press("RNPlayScene", "OnClickQuit");
+        TestHost.Press("RNPlayScene", "OnClickQuit");
         Assert.Equal("RNStageScene", Scene.CurrentSceneName);
         Assert.Equal(1, level.StraightFailCount);
         Assert.Equal(new[] { false, false }, outcomes);
@@ -181,9 +176,9 @@ public class RNPlayTests
         level.item = new RNItem { isHammer = true };
         Wallet.Gain("itemhammer", 1);
         Enter(level);
-        Press("RNPlayScene", "OnClickItem", 2);
+        TestHost.Press("RNPlayScene", "OnClickItem", 2);
         Assert.Equal(RNBoardControl.ITEM_MODE.NONE, Board.ItemMode);
-        Press("RNPlayScene", "OnClickItem", 1);
+        TestHost.Press("RNPlayScene", "OnClickItem", 1);
         Assert.Equal(RNBoardControl.ITEM_MODE.HAMMER, Board.ItemMode);
         RNBlockControl lone = RNBlockControl.Get(4, 4);
         Crush(4, 4);
@@ -196,10 +191,10 @@ public class RNPlayTests
         TestHost.Start();
         Wallet.Gain("boosterbigbang", 1);
         Scene.ChangeTo("RNStageScene");
-        Press("RNStage", "OnClickStage");
-        Press("RNReadyPopup", "OnClickBooster", 0);
-        Press("RNReadyPopup", "OnClickBooster", 1);
-        Press("RNReadyPopup", "OnClickPlay");
+        TestHost.Press("RNStage", "OnClickStage");
+        TestHost.Press("RNReadyPopup", "OnClickBooster", 0);
+        TestHost.Press("RNReadyPopup", "OnClickBooster", 1);
+        TestHost.Press("RNReadyPopup", "OnClickPlay");
         Engine.RunFrames(240);
         Assert.Equal(new[] { RNBlockControl.BLOCK_ITEM.BIGBANG }, Board.GetRemainBlocks().Where(b => b.BlockType == RNBlockControl.BLOCK_TYPE.ITEM).Select(b => b.BlockItem));
         Assert.Equal(0, Wallet.GetItemCount("boosterbigbang"));

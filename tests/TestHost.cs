@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Reflection;
 using UnityEngine;
@@ -102,5 +103,12 @@ public static class TestHost
         Restart();
         new GameObject("Director").AddComponent<Director>();
         Engine.RunFrames(70);
+    }
+
+    /// <summary>A button press: the first active object of that name gets the message, then a frame runs.</summary>
+    public static void Press(string name, string method, object arg = null)
+    {
+        Engine.Objects.First(g => g.name == name && g.activeInHierarchy).SendMessage(method, arg);
+        Engine.RunFrames(1);
     }
 }

@@ -320,7 +320,7 @@ namespace UnityEngine
         for (var t = c.GetType(); t != null && t.Assembly == typeof(Engine).Assembly && t != typeof(MonoBehaviour); t = t.BaseType)
           foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
           {
-            if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+            if (f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
             if (f.GetValue(c) != null) continue;
             var ft = f.FieldType;
             if (ft.IsArray)
