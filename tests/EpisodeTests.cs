@@ -74,7 +74,7 @@ public class EpisodeTests
         Assert.Equal((1145, 2, 1), (record.bestScore, record.bestStage, record.gameOverCnt));
         Assert.Equal(50, PriveLio.Wallet.GetItemCount("coin"));
         Assert.Null(PlaySceneHandler.GetSavedEpisode());
-        // Best stage 2 opens what unlocks at stage 3 of this episode (Director.UnlockEpisodeFromMe).
+        // A new best stage opens what unlocks from this episode by then (Director.UnlockEpisodeFromMe).
         Assert.True(Data.episodePackage[7].record.isOpen);
 
         // No new best: no coins.

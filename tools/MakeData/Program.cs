@@ -33,7 +33,7 @@ var root = new Root
     },
     // The episodes sit at the indexes the game's tables give them (LeaderBoardReporter's best-stage
     // boards, BoardControl's rules by episode number): 0 the classic score game, open; 7 the ice
-    // creams, locked behind stage 3 of episode 0, with ice-cream cells (code 31) among the
+    // creams, locked behind stage 2 of episode 0, with ice-cream cells (code 31) among the
     // generated colours, one layout per blocker count of EpisodeHelper's ice-cream table. The
     // others are hidden: in no group, never open.
     episodePackage = new[] { "classic", "3poppingstar", "bonusmatch", "penguinrescue", "shootingstar", "bigbang", "ufo",
@@ -62,7 +62,7 @@ var classic = root.episodePackage[0];
 (classic.display, classic.isScoreGame, classic.isHidden, classic.isLocked) = ("Classic", true, false, false);
 var icecream = root.episodePackage[7];
 (icecream.display, icecream.isClearBlockerGame, icecream.isRegeneration, icecream.isHidden) = ("Ice Cream", true, true, false);
-(icecream.episodeNumForUnlock, icecream.clearStageForUnlock) = (0, 3);
+(icecream.episodeNumForUnlock, icecream.clearStageForUnlock) = (0, 2);
 icecream.blockerMapData = new[] { 8, 10, 13, 14, 15, 18, 20, 21, 24, 25, 26, 28, 30, 34, 35, 36, 38, 40, 42, 45, 48, 50, 55, 60 }
     .Select(n => new BlockerMapData { difficulty = n, mapDatas = new[] { new MapData { blockerCount = n, mapData = Bottom(10, n, 31) } } })
     .ToArray();
