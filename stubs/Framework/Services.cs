@@ -11,7 +11,7 @@ using UnityEngine;
 
 public static class AdManager
 {
-  public enum AdType { INTERSTITIAL = 0, BANNER = 1 }
+  public enum AdType { INTERSTITIAL = 0 }
 
   /// <summary>The height a banner takes on the 720x1280 screen while ads run.</summary>
   public const int BannerHeight = 100;

@@ -51,7 +51,6 @@ namespace UnityEngine
 
     public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
 
-    public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
 
     public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
   }

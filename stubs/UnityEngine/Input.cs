@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-  public enum KeyCode { None = 0, LeftControl = 306, Mouse0 = 323, Mouse1 = 324 }
+  public enum KeyCode { LeftControl = 306, Mouse0 = 323 }
 
   public class Input
   {

@@ -7,7 +7,6 @@ namespace UnityEngine
     public static float deltaTime { get; private set; } = Engine.FrameTime;
     public static float time { get; private set; }
     public static float realtimeSinceStartup { get { return time; } }
-    public static int frameCount { get { return Engine.FrameCount; } }
 
     internal static void Reset() { time = 0; }
     internal static void Advance(float dt) { deltaTime = dt; time += dt; }

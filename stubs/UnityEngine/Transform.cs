@@ -30,8 +30,6 @@ namespace UnityEngine
       Engine.ActiveChanged(gameObject, wasActive);
     }
 
-    public int childCount { get { return children.Count; } }
-    public Transform GetChild(int index) { return children[index]; }
     public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 
     /// <summary>
