@@ -14,7 +14,7 @@ namespace UnityEngine
   {
     public const float FrameTime = 1f / 60f;
     /// <summary>How many parts a placeholder gets for a serialized array field.</summary>
-    public const int PlaceholderArrayLength = 10;
+    const int PlaceholderArrayLength = 10;
 
     internal static readonly List<GameObject> objects = new List<GameObject>();
     static readonly HashSet<Component> awakened = new HashSet<Component>();
@@ -36,7 +36,7 @@ namespace UnityEngine
     public static IEnumerable<GameObject> Objects { get { return objects.ToList(); } }
 
     /// <summary>Abstract types the code asks a placeholder for, and the plain kind made for them.</summary>
-    public static readonly Dictionary<Type, Type> ConcreteTypes = new Dictionary<Type, Type>
+    static readonly Dictionary<Type, Type> ConcreteTypes = new Dictionary<Type, Type>
     {
       { typeof(Collider), typeof(BoxCollider) },
       { typeof(Renderer), typeof(MeshRenderer) },

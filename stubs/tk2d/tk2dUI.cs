@@ -1,4 +1,4 @@
-// Stand-ins for 2D Toolkit's UI: tk2dUIItem (a button raising its events), tk2dUIBaseItemControl,
+// Stand-ins for 2D Toolkit's UI: tk2dUIItem (a button and its events), tk2dUIBaseItemControl,
 // tk2dUIToggleButton, tk2dUIScrollableArea, and tk2dCamera (the screen's extents in world units).
 using System;
 using UnityEngine;
@@ -10,16 +10,6 @@ public class tk2dUIItem : MonoBehaviour
   public event Action OnRelease;
   public event Action<tk2dUIItem> OnDownUIItem;
   public event Action<tk2dUIItem> OnUpUIItem;
-
-  /// <summary>Host: the player's finger goes down on the button and comes up on it.</summary>
-  public void SimulateClick()
-  {
-    OnDown?.Invoke();
-    OnDownUIItem?.Invoke(this);
-    OnUp?.Invoke();
-    OnUpUIItem?.Invoke(this);
-    OnRelease?.Invoke();
-  }
 }
 
 public abstract class tk2dUIBaseItemControl : MonoBehaviour
