@@ -4,7 +4,15 @@
 //   open SCENE                    open a scene directly, as a designer does in the editor
 //   click NAME[#i] METHOD [ARG]   a button press: the i-th active object NAME gets METHOD(ARG)
 //   tap X Y                       a press on board cell (X, Y) for one frame
+//   drag NAME#i NAME#j ...        the left button held while the pointer enters each object in turn
+//   wheel NAME[#i] N [ctrl]       the pointer over the object, the scroll wheel turned N notches
+//   rightclick NAME[#i]           the pointer over the object, a right click
+//   hold NAME[#i] FRAMES          the pointer over the object, the left button held for FRAMES frames
+//   pause / resume                the app goes to the background / comes back
+//   signin no|yes                 the player's answer on the next sign-in screen
 //   show                          what the screen holds, in text
+// As the device's input, a press reaches nothing while the scene is locked, behind an open popup,
+// or on a button whose collider is off. When the game quits or the input ends, the app quits.
 using System;
 using System.IO;
 using System.Linq;
@@ -29,7 +37,9 @@ static class Program
       Console.WriteLine("> " + line.Trim());
       try { Do(w); }
       catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+      if (Application.HasQuit) { Console.WriteLine("the game quit"); break; }
     }
+    Engine.Quit();
   }
 
   static void Do(string[] w)
@@ -40,16 +50,58 @@ static class Program
       case "open": Scene.ChangeTo(w[1]); break;
       case "click": Click(w); break;
       case "tap": Tap(int.Parse(w[1]), int.Parse(w[2])); break;
+      case "drag": Drag(w.Skip(1).Select(Find).ToList()); break;
+      case "wheel": Wheel(Find(w[1]), int.Parse(w[2]), w.Length > 3 && w[3] == "ctrl"); break;
+      case "rightclick": RightClick(Find(w[1])); break;
+      case "hold": HoldOver(Find(w[1]), int.Parse(w[2])); break;
+      case "pause": paused = true; Engine.ApplicationPause(true); break;
+      case "resume": paused = false; Engine.ApplicationPause(false); Engine.RunFrames(1); break;
+      case "signin": PriveLio.Context.SocialPlatformBase.NextSignInAnswer = w.Length < 2 || w[1] != "no"; break;
       case "show": Show(); break;
-      default: Console.WriteLine("commands: frames N | open SCENE | click NAME[#i] METHOD [ARG] | tap X Y | show"); break;
+      default: Console.WriteLine("commands: frames N | open SCENE | click NAME[#i] METHOD [ARG] | tap X Y | drag NAME#i NAME#j ... | "
+        + "wheel NAME[#i] N [ctrl] | rightclick NAME[#i] | hold NAME[#i] FRAMES | pause | resume | signin no|yes | show"); break;
     }
+  }
+
+  static bool paused;
+
+  /// <summary>The i-th active object named NAME, from "NAME[#i]".</summary>
+  static GameObject Find(string nameAndIndex)
+  {
+    var name = nameAndIndex.Split('#');
+    int index = name.Length > 1 ? int.Parse(name[1]) : 0;
+    var found = Engine.Objects.Where(g => g.name == name[0] && g.activeInHierarchy).ElementAtOrDefault(index);
+    if (found == null) throw new ArgumentException("no active object " + nameAndIndex);
+    return found;
+  }
+
+  /// <summary>Why the device's input can't reach the object (null: it can): the scene lock, an open popup it isn't part of, its own collider off.</summary>
+  static string Unreachable(GameObject target)
+  {
+    if (paused) return "the app is in the background";
+    if (Scene.IsLocked) return "the scene is locked";
+    if (Scene.IsPopupOpen())
+    {
+      var popup = Engine.Objects.Last(g => g.name == Scene.CurrentPopup() && g.activeInHierarchy).transform;
+      var t = target == null ? null : target.transform;
+      while (t != null && t != popup) t = t.parent;
+      if (t == null) return "behind the popup " + Scene.CurrentPopup();
+    }
+    if (target != null && target.GetComponents<Collider>().Any(c => !c.enabled)) return "its collider is off";
+    return null;
+  }
+
+  static bool Reaches(GameObject target)
+  {
+    var why = Unreachable(target);
+    if (why != null) Console.WriteLine("nothing happens: " + why);
+    return why == null;
   }
 
   static void Click(string[] w)
   {
-    var name = w[1].Split('#');
-    int index = name.Length > 1 ? int.Parse(name[1]) : 0;
-    var target = Engine.Objects.Where(g => g.name == name[0] && g.activeInHierarchy).ElementAt(index);
+    var target = Find(w[1]);
+    if (!Reaches(target)) return;
     object arg = null;
     if (w.Length > 3) { int n; arg = int.TryParse(w[3], out n) ? (object)n : w[3]; }
     // A handler that takes the pressed tk2dUIItem gets the button's own, as tk2d sends it.
@@ -60,21 +112,68 @@ static class Program
     Engine.RunFrames(1);
   }
 
+  /// <summary>A press at the screen point of board cell (x, y), block or not: the game's raycast finds what is there.</summary>
   static void Tap(int x, int y)
   {
-    Camera cam;
-    Transform block;
-    if (RNBlockControl.blocks != null && Scene.CurrentSceneName == "RNPlayScene")
+    var rn = UnityEngine.Object.FindObjectOfType<RNBoardControl>();
+    var classic = UnityEngine.Object.FindObjectOfType<BoardControl>();
+    if (rn == null && classic == null) { Console.WriteLine("nothing happens: no board"); return; }
+    if (rn != null ? RNBlockControl.HasOutRange(x, y) : BlockControl.HasOutRange(x, y)) { Console.WriteLine("nothing happens: off the board"); return; }
+    if (!Reaches(null)) return;
+    var cell = rn != null ? rn.transform.TransformPoint(RNBlockControl.GetPos(x, y)) : classic.transform.TransformPoint(BlockControl.GetPos(x, y));
+    Input.Press((rn != null ? rn.cam : classic.cam).WorldToScreenPoint(cell));
+    Engine.RunFrames(1);
+  }
+
+  static GameObject pointerOver;
+
+  /// <summary>The pointer leaves the object it is over and enters this one.</summary>
+  static void PointTo(GameObject target)
+  {
+    if (pointerOver == target) return;
+    if (pointerOver != null) pointerOver.SendMessage("OnPointerExit", null, SendMessageOptions.DontRequireReceiver);
+    pointerOver = target;
+    target.SendMessage("OnPointerEnter", null, SendMessageOptions.DontRequireReceiver);
+  }
+
+  static void Drag(System.Collections.Generic.List<GameObject> path)
+  {
+    if (!path.All(Reaches)) return;
+    Input.Hold(KeyCode.Mouse0, true);
+    foreach (var target in path) { PointTo(target); Engine.RunFrames(1); }
+    Input.Hold(KeyCode.Mouse0, false);
+  }
+
+  /// <summary>One frame a notch, up for N > 0, down for N < 0; with Left Control held when asked.</summary>
+  static void Wheel(GameObject target, int notches, bool ctrl)
+  {
+    if (!Reaches(target)) return;
+    PointTo(target);
+    Input.Hold(KeyCode.LeftControl, ctrl);
+    for (int i = 0; i < Math.Abs(notches); i++)
     {
-      block = RNBlockControl.Get(x, y).transform;
-      cam = UnityEngine.Object.FindObjectOfType<RNBoardControl>().cam;
+      Input.SetAxis("Mouse ScrollWheel", Math.Sign(notches) * 0.1f);
+      Engine.RunFrames(1);
     }
-    else
-    {
-      block = BlockControl.Get(x, y).transform;
-      cam = UnityEngine.Object.FindObjectOfType<BoardControl>().cam;
-    }
-    Input.Press(cam.WorldToScreenPoint(block.position));
+    Input.SetAxis("Mouse ScrollWheel", 0);
+    Input.Hold(KeyCode.LeftControl, false);
+  }
+
+  static void RightClick(GameObject target)
+  {
+    if (!Reaches(target)) return;
+    PointTo(target);
+    Input.Press(Input.mousePosition, 1);
+    Engine.RunFrames(1);
+  }
+
+  static void HoldOver(GameObject target, int frames)
+  {
+    if (!Reaches(target)) return;
+    PointTo(target);
+    Input.Hold(KeyCode.Mouse0, true);
+    Engine.RunFrames(frames);
+    Input.Hold(KeyCode.Mouse0, false);
     Engine.RunFrames(1);
   }
 
@@ -185,6 +284,8 @@ static class Program
     var item = LEHelper.CurrentItem;
     if (item != null)
       Console.WriteLine("item: " + item.name + (item.isTelePort ? " " + item.telePortType + " " + item.telePortNum : " " + item.TypeIndex + (item.isUseLife ? " life " + item.Life : "")));
+    foreach (var open in Engine.Objects.SelectMany(g => g.GetComponents<LEItem>()).Where(i => i.variants.activeSelf))
+      Console.WriteLine("variants open: " + open.name);
     foreach (var c in LevelEditorSceneHandler.Instance.cells)
     {
       var v = new[] {
@@ -201,7 +302,8 @@ static class Program
   static void ShowRankPopup()
   {
     Console.WriteLine("signed in: " + PriveLio.Context.SocialPlatformBase.Authenticated + ", leaderboards shown " + PriveLio.Context.SocialPlatformBase.LeaderboardUIShown
-      + ", achievements shown " + PriveLio.Context.SocialPlatformBase.AchievementsUIShown);
+      + ", achievements shown " + PriveLio.Context.SocialPlatformBase.AchievementsUIShown
+      + (Engine.Objects.Any(g => g.name == "signOut" && g.activeInHierarchy) ? ", sign-out button" : Engine.Objects.Any(g => g.name == "signIn" && g.activeInHierarchy) ? ", sign-in button" : ""));
     var boards = PriveLio.Context.SocialPlatformBase.leaderboards.Select(b => b.id).ToList();
     var scores = PriveLio.SocialInfoReporter.Scores.OrderBy(s => boards.Contains(s.Key) ? boards.IndexOf(s.Key) : boards.Count);
     Console.WriteLine("scores: " + string.Join(", ", scores.Select(s => s.Key.Substring(s.Key.LastIndexOf('.') + 1) + " " + s.Value)));

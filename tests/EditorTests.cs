@@ -41,6 +41,40 @@ public class EditorTests
     }
 
     [Fact]
+    public void TheWheelRenumbersAPlacedTeleportAndARightClickErasesOneLayerAtATime()
+    {
+        var cells = OpenEditor();
+        foreach (var name in new[] { "LayerItem", "TeleportInItem", "TeleportOutItem" })
+        {
+            Item(name).OnSelectedEmpty(0);
+            cells[20].UpdateCell();
+        }
+        cells[20].SendMessage("OnPointerEnter");
+
+        Input.SetAxis("Mouse ScrollWheel", 0.1f);
+        Engine.RunFrames(2);
+        Input.Hold(KeyCode.LeftControl, true);
+        Input.SetAxis("Mouse ScrollWheel", -0.1f);
+        Engine.RunFrames(1);
+        Input.SetAxis("Mouse ScrollWheel", 0);
+        Assert.Equal(new[] { 3, 16 }, cells[20].teleportNumberArray);
+        Assert.Equal("16", cells[20].outTelePorterNumber.text);
+        Assert.Equal(0, cells[21].teleportNumberArray.Sum());
+
+        Input.Press(Input.mousePosition, 1);
+        Engine.RunFrames(1);
+        Assert.Equal(new[] { 0, 16 }, cells[20].teleportNumberArray);
+        Input.Press(Input.mousePosition, 1);
+        Engine.RunFrames(1);
+        Assert.Equal(new[] { 0, 0 }, cells[20].teleportNumberArray);
+        Assert.Equal(1, cells[20].layerIndex);
+        Input.Press(Input.mousePosition, 1);
+        Engine.RunFrames(1);
+        Assert.Equal(0, cells[20].layerIndex);
+        Assert.False(cells[20].layerImage.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void ACakeNeedsFourCellsOnTheBoardThatAllHaveALayer()
     {
         var cells = OpenEditor();

@@ -54,7 +54,7 @@ public class LevelEditorSceneHandler : MonoBehaviour
 
     /// <summary>
     /// A palette entry painting codes from startIndex on, one variant per sprite; its icon shows
-    /// the first variant.
+    /// the first variant, its variants closed.
     /// </summary>
     LEItem AddItem(string itemName, LEItem.TYPE type, int startIndex, params Sprite[] variantSprites)
     {
@@ -72,6 +72,7 @@ public class LevelEditorSceneHandler : MonoBehaviour
         }
 
         item.UpdateImage(item.variantImages[0]);
+        item.SetVariantsActive(false);
         return item;
     }
 

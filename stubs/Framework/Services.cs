@@ -2,7 +2,7 @@
 // nothing is shown; the banner's height counts once ads run), billing (PriveLio.Store.UncleBill:
 // always unpaid unless a test's own call says otherwise; OpenStore opens nothing), analytics
 // (DWATTLight, DWATTHelper: log to the console), native sharing (NativeInterface) and the
-// platform's store kind (PlatformContext). A new start (Engine.Reset) starts ads and billing afresh.
+// platform's store kind (PlatformContext; the build's store is the setting GAME_STORE). A new start (Engine.Reset) starts ads and billing afresh.
 using System;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -39,7 +39,15 @@ namespace PriveLio.Store
     public static bool IsRich { get; internal set; }
 
     static UncleBill() { Engine.Resetting += () => IsRich = false; }
-    public static PlatformContext.StoreType storeType { get { return PlatformContext.StoreType.GooglePlay; } }
+    /// <summary>The store the build is for: the setting GAME_STORE (AppStore, AmazonStore), Google Play when unset.</summary>
+    public static PlatformContext.StoreType storeType
+    {
+      get
+      {
+        PlatformContext.StoreType store;
+        return Enum.TryParse(Environment.GetEnvironmentVariable("GAME_STORE"), true, out store) ? store : PlatformContext.StoreType.GooglePlay;
+      }
+    }
 
     public static void OpenStore() { Debug.Log("UncleBill.OpenStore: no store here"); }
   }

@@ -1,7 +1,8 @@
 // Stand-ins for the social platform (sign-in, leaderboards, achievements): PriveLio.Context's
 // SocialPlatformBase and LeaderboardInfo, and PriveLio.SocialInfoReporter.
 // Nothing leaves the machine: every score and achievement reported is kept here; not signed in
-// until the player signs in. A new start (Engine.Reset) forgets both.
+// until the player signs in, and the player may decline (NextSignInAnswer). A new start
+// (Engine.Reset) forgets both.
 using System;
 using System.Collections.Generic;
 
@@ -21,25 +22,33 @@ namespace PriveLio.Context
       new LeaderboardInfo { id = "leaderboard.puzzlescore" } };
 
     public static bool Authenticated { get; internal set; }
+    /// <summary>Host: the player's answer on the next sign-in screen (yes unless set).</summary>
+    public static bool NextSignInAnswer = true;
     public static int SignInRequests { get; private set; }
     public static int LeaderboardUIShown { get; private set; }
     public static int AchievementsUIShown { get; private set; }
 
     static SocialPlatformBase()
     {
-      UnityEngine.Engine.Resetting += () => { Authenticated = false; SignInRequests = LeaderboardUIShown = AchievementsUIShown = 0; };
+      UnityEngine.Engine.Resetting += () => { Authenticated = false; NextSignInAnswer = true; SignInRequests = LeaderboardUIShown = AchievementsUIShown = 0; };
     }
 
     /// <summary>
     /// Answers at once when signed in. Otherwise it asks the player to sign in, as the platform's
-    /// sign-in screen does: the player signs in there, and the answer comes on the next frame.
+    /// sign-in screen does: the player signs in there or declines, and the answer comes on the
+    /// next frame.
     /// </summary>
     public static void Authenticate(Action<bool> callback)
     {
       if (!Authenticated)
       {
         SignInRequests++;
-        TaskManager.DoSecondsAfter(() => { Authenticated = true; if (callback != null) callback(true); }, 0f);
+        TaskManager.DoSecondsAfter(() =>
+        {
+          Authenticated = NextSignInAnswer;
+          NextSignInAnswer = true;
+          if (callback != null) callback(Authenticated);
+        }, 0f);
       }
       else if (callback != null) callback(true);
     }

@@ -1,7 +1,7 @@
 // The stand-in engine's own part, what Unity's player does around the scripts: object lifecycle
-// (Awake, OnEnable, Start, OnDisable, OnDestroy), the frame loop on simulated time (1/60 s a
-// frame), coroutines, Invoke timers, messages by name, destruction at the end of the frame and the
-// placeholder rules for missing assets. Not a Unity type: the host (example, tests) drives it.
+// (Awake, OnEnable, Start, OnDisable, OnDestroy), pause and quit, the frame loop on simulated time
+// (1/60 s a frame), coroutines, Invoke timers, messages by name, destruction at the end of the frame
+// and the placeholder rules for missing assets. Not a Unity type: the host (example, tests) drives it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -65,6 +65,21 @@ namespace UnityEngine
     public static void RunFrames(int n)
     {
       for (int i = 0; i < n; i++) Frame();
+    }
+
+    /// <summary>Host: the app goes to the background (true) or comes back (false).</summary>
+    public static void ApplicationPause(bool paused)
+    {
+      foreach (var mb in Live<MonoBehaviour>())
+        if (mb.isActiveAndEnabled) CallByName(mb, "OnApplicationPause", paused, false);
+    }
+
+    /// <summary>Host: the app quits: OnApplicationQuit to the active objects, then PlayerPrefs are written.</summary>
+    public static void Quit()
+    {
+      foreach (var mb in Live<MonoBehaviour>())
+        if (mb.isActiveAndEnabled) Call(mb, "OnApplicationQuit");
+      PlayerPrefs.Save();
     }
 
     static void Frame()
@@ -309,7 +324,8 @@ namespace UnityEngine
 
     /// <summary>
     /// Gives each serialized reference field of a component on a placeholder that is still null a
-    /// blank part named after the field, as the missing asset would have wired it.
+    /// blank part named after the field (a collider: one on the object itself), as the missing
+    /// asset would have wired it.
     /// </summary>
     internal static void FillPlaceholderFields(Component c)
     {
@@ -347,6 +363,8 @@ namespace UnityEngine
     {
       if (t == typeof(Sprite)) return new Sprite { name = name };
       if (t == typeof(Material)) return new Material { name = name };
+      // A button's collider sits on the button itself, where the engine's input hits it.
+      if (typeof(Collider).IsAssignableFrom(t)) return owner.GetComponent(t);
       var go = GameObject.CreatePlaceholder(name, owner.transform);
       if (t == typeof(GameObject)) return go;
       if (t == typeof(Transform)) return go.transform;
