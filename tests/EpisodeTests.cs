@@ -141,4 +141,33 @@ public class EpisodeTests
         Assert.False(Scene.IsPopupOpen());
         Assert.Null(PlaySceneHandler.GetSavedEpisode());
     }
+
+    [Fact]
+    public void OfTwoGamesLeftUnfinishedLoadResumesTheOneLeftLast()
+    {
+        TestHost.Start();
+        byte[] board = null;
+        // A move of `count` blocks in each episode, a pair left on the board; the map offers the game.
+        void LeaveAfterAMove(int episode, int count)
+        {
+            Scene.ChangeTo("PlayScene", new object[] { PlaySceneHandler.PLAY_CONDITION.NEW, PlaySceneHandler.PLAY_MODE.EPISODE, Data.episodePackage[episode] });
+            Engine.RunFrames(300);
+            var map = Column(count, 1);
+            map[10] = map[11] = 2;
+            SetBoard(map);
+            Crush(0, 0);
+            board = (byte[])Board.Board2Byte()[0];
+            TestHost.Press("PlayScene", "OnClickExit");
+        }
+
+        LeaveAfterAMove(0, 3);
+        TestHost.Press("AlertPopup", "OnClickNo");
+        TestHost.Press("ConfirmPopup", "OnClickNo");
+        LeaveAfterAMove(7, 4);
+        TestHost.Press("AlertPopup", "OnClickConfirm");
+        Engine.RunFrames(300);
+
+        Assert.Equal(board, (byte[])Board.Board2Byte()[0]);
+        Assert.Equal(80, Board.TotalScore);
+    }
 }

@@ -68,10 +68,13 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         }
     }
 
-    /// <summary>The episode whose game was left unfinished, or null.</summary>
+    /// <summary>
+    /// The episode whose game was left unfinished, or null; of two, the one saved last (OnBecomeStable).
+    /// </summary>
     public static Data.EpisodePackage GetSavedEpisode()
     {
-        return DataContainer<Data.Root>.Data.episodePackage.FirstOrDefault(p => p.record.bakedBlocks != null);
+        var saved = DataContainer<Data.Root>.Data.episodePackage.Where(p => p.record.bakedBlocks != null);
+        return saved.FirstOrDefault(p => p.num == PlayerPrefs.GetInt("LastEpisode")) ?? saved.FirstOrDefault();
     }
 
     public void OnLeaveScene()
@@ -200,6 +203,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         PlayerPrefs.SetInt(key + "_Score", board.TotalScore);
         if (board.TotalScore > PlayerPrefs.GetInt(key + "_BestScore", 0))
             PlayerPrefs.SetInt(key + "_BestScore", board.TotalScore);
+        PlayerPrefs.SetInt("LastEpisode", package.num);
         PlayerPrefs.Save();
     }
 
