@@ -467,6 +467,7 @@ public class ResultSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         flyCoinSeq.Insert(1, HOTween.To(objText, 0.5f, new TweenParms().Prop("color", new Color(1, 1, 1, 0))));
 
         flyCoinSeq.Play();
+        TaskManager.DoSecondsAfter(() => BMPool.Abandon(objCoin), 1.5f);
     }
 
     private void OnCompleteFlyCoin(TweenEvent param)
