@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Renders the result screen into a texture for sharing. The picture has the screen's size.
+/// Takes the result screen's picture for sharing: its camera renders into a texture of the screen's
+/// size, whose pixels are read back into the picture.
 /// </summary>
 public class RenderTextureCamera : MonoBehaviour
 {
@@ -9,6 +10,17 @@ public class RenderTextureCamera : MonoBehaviour
     {
         if (!gameObject.activeInHierarchy)
             return null;
-        return new Texture2D(Screen.width, Screen.height);
+        Camera cam = GetComponent<Camera>();
+        RenderTexture rt = new RenderTexture(Screen.width, Screen.height, 24);
+        cam.targetTexture = rt;
+        cam.Render();
+        RenderTexture.active = rt;
+        Texture2D texture = new Texture2D(Screen.width, Screen.height);
+        texture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+        texture.Apply();
+        RenderTexture.active = null;
+        cam.targetTexture = null;
+        Destroy(rt);
+        return texture;
     }
 }

@@ -1,6 +1,7 @@
 // Stand-ins for UnityEngine.Camera, Physics, Ray and RaycastHit: an orthographic camera looking
 // along +z over a 720x1280 portrait screen (60 pixels a world unit), and raycasts against enabled
-// BoxColliders in world space, so a tap at a block's screen point hits that block.
+// BoxColliders in world space, so a tap at a block's screen point hits that block. Nothing renders
+// here: Render() draws nothing into the targetTexture, so a picture read back from it is blank.
 using System.Linq;
 
 namespace UnityEngine
@@ -23,6 +24,9 @@ namespace UnityEngine
     public float aspect { get { return (float)Screen.width / Screen.height; } set { } }
     public int pixelHeight { get { return Screen.height; } }
     public int pixelWidth { get { return Screen.width; } }
+    public RenderTexture targetTexture { get; set; }
+
+    public void Render() { }
 
     float UnitsPerPixel { get { return orthographicSize * 2 / pixelHeight; } }
 

@@ -1,6 +1,6 @@
 // Stand-ins for Unity's plain components and assets: Collider, BoxCollider, Renderer,
-// MeshRenderer, SpriteRenderer, ParticleSystem, Material, Sprite, Texture, Texture2D. They hold
-// what is set on them; nothing is drawn.
+// MeshRenderer, SpriteRenderer, ParticleSystem, Material, Sprite, Texture, Texture2D, RenderTexture.
+// They hold what is set on them; nothing is drawn, so pixels read into a Texture2D stay blank.
 namespace UnityEngine
 {
   public class Collider : Component
@@ -60,5 +60,15 @@ namespace UnityEngine
   public sealed class Texture2D : Texture
   {
     public Texture2D(int width, int height) { this.width = width; this.height = height; }
+
+    public void ReadPixels(Rect source, int destX, int destY) { }
+    public void Apply() { }
+  }
+
+  public sealed class RenderTexture : Texture
+  {
+    public static RenderTexture active { get; set; }
+
+    public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
   }
 }
