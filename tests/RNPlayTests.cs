@@ -200,6 +200,64 @@ public class RNPlayTests
         Assert.Equal(0, Wallet.GetItemCount("boosterbigbang"));
     }
 
+    [Fact]
+    public void ATeleportCarriesEveryBlockOfTheColumnAboveItsOutCellBelowItsInCell()
+    {
+        LevelData level = Level(20, Goal(1, 50), "- - - - 1 - - - -", "- - - - 1 - - - -", "- - - - 1 - - - -", "- - - - 1 - - - -");
+        level.isRegeneration = true;
+        level.layer.mapData[4 * 9 + 4] = level.layer.mapData[4 * 9 + 5] = 3;
+        level.inTelePorterMap.mapData[4 * 9 + 3] = 1;
+        level.outTelePorterMap.mapData[4 * 9 + 6] = 1;
+        Enter(level);
+        RNBlockControl[] above = Enumerable.Range(6, 3).Select(y => RNBlockControl.Get(4, y)).ToArray();
+        Crush(4, 0);
+        Assert.Equal(above, Enumerable.Range(0, 3).Select(y => RNBlockControl.Get(4, y)));
+    }
+
+    [Fact]
+    public void AnItemMadeFromABigGroupMovesItsGenerateBombGoal()
+    {
+        Enter(Level(20, new RNGoal { type = (int)GOAL_TYPE.GENERATE_BOMB, detailType = 24, targetValue = 1 },
+            "1 1 1 1 1 1 1 1 1"));
+        Crush(4, 0);
+        Assert.Equal(new[] { true }, outcomes);
+    }
+
+    [Fact]
+    public void AGroupOfNMeetsAnInOneCrushGoalOfNWhileSmallerCrushesAddingUpToNDoNot()
+    {
+        RNGoal once = Goal(1, 3);
+        once.isOnce = true;
+        Enter(Level(20, once, "1 1 - 1 1 - 1 1 1"));
+        Crush(0, 0);
+        Crush(3, 0);
+        Assert.Empty(outcomes);
+        Crush(7, 0);
+        Assert.Equal(new[] { true }, outcomes);
+
+        outcomes.Clear();
+        LevelData level = Level(20, new RNGoal { type = (int)GOAL_TYPE.CRUSH_LAYER, detailType = 1, targetValue = 3, isOnce = true },
+            "3 3 - 3 3 3 - - -");
+        foreach (int x in new[] { 0, 1, 3, 4, 5 })
+            level.layer.mapData[x * 9] = 1;
+        Enter(level);
+        Crush(0, 0);
+        Assert.Empty(outcomes);
+        Crush(4, 0);
+        Assert.Equal(new[] { true }, outcomes);
+    }
+
+    [Fact]
+    public void TwoMergedTwoStageMoonsLeaveAHalfMoonThatTheNextTapMakesFull()
+    {
+        Enter(Level(20, Goal(58, 1), "59 59 58 - - - - - -"));
+        Crush(1, 0);
+        Assert.Equal(58, RNBlockControl.Get(1, 0).BlockNum);
+        Assert.Empty(outcomes);
+        Crush(1, 0);
+        Assert.Equal(new[] { true }, outcomes);
+    }
+
     /// <summary>Clears a board with gravity in at most n taps (a search over the groups).</summary>
     static bool Clears(byte[] board, int n)
     {

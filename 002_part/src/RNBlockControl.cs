@@ -3391,7 +3391,7 @@ public class RNBlockControl : BMRecycler {
 
             // Half moon: one fewer two-stage moon is counted on the board, and the piece becomes
             // clickable again.
-            RNBoardControl.Instance.aliveCount[59]--;
+            RNBoardControl.Instance.ReduceAliveCount(59);
             aniBlockImage.Play("halfmoon");
             aniBlockImage.gameObject.SetActive(true);
             blockImage.spriteName = "moon5";

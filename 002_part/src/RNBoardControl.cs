@@ -1145,6 +1145,7 @@ public class RNBoardControl : MonoBehaviour
 		if (_bc != null && Input.GetMouseButtonDown(0))
 		{
 			isAnimationShiningCube = false;
+			clearMission.ResetLastCrush();
 			if (_bc.BlockType == RNBlockControl.BLOCK_TYPE.BLOCK)
 			{
 				ActionTouchedBlock(_bc);
@@ -2994,11 +2995,11 @@ public class RNBoardControl : MonoBehaviour
 				{
 					if (layeredBc == null)
 					{
-						dropped = bc1.MoveDownForTeleportStage(removed);
+						dropped |= bc1.MoveDownForTeleportStage(removed);
 					}
 					else if (layeredBc.BlockType != RNLayeredBlockControl.BLOCK_TYPE.CAGE)
 					{
-						dropped = bc1.MoveDownForTeleportStage(removed);
+						dropped |= bc1.MoveDownForTeleportStage(removed);
 					}
 				}
 			}
@@ -3237,7 +3238,7 @@ public class RNBoardControl : MonoBehaviour
 			_crushSet[i].MergeCombination(bcPos);
 
 			if (bc.BlockNum == 59)
-				aliveCount[59]--;
+				ReduceAliveCount(59);
 		}
 
 		bc.CheckBlockRangeBeforeMoonCombination(clearMission.GetBlockerIcon(bc.BlockNum), () => { State = STATE.POP; });
@@ -3375,6 +3376,7 @@ public class RNBoardControl : MonoBehaviour
 				bc.PlayChangeEffect();
 			}
 		}
+		clearMission.UpdateBombGen(bc.BlockNum, 1);
 		clearMission.UpdateMissionUI();
 		if (prevCrushSet.Contains(bc))
 		{
@@ -3882,7 +3884,7 @@ public class RNBoardControl : MonoBehaviour
 		{
 			int color = this.GetRandomColorIndex(-1);
 
-			_blockSet[_randomCrushIndex[i]].SetColor(color);
+			_blockSet[_randomCrushIndex[i]].ChangeColor(color);
 			_blockSet[_randomCrushIndex[i]].ChangeColorWithAnimation(BLOCK_SCALE_SPEED);
 			if (i != 0 && i % groupCount == 0)
 				yield return new WaitForSeconds(BLOCK_NEXT_SCALE_SPEED);

@@ -155,9 +155,9 @@ public class RNClearInfo {
     }
 
     public void UpdateBlocker(int blockType, int blockCount) {
-        // 최근에 파괴된 blocker 타입, 수량
+        // 최근에 파괴된 blocker 타입, 수량: one crush adds up its blocks of the same type
+        LastCrushBlockCount = (LastCrushBlockType == blockType ? LastCrushBlockCount : 0) + blockCount;
         LastCrushBlockType = blockType;
-        LastCrushBlockCount = blockCount;
 
         // 누적 형태라면..
         if (totalCrushBlockCount.ContainsKey(blockType)) {
@@ -170,8 +170,8 @@ public class RNClearInfo {
             // Only blocks whose conversion changes their type update the multi-color Last* fields;
             // otherwise those keep their previous values.
             if (_convType != blockType) {
+                LastCrushBlockCountForMulti = (LastCrushBlockTypeForMulti == _convType ? LastCrushBlockCountForMulti : 0) + blockCount;
                 LastCrushBlockTypeForMulti = _convType;
-                LastCrushBlockCountForMulti = blockCount;
 
                 // One crush can add to both the raw type's total and the converted type's total.
                 if (totalCrushBlockCount.ContainsKey(_convType))
@@ -180,9 +180,18 @@ public class RNClearInfo {
         }
     }
 
+    /// <summary>
+    /// A new crush starts: the last crush's counts start again from 0.
+    /// </summary>
+    public void ResetLastCrush() {
+        this.LastCrushBlockCount = 0;
+        this.LastCrushBlockCountForMulti = 0;
+        this.LastCrushLayerCount = 0;
+    }
+
     public void UpdateLayer(int layerType, int layerCount) {
+        LastCrushLayerCount = (LastCrushLayerType == layerType ? LastCrushLayerCount : 0) + layerCount;
         LastCrushLayerType = layerType;
-        LastCrushLayerCount = layerCount;
 
         if (totalCrushLayerCount.ContainsKey(layerType)) {
             totalCrushLayerCount[layerType] += layerCount;

@@ -333,6 +333,10 @@ public class RNClearMission : MonoBehaviour {
         // not have UI
     }
 
+    public void ResetLastCrush() {
+        clearInfo.ResetLastCrush();
+    }
+
     public void UpdateLayer(int layerType, int layerCount) {
         clearInfo.UpdateLayer(layerType, layerCount);
         // not have UI

@@ -163,6 +163,7 @@ public class RNPlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     {
         scoreText.text = board.StageScore.ToString();
         scoreText.Commit();
+        UpdateClearMissionUI();
     }
 
     /// <summary>
