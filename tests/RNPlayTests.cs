@@ -94,8 +94,8 @@ public class RNPlayTests
         Assert.Equal(3, levels[0].record.starCount);
         Assert.False(levels[1].record.locked);
         RNStage[] items = Engine.Objects.Where(g => g.name == "RNStage" && g.activeInHierarchy).Select(g => g.GetComponent<RNStage>()).ToArray();
-        Assert.Equal(new[] { true, true, false }, items.Select(s => s.stageCollider.enabled));
-        Assert.Equal("3/9", UnityEngine.Object.FindObjectOfType<RNStageSceneHandler>().clearInfoText.shownText);
+        Assert.Equal(new[] { true, true, false, false }, items.Select(s => s.stageCollider.enabled));
+        Assert.Equal("3/12", UnityEngine.Object.FindObjectOfType<RNStageSceneHandler>().clearInfoText.shownText);
 
         TestHost.Start(sameSaveFolder: true);
         levels = DataContainer<Root>.Data.levelData;

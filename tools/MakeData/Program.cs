@@ -55,6 +55,18 @@ var root = new Root
         Level(3, 18, 25, new[] { 2000, 3500, 5000 },
               new[] { Goal(GOAL_TYPE.CRUSH_LAYER, 1, 18), Goal(GOAL_TYPE.CRUSH_BLOCK, 2, 15) },
               layer: Bottom(9, 18, 1)),
+        // The 8 lives of a cake (any of its pieces, 71-74), on dealt colours (0) but for column 4
+        // and its neighbours: four blues under the teleport. Cake, teleports and items are below.
+        Level(4, 0, 20, new[] { 1000, 2000, 3000 }, new[] { Goal(GOAL_TYPE.CRUSH_BLOCK, 71, 8) },
+              blocker: Picture(9, "000020000",
+                                  "000030000",
+                                  "000050000",
+                                  "000000000",
+                                  "000000000",
+                                  "000315000",
+                                  "000213000",
+                                  "000512000",
+                                  "000312000")),
     },
 };
 
@@ -66,6 +78,15 @@ var icecream = root.episodePackage[7];
 icecream.blockerMapData = new[] { 8, 10, 13, 14, 15, 18, 20, 21, 24, 25, 26, 28, 30, 34, 35, 36, 38, 40, 42, 45, 48, 50, 55, 60 }
     .Select(n => new BlockerMapData { difficulty = n, mapDatas = new[] { new MapData { blockerCount = n, mapData = Bottom(10, n, 31) } } })
     .ToArray();
+// Level 4: a cake on the two bottom rows of columns 6-7 (71 top right, 74 to its left, 72 and 73
+// below, as the level editor lays it); a teleport pair in column 4, out-cell (4,6) over two
+// no-cell (layer 3) cells to in-cell (4,3); all five items allowed.
+var level4 = root.levelData[3];
+(level4.blocker.mapData[7 * 9 + 1], level4.blocker.mapData[6 * 9 + 1], level4.blocker.mapData[7 * 9], level4.blocker.mapData[6 * 9]) = (71, 74, 72, 73);
+level4.goal[0].allowMultiColor = true;
+level4.layer.mapData[4 * 9 + 4] = level4.layer.mapData[4 * 9 + 5] = 3;
+level4.inTelePorterMap.mapData[4 * 9 + 3] = level4.outTelePorterMap.mapData[4 * 9 + 6] = 1;
+level4.item = new RNItem { isHammer = true, isRowBreaker = true, isColBreaker = true, isUfo = true, isPaint = true, key = "level4.item" };
 
 var dir = Directory.GetCurrentDirectory();
 while (!File.Exists(Path.Combine(dir, "Game.csproj")))
