@@ -75,6 +75,20 @@ public class EditorTests
     }
 
     [Fact]
+    public void TheWheelRenumbersALoadedTeleportWithNoItemSelected()
+    {
+        var cells = OpenEditor();
+        cells[30].SetCell(0, 0, 0, null, null, 5, 0);
+        cells[30].SendMessage("OnPointerEnter");
+
+        Input.SetAxis("Mouse ScrollWheel", 0.1f);
+        Engine.RunFrames(1);
+        Input.SetAxis("Mouse ScrollWheel", 0);
+        Assert.Equal(new[] { 6, 0 }, cells[30].teleportNumberArray);
+        Assert.Equal("6", cells[30].inTelePorterNumber.text);
+    }
+
+    [Fact]
     public void ACakeNeedsFourCellsOnTheBoardThatAllHaveALayer()
     {
         var cells = OpenEditor();

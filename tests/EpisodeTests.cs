@@ -170,4 +170,16 @@ public class EpisodeTests
         Assert.Equal(board, (byte[])Board.Board2Byte()[0]);
         Assert.Equal(80, Board.TotalScore);
     }
+
+    [Fact]
+    public void TheSpawnRuleOfAnEpisodeFollowsItsOwnUpgradeLevel()
+    {
+        TestHost.Start();
+        var episode = Data.episodePackage[2];
+        episode.record.upgradeLevel = 3;
+
+        // Level 3's table puts 16 in 5 of the 100 slots; the game data's level-0 rule has no 16.
+        var counts = Enumerable.Range(0, 100).Select(_ => EpisodeHelper.GetGeneratorTouchCount(episode, -1));
+        Assert.Equal(5, counts.Count(c => c == 16));
+    }
 }

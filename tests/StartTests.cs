@@ -35,4 +35,21 @@ public class StartTests
         Assert.Equal(7, data.episodePackage[0].record.bestStage);
         Assert.Equal(0, data.gameData.record.score);
     }
+
+    [Fact]
+    public void APlayerWhoClearedEveryRNLevelStartsWithTheLastAsBestLevel()
+    {
+        TestHost.NewSaveFolder();
+        foreach (var level in DataContainer<Data.Root>.Data.levelData)
+        {
+            level.record.isClear = true;
+            level.SaveContext();
+        }
+
+        TestHost.Start(sameSaveFolder: true);
+        var data = DataContainer<Data.Root>.Data;
+
+        Assert.Equal(data.levelData.Length - 1, data.gameData.record.bestLevel_Classic);
+        Assert.Equal(1, data.gameData.record.sessionCnt);
+    }
 }

@@ -344,7 +344,7 @@ public class Director : MonoBehaviour {
       if (DataContainer<Data.Root>.Data.levelData[0].record.isClear) {
         int ctr = 1;
 
-        for (; DataContainer<Data.Root>.Data.levelData[ctr].record.isClear; ctr++) {
+        for (; ctr < DataContainer<Data.Root>.Data.levelData.Length && DataContainer<Data.Root>.Data.levelData[ctr].record.isClear; ctr++) {
         }
         
         saveData.bestLevel_Classic = ctr - 1;

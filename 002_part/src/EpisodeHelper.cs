@@ -332,7 +332,7 @@ public static class EpisodeHelper
 		int episodeNum = episodePackage.num;
 
 		// 에피소드 레벨이 바뀌면 새로운 조합을 만든다.
-		if (upgradeLevelEpisodeNum == episodeNum && upgradeLevel != episodePackage.record.upgradeLevel) {
+		if (upgradeLevel != episodePackage.record.upgradeLevel) {
 			upgradeLevel = episodePackage.record.upgradeLevel;
 			upgradeLevelEpisodeNum = episodeNum;
 

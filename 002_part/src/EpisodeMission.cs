@@ -29,6 +29,7 @@ public class EpisodeMission : MonoBehaviour {
 		// The star sprite uses only the first lowercase letter of the block name.
 		blockStar.spriteName = "star_" + spriteName.ToLower()[0];
 
+		Holoville.HOTween.HOTween.Kill(fg);
 		fg.color = new Color(fg.color.r, fg.color.g, fg.color.b, 0f);
 		transform.localScale = Vector3.one;
 
@@ -57,6 +58,7 @@ public class EpisodeMission : MonoBehaviour {
 				burnTweener = null;
 			}
 			transform.localScale = Vector3.one;
+			Holoville.HOTween.HOTween.Kill(fg);
 				fg.color = new Color(fg.color.r, fg.color.g, fg.color.b, 0f); 
 		}
 	}

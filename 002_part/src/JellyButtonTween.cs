@@ -49,8 +49,9 @@ public class JellyButtonTween : tk2dUIBaseItemControl
       }
     }
     isInternalTweenInProgress = false;
+    isTweeningUp = true;
     // Snaps to rest scale when re-enabled, so a tween cut short by disabling doesn't leave the
-    // button shrunk.
+    // button shrunk or waiting for its release.
     SetUpScale();
   }
   

@@ -468,6 +468,11 @@ public class LECell : MonoBehaviour
     {
         LEItem curtItem = LEHelper.CurrentItem;
 
+        if (curtItem == null)
+        {
+            return;
+        }
+
         if(curtItem.telePortNum == 16)
         {
             curtItem.telePortNum = 1;

@@ -177,8 +177,8 @@ public class LEItem : MonoBehaviour
 
     /// <summary>
     /// Holding the left button over the item for over half a second opens its variants. The timer
-    /// resets on release, when the pointer leaves, or once it fires, so a long press opens them
-    /// only once. A pressedSec of 0 means no press is being timed.
+    /// resets on release or when the pointer leaves; once it fires it waits for that reset, so a
+    /// long press opens them only once. A pressedSec of 0 means no press is being timed.
     /// </summary>
     private void TrackingLongPress()
     {
@@ -195,7 +195,7 @@ public class LEItem : MonoBehaviour
                 {
                     variants.SetActive(true);
                 }
-                pressedSec = 0;
+                pressedSec = float.MaxValue;
             }
         }
         else

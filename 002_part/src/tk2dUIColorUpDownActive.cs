@@ -85,8 +85,8 @@ public class tk2dUIColorUpDownActive : MonoBehaviour {
 	// when button is down
 	void OnDown (tk2dUIItem item)
 	{
-		// Throws if buttonSprite is unset, even though SetColor tolerates null.
-		buttonSprite.gameObject.SetActive(true);
+		if (buttonSprite != null)
+			buttonSprite.gameObject.SetActive(true);
 		
 		foreach (Tk2dColorSprite sprite in tk2dSprites) {
 			// Kills any running colour tween first so a quick press and release never leaves two
@@ -111,7 +111,8 @@ public class tk2dUIColorUpDownActive : MonoBehaviour {
 				OnComplete(()=>{
 						// Each sprite's tween has its own callback, so with several sprites the
 						// object is hidden once per completed tween.
-						buttonSprite.gameObject.SetActive(false);
+						if (buttonSprite != null)
+							buttonSprite.gameObject.SetActive(false);
 				}
 			);
 			
