@@ -299,4 +299,25 @@ public class RNPlayTests
         Assert.True(Clears(board, 5));
         Assert.False(Clears(board, 2));
     }
+
+    [Fact]
+    public void ACandyJarFilledWithNoGoalForItGoesBackToThePoolAndComesBackAsAPlainBlockTheHammerCrushes()
+    {
+        LevelData level = Level(20, Goal(1, 50),
+            "- - 2 2 2 1 2 - -", "- - 2 4 2 1 2 - -", "- - 2 4 2 1 2 - -", "- - 2 6 2 1 2 - -", "- - 2 6 2 1 2 - -",
+            "- - 2 3 2 5 2 - -", "- - 2 3 2 5 2 - -", "- - 2 1 2 5 2 - -", "- - 2 1 63 5 2 - -");
+        level.isRegeneration = true;
+        level.item = new RNItem { isHammer = true };
+        Wallet.Gain("itemhammer", 1);
+        Enter(level);
+        RNBlockControl jar = RNBlockControl.Get(4, 0);
+        foreach (int x in new[] { 3, 3, 3, 3, 5 })
+            Crush(x, 0);
+        Assert.Equal(RNBlockControl.BLOCK_TYPE.BLOCK, jar.BlockType);
+        Assert.Same(jar, RNBlockControl.Get(jar.X, jar.Y));
+
+        TestHost.Press("RNPlayScene", "OnClickItem", 1);
+        Crush(jar.X, jar.Y);
+        Assert.Equal(0, Wallet.GetItemCount("itemhammer"));
+    }
 }

@@ -556,6 +556,7 @@ public class RNBlockControl : BMRecycler {
         SetColor(0);
         privateColorType = 0;
         coin = 0;
+        blockBlocker = BLOCK_BLOCKER.NONE;
         isFixed = false;
         isDamagedByNeighbor = false;
 
@@ -2569,6 +2570,7 @@ public class RNBlockControl : BMRecycler {
             case BLOCK_BLOCKER.ICECREAM:
             case BLOCK_BLOCKER.ICECREAM2:
             case BLOCK_BLOCKER.JOLLYFISH1:
+            case BLOCK_BLOCKER.CANDYJAR:
                 GainedMission at = BMPool.GetItem("GainedMission", transform.parent).GetComponent<GainedMission>();
                 at.Init(transform.localPosition, false);
                 if(target == null) {
@@ -2668,7 +2670,8 @@ public class RNBlockControl : BMRecycler {
                 }
                 break;
             default:
-                PriveLio.Diagnostics.Debugger.Assert(true, "RNBlockControl.CrashBlocker -- blockBlocker " + blockBlocker.ToString() + " invaild");
+                PriveLio.Diagnostics.Debugger.Assert(false, "RNBlockControl.CrashBlocker -- blockBlocker " + blockBlocker.ToString() + " invaild");
+                LogicalCrashBlock();
                 break;
         }
     }
