@@ -320,4 +320,17 @@ public class RNPlayTests
         Crush(jar.X, jar.Y);
         Assert.Equal(0, Wallet.GetItemCount("itemhammer"));
     }
+
+    [Fact]
+    public void ABrokenCakeGoesBackToThePool()
+    {
+        Enter(Level(20, Goal(1, 50), "- - - - - - 1 - -", "- - - - - - 1 - -", "- - - - - - 6 - -", "- - - - - - 6 - -",
+            "- - - - - - 3 - -", "- - - - - - 3 - -", "- - - - - - 2 74 71", "- - - - - - 2 73 72"));
+        RNBlockControl[] cake = { RNBlockControl.Get(7, 0), RNBlockControl.Get(8, 0), RNBlockControl.Get(7, 1), RNBlockControl.Get(8, 1) };
+        for (int taps = 0; taps < 4; taps++)
+            Crush(6, 0);
+        Engine.RunFrames(60);
+        Assert.All(cake, c => Assert.Equal(-1, c.X));
+        Assert.Empty(BMPool.GetUsingItems<RNBlockControl>().Intersect(cake.Select(c => c.gameObject)));
+    }
 }

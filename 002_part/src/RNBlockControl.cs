@@ -2440,6 +2440,7 @@ public class RNBlockControl : BMRecycler {
     /// 버블, 더스트 이펙트
     /// </summary>
     public void DestroyAfterUpDownEffect(bool isFakeBlock = false) {
+        int posx = X;
         if(!isFakeBlock) {
             blocks[X, Y] = null;
             _x = -1;
@@ -2463,7 +2464,7 @@ public class RNBlockControl : BMRecycler {
         p.y += RNAccessOption.CELL_SCALE * 1.5f;
         // On the left half of the board (x < 5) it moves right, otherwise left; for a fake piece X
         // is -1, so it moves right.
-        p.x += X < 5 ? RNAccessOption.CELL_SCALE * 0.7f : -RNAccessOption.CELL_SCALE * 2.0f;
+        p.x += posx < 5 ? RNAccessOption.CELL_SCALE * 0.7f : -RNAccessOption.CELL_SCALE * 2.0f;
         p1 = p;
         p1.y -= RNAccessOption.CELL_SCALE * 3.3f;
 
@@ -2472,7 +2473,7 @@ public class RNBlockControl : BMRecycler {
         seq.Insert(0.0f, gameObject.Rotate(180f, 1.0f));
 
         tp = new TweenParms().Prop("localPosition", p1).Ease(EaseType.EaseInOutQuad).OnComplete(delegate() {
-            gameObject.SetActive(false);
+            LogicalCrashBlock();
         });
         seq.Insert(0.4f, HOTween.To(transform, 0.6f, tp));
 
