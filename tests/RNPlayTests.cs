@@ -333,4 +333,20 @@ public class RNPlayTests
         Assert.All(cake, c => Assert.Equal(-1, c.X));
         Assert.Empty(BMPool.GetUsingItems<RNBlockControl>().Intersect(cake.Select(c => c.gameObject)));
     }
+
+    [Fact]
+    public void AnIcePopMakerHitByTwoQuickTapsInOneTurnStillFires()
+    {
+        Enter(Level(20, Goal(1, 50), "- - - 2 - - - - -", "- - - 2 - - - - -", "- - - 3 - - - - -", "- - - 3 - - - - -",
+            "- - - 1 - 6 - - -", "- - - 1 86 6 - - -"));
+        RNBlockControl maker = RNBlockControl.Get(4, 0);
+        Crush(3, 0);
+        Crush(3, 0);
+        Assert.Equal(1, maker.Life);
+        Tap(3, 0);
+        Tap(5, 0);
+        Engine.RunFrames(180);
+        Assert.Equal(3, maker.Life);
+        Assert.Equal(3, Board.GetRemainBlocks().Count(b => b.BlockNum == 32));
+    }
 }

@@ -2028,8 +2028,8 @@ public class RNBlockControl : BMRecycler {
         }
         else if ((blockBlocker == BLOCK_BLOCKER.ICEPOP_MAKER) || (blockBlocker == BLOCK_BLOCKER.BUBBLEFISH))
         {
-            // A maker at zero waits until the board allows ice cream again.
-            if (!RNBoardControl.Instance.letsMakeIceCream && life == 0) 
+            // A maker at zero takes no more hits until its countdown fires.
+            if (life == 0) 
             {
                 return;
             }
@@ -2059,7 +2059,7 @@ public class RNBlockControl : BMRecycler {
         }
         else if ((blockBlocker == BLOCK_BLOCKER.ICEPOP_MAKER) || (blockBlocker == BLOCK_BLOCKER.BUBBLEFISH))
         {
-            if (!RNBoardControl.Instance.letsMakeIceCream && life == 0)
+            if (life == 0)
             {
                 return;
             }
