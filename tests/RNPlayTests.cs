@@ -349,4 +349,19 @@ public class RNPlayTests
         Assert.Equal(3, maker.Life);
         Assert.Equal(3, Board.GetRemainBlocks().Count(b => b.BlockNum == 32));
     }
+
+    [Fact]
+    public void AHammerAfterAnItemCrashShowsItsGlow()
+    {
+        LevelData level = Level(20, Goal(1, 50), "24 - - - - - - - -");
+        level.item = new RNItem { isHammer = true };
+        Wallet.Gain("itemhammer", 1);
+        Enter(level);
+        Crush(0, 0);
+        TestHost.Press("RNPlayScene", "OnClickItem", 1);
+        Tap(4, 4);
+        Engine.RunFrames(10);
+        RNBlockCrash glow = BMPool.GetUsingItems<RNBlockCrash>().Select(g => g.GetComponent<RNBlockCrash>()).Single(c => c.blockGlow.activeSelf);
+        Assert.True(glow.blockGlowIce.gameObject.activeSelf);
+    }
 }

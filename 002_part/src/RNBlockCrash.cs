@@ -364,6 +364,7 @@ public class RNBlockCrash : BMRecycler
         PlayCrashEssentialEffect();
 
         blockGlow.SetActive(true);
+        blockGlowIce.gameObject.SetActive(true);
         blockGlowIce.GetComponent<Renderer>().material = iceBlock[color];
 
         Abandon(1.9f, 0.7f, callback);
