@@ -2643,7 +2643,7 @@ public class RNBlockControl : BMRecycler {
                 if(target != null) {
                     GainedMission obj = BMPool.GetItem("GainedMission", transform.parent).GetComponent<GainedMission>();
                     obj.Init(transform.localPosition, false);
-                    obj.PlayBlocker(target.transform.position, target.transform.localScale.y, true, "goal_get", RNBlockControl.GetBlockSpriteName(BlockNum), LogicalCrashBlock, true);
+                    obj.PlayBlocker(target.transform.position, target.transform.localScale.y, true, "goal_get", RNBlockControl.GetBlockSpriteName(BlockNum), () => { }, true);
                 }
                 break;
             case BLOCK_BLOCKER.GINGERMAN_WHITE:
