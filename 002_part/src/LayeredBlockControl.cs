@@ -469,8 +469,8 @@ public class LayeredBlockControl : BMRecycler
 			vel += offset * (ACC * Time.deltaTime);
 			pos += vel*Time.deltaTime;
 			
-			// Clamps to the end point once pos passes it on either axis.
-			if((to-pos).x > 0 || (to-pos).y > 0)
+			// Clamps to the end point once pos passes it on either axis, in the direction of the move.
+			if((to-pos).x * offset.x < 0 || (to-pos).y * offset.y < 0)
 				transform.localPosition = to;
 			else
 				transform.localPosition = pos;

@@ -3021,9 +3021,8 @@ public class RNBlockControl : BMRecycler {
             vel += offset * (ACC * Time.deltaTime);
             pos += vel * Time.deltaTime;
             Vector3 diff = to - pos;
-            // The overshoot test assumes movement down or left. For a move up or right this is
-            // true at once, so the piece snaps to 'to'.
-            if(diff.x > 0f || diff.y > 0f) {
+            // Clamps to 'to' once pos passes it on either axis, in the direction of the move.
+            if(diff.x * offset.x < 0f || diff.y * offset.y < 0f) {
                 transform.localPosition = to;
             }
             else {
