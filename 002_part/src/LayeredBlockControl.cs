@@ -368,9 +368,11 @@ public class LayeredBlockControl : BMRecycler
 		
 		Set(_x,_y);
 		
-		// Finishes any running tween on the transform first, so it does not fight the coroutine
-		// for the position.
+		// Finishes any running tween on the transform and stops an earlier move first, so neither
+		// fights the coroutine for the position.
 		HOTween.Complete(transform);
+		StopCoroutine("CoMoveBlocksByVel");
+		StopCoroutine("CoMoveBlocksByTime");
 		if(isDrop)
 		{
 			StartCoroutine("CoMoveBlocksByVel", new object[] { fromPos, toPos, dur });
@@ -391,6 +393,8 @@ public class LayeredBlockControl : BMRecycler
 		Vector3 to   = GetPos(X,Y);
 
 		HOTween.Complete(transform);
+		StopCoroutine("CoMoveBlocksByVel");
+		StopCoroutine("CoMoveBlocksByTime");
 		StartCoroutine("CoMoveBlocksByTime", new object[] { from, to, dur });
 	}
 	
