@@ -111,8 +111,12 @@ public class RNBlockCrash : BMRecycler
         float t4 = (d + 7) * dur;
         float duration = 1f;
 
-        // Pooled objects keep their last positions, so every cloud restarts from the centre before
-        // tweening.
+        // Pooled objects keep their last positions and may still be tweened by an earlier play, so
+        // those tweens are stopped and every cloud restarts from the centre before tweening.
+        HOTween.Kill(_cloudR);
+        HOTween.Kill(_cloudL);
+        HOTween.Kill(_cloudU);
+        HOTween.Kill(_cloudD);
         _cloudR.transform.localPosition = Vector3.zero;
         _cloudL.transform.localPosition = Vector3.zero;
         _cloudU.transform.localPosition = Vector3.zero;
