@@ -2375,6 +2375,9 @@ public class RNBlockControl : BMRecycler {
                 blockImage.gameObject.SetActive(true);
             }, true);
         }
+        else {
+            LogicalCrashBlock();
+        }
     }
 
     /// <summary>
@@ -3235,6 +3238,9 @@ public class RNBlockControl : BMRecycler {
         blockImage.transform.localPosition = path[0];
         TweenParms tp = new TweenParms().Prop("localPosition", new PlugVector3Path(path, PathType.Curved)).Loops(-1).Ease(EaseType.Linear);
         stardustIdleTweener = HOTween.To(blockImage.transform, 2.5f, tp);
+        // The blink loop started by OnEnable ended at once if the tween did not exist yet.
+        StopCoroutine("CoAnimationStarDustEye");
+        StartCoroutine("CoAnimationStarDustEye");
     }
 
     /// <summary>
@@ -3260,7 +3266,8 @@ public class RNBlockControl : BMRecycler {
 
     /// <summary>
     /// Started from OnEnable, when the piece's kind may not yet be set by Init; the loop runs only
-    /// if the idle tween already exists at that time.
+    /// if the idle tween already exists at that time. AnimationStardustIdle starts it again once
+    /// the tween exists.
     /// </summary>
     private IEnumerator CoAnimationStarDustEye() {
         if(BlockBlocker == BLOCK_BLOCKER.STARDUST_DARK) {
@@ -3554,13 +3561,12 @@ public class RNBlockControl : BMRecycler {
         // Takes up to three targets, 0.1 s apart, from the board's queue. The queue is shared, so
         // several makers draw from it in turn.
         for(int i = 0; i < 3; i++) {
+            // Targets that have left the board since the queue was filled are skipped.
+            while(RNBoardControl.Instance.normalBlockQueue4Makers.Count != 0 && HasOutRange(RNBoardControl.Instance.normalBlockQueue4Makers.Peek().X, RNBoardControl.Instance.normalBlockQueue4Makers.Peek().Y)) {
+                RNBoardControl.Instance.normalBlockQueue4Makers.Dequeue();
+            }
             if(RNBoardControl.Instance.normalBlockQueue4Makers.Count != 0) {
                 RNBlockControl changeTarget = RNBoardControl.Instance.normalBlockQueue4Makers.Dequeue();
-                if(HasOutRange(changeTarget.X, changeTarget.Y)) {
-                    // Dequeues a second time without checking the count, so an empty queue throws
-                    // here.
-                    changeTarget = RNBoardControl.Instance.normalBlockQueue4Makers.Dequeue();
-                }
 
                 if(blockBlocker == BLOCK_BLOCKER.ICEPOP_MAKER) {
                     changeTarget = GetNormalBlockForIceCreamMaker(changeTarget);
