@@ -299,4 +299,69 @@ public class RNPlayTests
         Assert.True(Clears(board, 5));
         Assert.False(Clears(board, 2));
     }
+
+    [Fact]
+    public void ACandyJarFilledWithNoGoalForItGoesBackToThePoolAndComesBackAsAPlainBlockTheHammerCrushes()
+    {
+        LevelData level = Level(20, Goal(1, 50),
+            "- - 2 2 2 1 2 - -", "- - 2 4 2 1 2 - -", "- - 2 4 2 1 2 - -", "- - 2 6 2 1 2 - -", "- - 2 6 2 1 2 - -",
+            "- - 2 3 2 5 2 - -", "- - 2 3 2 5 2 - -", "- - 2 1 2 5 2 - -", "- - 2 1 63 5 2 - -");
+        level.isRegeneration = true;
+        level.item = new RNItem { isHammer = true };
+        Wallet.Gain("itemhammer", 1);
+        Enter(level);
+        RNBlockControl jar = RNBlockControl.Get(4, 0);
+        foreach (int x in new[] { 3, 3, 3, 3, 5 })
+            Crush(x, 0);
+        Assert.Equal(RNBlockControl.BLOCK_TYPE.BLOCK, jar.BlockType);
+        Assert.Same(jar, RNBlockControl.Get(jar.X, jar.Y));
+
+        TestHost.Press("RNPlayScene", "OnClickItem", 1);
+        Crush(jar.X, jar.Y);
+        Assert.Equal(0, Wallet.GetItemCount("itemhammer"));
+    }
+
+    [Fact]
+    public void ABrokenCakeGoesBackToThePool()
+    {
+        Enter(Level(20, Goal(1, 50), "- - - - - - 1 - -", "- - - - - - 1 - -", "- - - - - - 6 - -", "- - - - - - 6 - -",
+            "- - - - - - 3 - -", "- - - - - - 3 - -", "- - - - - - 2 74 71", "- - - - - - 2 73 72"));
+        RNBlockControl[] cake = { RNBlockControl.Get(7, 0), RNBlockControl.Get(8, 0), RNBlockControl.Get(7, 1), RNBlockControl.Get(8, 1) };
+        for (int taps = 0; taps < 4; taps++)
+            Crush(6, 0);
+        Engine.RunFrames(60);
+        Assert.All(cake, c => Assert.Equal(-1, c.X));
+        Assert.Empty(BMPool.GetUsingItems<RNBlockControl>().Intersect(cake.Select(c => c.gameObject)));
+    }
+
+    [Fact]
+    public void AnIcePopMakerHitByTwoQuickTapsInOneTurnStillFires()
+    {
+        Enter(Level(20, Goal(1, 50), "- - - 2 - - - - -", "- - - 2 - - - - -", "- - - 3 - - - - -", "- - - 3 - - - - -",
+            "- - - 1 - 6 - - -", "- - - 1 86 6 - - -"));
+        RNBlockControl maker = RNBlockControl.Get(4, 0);
+        Crush(3, 0);
+        Crush(3, 0);
+        Assert.Equal(1, maker.Life);
+        Tap(3, 0);
+        Tap(5, 0);
+        Engine.RunFrames(180);
+        Assert.Equal(3, maker.Life);
+        Assert.Equal(3, Board.GetRemainBlocks().Count(b => b.BlockNum == 32));
+    }
+
+    [Fact]
+    public void AHammerAfterAnItemCrashShowsItsGlow()
+    {
+        LevelData level = Level(20, Goal(1, 50), "24 - - - - - - - -");
+        level.item = new RNItem { isHammer = true };
+        Wallet.Gain("itemhammer", 1);
+        Enter(level);
+        Crush(0, 0);
+        TestHost.Press("RNPlayScene", "OnClickItem", 1);
+        Tap(4, 4);
+        Engine.RunFrames(10);
+        RNBlockCrash glow = BMPool.GetUsingItems<RNBlockCrash>().Select(g => g.GetComponent<RNBlockCrash>()).Single(c => c.blockGlow.activeSelf);
+        Assert.True(glow.blockGlowIce.gameObject.activeSelf);
+    }
 }

@@ -556,6 +556,7 @@ public class RNBlockControl : BMRecycler {
         SetColor(0);
         privateColorType = 0;
         coin = 0;
+        blockBlocker = BLOCK_BLOCKER.NONE;
         isFixed = false;
         isDamagedByNeighbor = false;
 
@@ -2027,8 +2028,8 @@ public class RNBlockControl : BMRecycler {
         }
         else if ((blockBlocker == BLOCK_BLOCKER.ICEPOP_MAKER) || (blockBlocker == BLOCK_BLOCKER.BUBBLEFISH))
         {
-            // A maker at zero waits until the board allows ice cream again.
-            if (!RNBoardControl.Instance.letsMakeIceCream && life == 0) 
+            // A maker at zero takes no more hits until its countdown fires.
+            if (life == 0) 
             {
                 return;
             }
@@ -2058,7 +2059,7 @@ public class RNBlockControl : BMRecycler {
         }
         else if ((blockBlocker == BLOCK_BLOCKER.ICEPOP_MAKER) || (blockBlocker == BLOCK_BLOCKER.BUBBLEFISH))
         {
-            if (!RNBoardControl.Instance.letsMakeIceCream && life == 0)
+            if (life == 0)
             {
                 return;
             }
@@ -2374,6 +2375,9 @@ public class RNBlockControl : BMRecycler {
                 blockImage.gameObject.SetActive(true);
             }, true);
         }
+        else {
+            LogicalCrashBlock();
+        }
     }
 
     /// <summary>
@@ -2439,6 +2443,7 @@ public class RNBlockControl : BMRecycler {
     /// 버블, 더스트 이펙트
     /// </summary>
     public void DestroyAfterUpDownEffect(bool isFakeBlock = false) {
+        int posx = X;
         if(!isFakeBlock) {
             blocks[X, Y] = null;
             _x = -1;
@@ -2462,7 +2467,7 @@ public class RNBlockControl : BMRecycler {
         p.y += RNAccessOption.CELL_SCALE * 1.5f;
         // On the left half of the board (x < 5) it moves right, otherwise left; for a fake piece X
         // is -1, so it moves right.
-        p.x += X < 5 ? RNAccessOption.CELL_SCALE * 0.7f : -RNAccessOption.CELL_SCALE * 2.0f;
+        p.x += posx < 5 ? RNAccessOption.CELL_SCALE * 0.7f : -RNAccessOption.CELL_SCALE * 2.0f;
         p1 = p;
         p1.y -= RNAccessOption.CELL_SCALE * 3.3f;
 
@@ -2471,7 +2476,7 @@ public class RNBlockControl : BMRecycler {
         seq.Insert(0.0f, gameObject.Rotate(180f, 1.0f));
 
         tp = new TweenParms().Prop("localPosition", p1).Ease(EaseType.EaseInOutQuad).OnComplete(delegate() {
-            gameObject.SetActive(false);
+            LogicalCrashBlock();
         });
         seq.Insert(0.4f, HOTween.To(transform, 0.6f, tp));
 
@@ -2569,6 +2574,7 @@ public class RNBlockControl : BMRecycler {
             case BLOCK_BLOCKER.ICECREAM:
             case BLOCK_BLOCKER.ICECREAM2:
             case BLOCK_BLOCKER.JOLLYFISH1:
+            case BLOCK_BLOCKER.CANDYJAR:
                 GainedMission at = BMPool.GetItem("GainedMission", transform.parent).GetComponent<GainedMission>();
                 at.Init(transform.localPosition, false);
                 if(target == null) {
@@ -2640,7 +2646,7 @@ public class RNBlockControl : BMRecycler {
                 if(target != null) {
                     GainedMission obj = BMPool.GetItem("GainedMission", transform.parent).GetComponent<GainedMission>();
                     obj.Init(transform.localPosition, false);
-                    obj.PlayBlocker(target.transform.position, target.transform.localScale.y, true, "goal_get", RNBlockControl.GetBlockSpriteName(BlockNum), LogicalCrashBlock, true);
+                    obj.PlayBlocker(target.transform.position, target.transform.localScale.y, true, "goal_get", RNBlockControl.GetBlockSpriteName(BlockNum), () => { }, true);
                 }
                 break;
             case BLOCK_BLOCKER.GINGERMAN_WHITE:
@@ -2668,7 +2674,8 @@ public class RNBlockControl : BMRecycler {
                 }
                 break;
             default:
-                PriveLio.Diagnostics.Debugger.Assert(true, "RNBlockControl.CrashBlocker -- blockBlocker " + blockBlocker.ToString() + " invaild");
+                PriveLio.Diagnostics.Debugger.Assert(false, "RNBlockControl.CrashBlocker -- blockBlocker " + blockBlocker.ToString() + " invaild");
+                LogicalCrashBlock();
                 break;
         }
     }
@@ -3017,9 +3024,8 @@ public class RNBlockControl : BMRecycler {
             vel += offset * (ACC * Time.deltaTime);
             pos += vel * Time.deltaTime;
             Vector3 diff = to - pos;
-            // The overshoot test assumes movement down or left. For a move up or right this is
-            // true at once, so the piece snaps to 'to'.
-            if(diff.x > 0f || diff.y > 0f) {
+            // Clamps to 'to' once pos passes it on either axis, in the direction of the move.
+            if(diff.x * offset.x < 0f || diff.y * offset.y < 0f) {
                 transform.localPosition = to;
             }
             else {
@@ -3232,6 +3238,9 @@ public class RNBlockControl : BMRecycler {
         blockImage.transform.localPosition = path[0];
         TweenParms tp = new TweenParms().Prop("localPosition", new PlugVector3Path(path, PathType.Curved)).Loops(-1).Ease(EaseType.Linear);
         stardustIdleTweener = HOTween.To(blockImage.transform, 2.5f, tp);
+        // The blink loop started by OnEnable ended at once if the tween did not exist yet.
+        StopCoroutine("CoAnimationStarDustEye");
+        StartCoroutine("CoAnimationStarDustEye");
     }
 
     /// <summary>
@@ -3257,7 +3266,8 @@ public class RNBlockControl : BMRecycler {
 
     /// <summary>
     /// Started from OnEnable, when the piece's kind may not yet be set by Init; the loop runs only
-    /// if the idle tween already exists at that time.
+    /// if the idle tween already exists at that time. AnimationStardustIdle starts it again once
+    /// the tween exists.
     /// </summary>
     private IEnumerator CoAnimationStarDustEye() {
         if(BlockBlocker == BLOCK_BLOCKER.STARDUST_DARK) {
@@ -3551,13 +3561,12 @@ public class RNBlockControl : BMRecycler {
         // Takes up to three targets, 0.1 s apart, from the board's queue. The queue is shared, so
         // several makers draw from it in turn.
         for(int i = 0; i < 3; i++) {
+            // Targets that have left the board since the queue was filled are skipped.
+            while(RNBoardControl.Instance.normalBlockQueue4Makers.Count != 0 && HasOutRange(RNBoardControl.Instance.normalBlockQueue4Makers.Peek().X, RNBoardControl.Instance.normalBlockQueue4Makers.Peek().Y)) {
+                RNBoardControl.Instance.normalBlockQueue4Makers.Dequeue();
+            }
             if(RNBoardControl.Instance.normalBlockQueue4Makers.Count != 0) {
                 RNBlockControl changeTarget = RNBoardControl.Instance.normalBlockQueue4Makers.Dequeue();
-                if(HasOutRange(changeTarget.X, changeTarget.Y)) {
-                    // Dequeues a second time without checking the count, so an empty queue throws
-                    // here.
-                    changeTarget = RNBoardControl.Instance.normalBlockQueue4Makers.Dequeue();
-                }
 
                 if(blockBlocker == BLOCK_BLOCKER.ICEPOP_MAKER) {
                     changeTarget = GetNormalBlockForIceCreamMaker(changeTarget);
