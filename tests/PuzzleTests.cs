@@ -130,6 +130,27 @@ public class PuzzleTests
     }
 
     [Fact]
+    public void AUfoPairedWithAStarAndNoBlockOfItsColourLeftEndsTheMoveAndUnlocksTheScene()
+    {
+        // A blue UFO (24) beside a column star (21), a red pair (2) and a lone yellow (4).
+        var map = new byte[100];
+        map[0] = 24;
+        map[10] = 21;
+        map[20] = map[21] = 2;
+        map[30] = 4;
+        PlayStageOne(map);
+
+        Crush(0, 0);
+        Engine.RunFrames(120);
+        Assert.False(Scene.IsLocked);
+        Assert.Equal(2, BlockControl.Get(0, 1).ColorType);
+
+        Crush(0, 0);
+        Assert.Equal(20, Board.TotalScore);
+        Assert.Equal(new[] { false }, outcomes);
+    }
+
+    [Fact]
     public void TheGeneratorMakesA10x10BoardOfTheGivenColoursAndLeavesTheRNBoard9x9()
     {
         Engine.Reset();

@@ -1399,10 +1399,9 @@ public class BoardControl : MonoBehaviour
         this.waitTime = 0f;
         this.accumulationAnimationTime = 0f;
 
-        if ( crushList.Count > 0 )
-        {
-            StartCoroutine( CoActionTouchedBlockItem( crushList, bc, items, visited, animateBlockCountAtOnce, blockItem, isForceBreakBrickInCage ) );    
-        }
+        // Started even with nothing left to pop (a UFO with no other block of its colour), since
+        // the copy that empties items is the one that ends the chain and unlocks the scene.
+        StartCoroutine( CoActionTouchedBlockItem( crushList, bc, items, visited, animateBlockCountAtOnce, blockItem, isForceBreakBrickInCage ) );
         
     }
 
