@@ -1558,7 +1558,7 @@ public class BlockControl : BMRecycler
 	public void Bounce()
 	{
 		// A block that has left the grid does not bounce.
-		if (blocks[X, Y] == null) return;
+		if (HasOutRange(X, Y) || blocks[X, Y] == null) return;
 		
 		Vector3 origin = transform.localPosition;
 		Vector3 top = transform.localPosition;
