@@ -151,6 +151,21 @@ public class PuzzleTests
     }
 
     [Fact]
+    public void ATapOnAColouredStardustSpendsNoMove()
+    {
+        // A blue stardust (50), cleared only by its neighbours, and a red pair (2).
+        var map = new byte[100];
+        map[0] = 50;
+        map[10] = map[11] = 2;
+        PlayStageOne(map);
+
+        Crush(0, 0);
+        Assert.Equal(0, Board.TouchCnt);
+        Assert.Equal(BlockControl.BLOCK_BLOCKER.STARDUST, BlockControl.Get(0, 0).BlockBlocker);
+        Assert.Empty(outcomes);
+    }
+
+    [Fact]
     public void TheGeneratorMakesA10x10BoardOfTheGivenColoursAndLeavesTheRNBoard9x9()
     {
         Engine.Reset();

@@ -1139,9 +1139,9 @@ public class BoardControl : MonoBehaviour
             else if ( bc.BlockType == BlockControl.BLOCK_TYPE.BLOCKER )
             {
                 // A plain colourless blocker reacts only to the hammer or the stick. A coloured
-                // blocker pops with its colour group. A blocker that clears from neighbours just
-                // wobbles.
-                if (this.itemMode == ITEM_MODE.ICE_HAMMER || this.itemMode == ITEM_MODE.MAGIC_STICK || bc.ColorType > 0)
+                // blocker pops with its colour group. A blocker that clears from neighbours, coloured
+                // or not, just wobbles.
+                if (this.itemMode == ITEM_MODE.ICE_HAMMER || this.itemMode == ITEM_MODE.MAGIC_STICK || (bc.ColorType > 0 && !bc.IsClearNeighbor))
                 {
                     ActionTouchedBlock( bc );
                 }
