@@ -170,4 +170,24 @@ public class EpisodeTests
         Assert.Equal(board, (byte[])Board.Board2Byte()[0]);
         Assert.Equal(80, Board.TotalScore);
     }
+
+    [Fact]
+    public void AMissionBlockerInASquareGroupIsCollectedOnce()
+    {
+        TestHost.Start();
+        Scene.ChangeTo("PlayScene", new object[] { PlaySceneHandler.PLAY_CONDITION.NEW, PlaySceneHandler.PLAY_MODE.EPISODE, Data.episodePackage[7] });
+        Engine.RunFrames(300);
+        // The shining-cube episode's goal (EpisodeHelper.GetGoalBlocker): blue cubes (45).
+        Play.blockerMission.InitForBlockers(new System.Collections.Generic.Dictionary<int, int> { { 45, 3 } });
+
+        // A square of blues whose far corner is a blue cube, over a row with no group.
+        var map = Column(2, 1);
+        map[10] = 1;
+        map[11] = 45;
+        for (int x = 2; x < 10; x++)
+            map[x * 10] = (byte)(2 + x % 2);
+        SetBoard(map);
+        Crush(0, 0);
+        Assert.Equal(new[] { 3, 1 }, Play.blockerMission.blockers[45]);
+    }
 }

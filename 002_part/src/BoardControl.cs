@@ -3202,7 +3202,8 @@ public class BoardControl : MonoBehaviour
                 }
             }
 
-            spreadList = nextSpreadList.ToList();
+            // A cell touching two blocks of this wave is queued once.
+            spreadList = nextSpreadList.Distinct().ToList();
             nextSpreadList.Clear();
 
             spreadStep++;
