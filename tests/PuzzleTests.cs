@@ -166,6 +166,24 @@ public class PuzzleTests
     }
 
     [Fact]
+    public void AMoveBombHandedOutAgainAsAPlainBlockGreysWhenTappedAlone()
+    {
+        // A lone blue (1), a purple pair (3) and a red move bomb (41).
+        var map = new byte[100];
+        map[0] = 1;
+        map[10] = map[11] = 3;
+        map[20] = 41;
+        PlayStageOne(map);
+        var bomb = BlockControl.Get(2, 0);
+
+        TestHost.Press("PlayScene", "OnClickRetry");
+        Engine.RunFrames(300);
+        Assert.Equal(BlockControl.BLOCK_TYPE.BLOCK, bomb.BlockType);
+        Tap(bomb.X, bomb.Y);
+        Assert.Equal("gray", bomb.blockImage.spriteName);
+    }
+
+    [Fact]
     public void TheGeneratorMakesA10x10BoardOfTheGivenColoursAndLeavesTheRNBoard9x9()
     {
         Engine.Reset();

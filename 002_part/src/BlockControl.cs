@@ -304,6 +304,8 @@ public class BlockControl : BMRecycler
 		// 0, not the last colour the pooled object had.
 		this.SetColor(0);
 		this.coin = 0;
+		// A pooled object that was a blocker comes back as no blocker unless the code below says so.
+		this.blockBlocker = BLOCK_BLOCKER.NONE;
 		this.isFixed = false;
 		this.isClearNeighbor = false;
 
