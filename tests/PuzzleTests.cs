@@ -184,6 +184,24 @@ public class PuzzleTests
     }
 
     [Fact]
+    public void TheHammerShowsItsGlowParticlesAfterAnItemCrash()
+    {
+        // A lone blue UFO (24), a red pair (2) and a yellow (4).
+        var map = new byte[100];
+        map[0] = 24;
+        map[10] = map[11] = 2;
+        map[20] = 4;
+        PlayStageOne(map);
+
+        Crush(0, 0);
+        Board.SetItemMode(BoardControl.ITEM_MODE.ICE_HAMMER);
+        Tap(0, 0);
+        var crashes = BMPool.GetUsingItems<BlockCrash>().Select(g => g.GetComponent<BlockCrash>()).ToList();
+        Assert.Equal(3, crashes.Count);
+        Assert.All(crashes, c => Assert.True(c.blockGlowIce.gameObject.activeSelf));
+    }
+
+    [Fact]
     public void TheGeneratorMakesA10x10BoardOfTheGivenColoursAndLeavesTheRNBoard9x9()
     {
         Engine.Reset();

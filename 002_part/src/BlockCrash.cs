@@ -276,6 +276,8 @@ public class BlockCrash : BMRecycler
     {
         PlayCrashEssentialEffect();
         blockGlow.SetActive(true);
+        // Switched back on, as an item crash before on this pooled object may have left them off.
+        blockGlowIce.gameObject.SetActive(true);
         blockGlowIce.GetComponent<Renderer>().material = iceBlock[color];
         Abandon(1.9f, 0.7f, callback);
     }
