@@ -1932,6 +1932,9 @@ public class BlockControl : BMRecycler
 			.Loops(-1)
 			.Ease(Holoville.HOTween.EaseType.Linear);
 		stardustIdleTweener = Holoville.HOTween.HOTween.To(blockImage.transform, 2.5f, tweenParam);
+		// The blink started in OnEnable ended at once, as Init makes the tween only after that.
+		StopCoroutine("CoAnimationStarDustEye");
+		StartCoroutine("CoAnimationStarDustEye");
 	}
 	
 	public void AnimationBombIdle()
@@ -1960,7 +1963,7 @@ public class BlockControl : BMRecycler
 		}
 		
 		// The blink runs only while the stardust idle tween exists. OnEnable starts this for every
-		// block, and it ends at once for the other types.
+		// block, and it ends at once there; AnimationStardustIdle starts it again for a stardust.
 		while(stardustIdleTweener != null)
 		{
 			// The sprite shows open for 1 s, then the "_ani" frame for 0.2 s.

@@ -19,8 +19,8 @@ public class StarDust : MonoBehaviour
 
 	}
 	/// <summary>
-	/// The blink coroutine only loops while an idle tweener exists, so it runs only if
-	/// AnimationStardustIdle already ran before the object was enabled.
+	/// The blink coroutine only loops while an idle tweener exists; AnimationStardustIdle starts it
+	/// again once it has made one.
 	/// </summary>
 	void OnEnable()
 	{
@@ -92,6 +92,8 @@ public class StarDust : MonoBehaviour
 		.Loops(-1).Ease(Holoville.HOTween.EaseType.Linear);
 	
 		stardustIdleTweener = Holoville.HOTween.HOTween.To(starDust.transform, 2.5f, tParms);
+		StopCoroutine ("CoAnimationStarDustEye");
+		StartCoroutine ("CoAnimationStarDustEye");
 
 	}
 
