@@ -11,7 +11,7 @@ public class StarDust : MonoBehaviour
 {
 	public tk2dSprite starDust;
 	Holoville.HOTween.Tweener stardustIdleTweener;
-	Holoville.HOTween.Tweener stardustRemoveTweener;
+	Holoville.HOTween.Sequence stardustRemoveTweener;
 	Vector3 orgPos;
 
 	void Awake()
@@ -142,6 +142,8 @@ public class StarDust : MonoBehaviour
 		startPos.z -= 1.5f;
 
 		Holoville.HOTween.Sequence blockerSeq = new Holoville.HOTween.Sequence();
+		// Kept so that a later flight, StopAnimationRemoveStarDust and OnDisable can kill it.
+		stardustRemoveTweener = blockerSeq;
 		// 1. 약간 올라갔다 떨어짐
 		Vector3 targetMiddlePos = startPos;
 		// Rises 1.5 cells and drifts 0.7 cells sideways, then drops 2.2 cells, ending 0.7 cells
