@@ -1642,10 +1642,10 @@ public class BlockControl : BMRecycler
 		movingBlockCnt++;
 		isMoving = true;
 		
+		// Finishing transform tweens first stops them overriding the start position set next.
+		Holoville.HOTween.HOTween.Complete(transform);
 		transform.localPosition = from;
 		Vector3 to = GetPos(X, Y);
-		// Finishing transform tweens here stops them overriding the position set just above.
-		Holoville.HOTween.HOTween.Complete(transform);
 		
 		object[] param = new object[] { from, to, dur };
 		StartCoroutine("CoMoveBlocksByTime", param);
