@@ -180,7 +180,7 @@ public class BlockCrash : BMRecycler
     /// </summary>
     public void PlayBlockChange()
     {
-        blockCrash.SetActive(true);
+        blockChange.SetActive(true);
     }
 
     public void PlayFrozen()
