@@ -3715,7 +3715,8 @@ public class BoardControl : MonoBehaviour
     {
         var retSet = new System.Collections.Generic.HashSet< BlockControl >();
 
-        for ( int x = 0; x < AccessOption.CELL_X; x++ )
+        // The outer loop stops too once a group is found, so a later column cannot replace it.
+        for ( int x = 0; x < AccessOption.CELL_X && retSet.Count == 0; x++ )
         {
             for ( int y = 0; y < AccessOption.CELL_Y; y++ )
             {
