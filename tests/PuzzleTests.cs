@@ -130,6 +130,78 @@ public class PuzzleTests
     }
 
     [Fact]
+    public void AUfoPairedWithAStarAndNoBlockOfItsColourLeftEndsTheMoveAndUnlocksTheScene()
+    {
+        // A blue UFO (24) beside a column star (21), a red pair (2) and a lone yellow (4).
+        var map = new byte[100];
+        map[0] = 24;
+        map[10] = 21;
+        map[20] = map[21] = 2;
+        map[30] = 4;
+        PlayStageOne(map);
+
+        Crush(0, 0);
+        Engine.RunFrames(120);
+        Assert.False(Scene.IsLocked);
+        Assert.Equal(2, BlockControl.Get(0, 1).ColorType);
+
+        Crush(0, 0);
+        Assert.Equal(20, Board.TotalScore);
+        Assert.Equal(new[] { false }, outcomes);
+    }
+
+    [Fact]
+    public void ATapOnAColouredStardustSpendsNoMove()
+    {
+        // A blue stardust (50), cleared only by its neighbours, and a red pair (2).
+        var map = new byte[100];
+        map[0] = 50;
+        map[10] = map[11] = 2;
+        PlayStageOne(map);
+
+        Crush(0, 0);
+        Assert.Equal(0, Board.TouchCnt);
+        Assert.Equal(BlockControl.BLOCK_BLOCKER.STARDUST, BlockControl.Get(0, 0).BlockBlocker);
+        Assert.Empty(outcomes);
+    }
+
+    [Fact]
+    public void AMoveBombHandedOutAgainAsAPlainBlockGreysWhenTappedAlone()
+    {
+        // A lone blue (1), a purple pair (3) and a red move bomb (41).
+        var map = new byte[100];
+        map[0] = 1;
+        map[10] = map[11] = 3;
+        map[20] = 41;
+        PlayStageOne(map);
+        var bomb = BlockControl.Get(2, 0);
+
+        TestHost.Press("PlayScene", "OnClickRetry");
+        Engine.RunFrames(300);
+        Assert.Equal(BlockControl.BLOCK_TYPE.BLOCK, bomb.BlockType);
+        Tap(bomb.X, bomb.Y);
+        Assert.Equal("gray", bomb.blockImage.spriteName);
+    }
+
+    [Fact]
+    public void TheHammerShowsItsGlowParticlesAfterAnItemCrash()
+    {
+        // A lone blue UFO (24), a red pair (2) and a yellow (4).
+        var map = new byte[100];
+        map[0] = 24;
+        map[10] = map[11] = 2;
+        map[20] = 4;
+        PlayStageOne(map);
+
+        Crush(0, 0);
+        Board.SetItemMode(BoardControl.ITEM_MODE.ICE_HAMMER);
+        Tap(0, 0);
+        var crashes = BMPool.GetUsingItems<BlockCrash>().Select(g => g.GetComponent<BlockCrash>()).ToList();
+        Assert.Equal(3, crashes.Count);
+        Assert.All(crashes, c => Assert.True(c.blockGlowIce.gameObject.activeSelf));
+    }
+
+    [Fact]
     public void TheGeneratorMakesA10x10BoardOfTheGivenColoursAndLeavesTheRNBoard9x9()
     {
         Engine.Reset();

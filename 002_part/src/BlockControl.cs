@@ -304,6 +304,8 @@ public class BlockControl : BMRecycler
 		// 0, not the last colour the pooled object had.
 		this.SetColor(0);
 		this.coin = 0;
+		// A pooled object that was a blocker comes back as no blocker unless the code below says so.
+		this.blockBlocker = BLOCK_BLOCKER.NONE;
 		this.isFixed = false;
 		this.isClearNeighbor = false;
 
@@ -1558,7 +1560,7 @@ public class BlockControl : BMRecycler
 	public void Bounce()
 	{
 		// A block that has left the grid does not bounce.
-		if (blocks[X, Y] == null) return;
+		if (HasOutRange(X, Y) || blocks[X, Y] == null) return;
 		
 		Vector3 origin = transform.localPosition;
 		Vector3 top = transform.localPosition;
@@ -1640,10 +1642,10 @@ public class BlockControl : BMRecycler
 		movingBlockCnt++;
 		isMoving = true;
 		
+		// Finishing transform tweens first stops them overriding the start position set next.
+		Holoville.HOTween.HOTween.Complete(transform);
 		transform.localPosition = from;
 		Vector3 to = GetPos(X, Y);
-		// Finishing transform tweens here stops them overriding the position set just above.
-		Holoville.HOTween.HOTween.Complete(transform);
 		
 		object[] param = new object[] { from, to, dur };
 		StartCoroutine("CoMoveBlocksByTime", param);
@@ -1930,6 +1932,9 @@ public class BlockControl : BMRecycler
 			.Loops(-1)
 			.Ease(Holoville.HOTween.EaseType.Linear);
 		stardustIdleTweener = Holoville.HOTween.HOTween.To(blockImage.transform, 2.5f, tweenParam);
+		// The blink started in OnEnable ended at once, as Init makes the tween only after that.
+		StopCoroutine("CoAnimationStarDustEye");
+		StartCoroutine("CoAnimationStarDustEye");
 	}
 	
 	public void AnimationBombIdle()
@@ -1958,7 +1963,7 @@ public class BlockControl : BMRecycler
 		}
 		
 		// The blink runs only while the stardust idle tween exists. OnEnable starts this for every
-		// block, and it ends at once for the other types.
+		// block, and it ends at once there; AnimationStardustIdle starts it again for a stardust.
 		while(stardustIdleTweener != null)
 		{
 			// The sprite shows open for 1 s, then the "_ani" frame for 0.2 s.

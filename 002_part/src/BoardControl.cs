@@ -1139,9 +1139,9 @@ public class BoardControl : MonoBehaviour
             else if ( bc.BlockType == BlockControl.BLOCK_TYPE.BLOCKER )
             {
                 // A plain colourless blocker reacts only to the hammer or the stick. A coloured
-                // blocker pops with its colour group. A blocker that clears from neighbours just
-                // wobbles.
-                if (this.itemMode == ITEM_MODE.ICE_HAMMER || this.itemMode == ITEM_MODE.MAGIC_STICK || bc.ColorType > 0)
+                // blocker pops with its colour group. A blocker that clears from neighbours, coloured
+                // or not, just wobbles.
+                if (this.itemMode == ITEM_MODE.ICE_HAMMER || this.itemMode == ITEM_MODE.MAGIC_STICK || (bc.ColorType > 0 && !bc.IsClearNeighbor))
                 {
                     ActionTouchedBlock( bc );
                 }
@@ -1399,10 +1399,9 @@ public class BoardControl : MonoBehaviour
         this.waitTime = 0f;
         this.accumulationAnimationTime = 0f;
 
-        if ( crushList.Count > 0 )
-        {
-            StartCoroutine( CoActionTouchedBlockItem( crushList, bc, items, visited, animateBlockCountAtOnce, blockItem, isForceBreakBrickInCage ) );    
-        }
+        // Started even with nothing left to pop (a UFO with no other block of its colour), since
+        // the copy that empties items is the one that ends the chain and unlocks the scene.
+        StartCoroutine( CoActionTouchedBlockItem( crushList, bc, items, visited, animateBlockCountAtOnce, blockItem, isForceBreakBrickInCage ) );
         
     }
 
@@ -3203,7 +3202,8 @@ public class BoardControl : MonoBehaviour
                 }
             }
 
-            spreadList = nextSpreadList.ToList();
+            // A cell touching two blocks of this wave is queued once.
+            spreadList = nextSpreadList.Distinct().ToList();
             nextSpreadList.Clear();
 
             spreadStep++;
@@ -3715,7 +3715,8 @@ public class BoardControl : MonoBehaviour
     {
         var retSet = new System.Collections.Generic.HashSet< BlockControl >();
 
-        for ( int x = 0; x < AccessOption.CELL_X; x++ )
+        // The outer loop stops too once a group is found, so a later column cannot replace it.
+        for ( int x = 0; x < AccessOption.CELL_X && retSet.Count == 0; x++ )
         {
             for ( int y = 0; y < AccessOption.CELL_Y; y++ )
             {

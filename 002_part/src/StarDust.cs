@@ -11,7 +11,7 @@ public class StarDust : MonoBehaviour
 {
 	public tk2dSprite starDust;
 	Holoville.HOTween.Tweener stardustIdleTweener;
-	Holoville.HOTween.Tweener stardustRemoveTweener;
+	Holoville.HOTween.Sequence stardustRemoveTweener;
 	Vector3 orgPos;
 
 	void Awake()
@@ -19,8 +19,8 @@ public class StarDust : MonoBehaviour
 
 	}
 	/// <summary>
-	/// The blink coroutine only loops while an idle tweener exists, so it runs only if
-	/// AnimationStardustIdle already ran before the object was enabled.
+	/// The blink coroutine only loops while an idle tweener exists; AnimationStardustIdle starts it
+	/// again once it has made one.
 	/// </summary>
 	void OnEnable()
 	{
@@ -92,6 +92,8 @@ public class StarDust : MonoBehaviour
 		.Loops(-1).Ease(Holoville.HOTween.EaseType.Linear);
 	
 		stardustIdleTweener = Holoville.HOTween.HOTween.To(starDust.transform, 2.5f, tParms);
+		StopCoroutine ("CoAnimationStarDustEye");
+		StartCoroutine ("CoAnimationStarDustEye");
 
 	}
 
@@ -140,6 +142,8 @@ public class StarDust : MonoBehaviour
 		startPos.z -= 1.5f;
 
 		Holoville.HOTween.Sequence blockerSeq = new Holoville.HOTween.Sequence();
+		// Kept so that a later flight, StopAnimationRemoveStarDust and OnDisable can kill it.
+		stardustRemoveTweener = blockerSeq;
 		// 1. 약간 올라갔다 떨어짐
 		Vector3 targetMiddlePos = startPos;
 		// Rises 1.5 cells and drifts 0.7 cells sideways, then drops 2.2 cells, ending 0.7 cells
