@@ -197,12 +197,12 @@ public class RNBlockCrash : BMRecycler
     }
 
     /// <summary>
-    /// Only shows blockCrash and never calls Abandon, so the caller must return this object to the
+    /// Only shows blockChange and never calls Abandon, so the caller must return this object to the
     /// pool.
     /// </summary>
     public void PlayBlockChange()
     {
-        blockCrash.SetActive(true);
+        blockChange.SetActive(true);
     }
 
     public void PlayFrozen()
