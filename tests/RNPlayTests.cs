@@ -299,4 +299,15 @@ public class RNPlayTests
         Assert.True(Clears(board, 5));
         Assert.False(Clears(board, 2));
     }
+
+    [Fact]
+    public void ALevelWithFiveGoalsPlaysWithTheFirstFourShown()
+    {
+        LevelData level = Level(20, Goal(1, 50), "3 3 3 - - - - - -");
+        level.goal = new[] { Goal(1, 50), Goal(2, 50), Goal(3, 50), Goal(4, 50), Goal(5, 50) };
+        Enter(level);
+        Crush(1, 0);
+        Assert.Equal(19, Board.TouchCnt);
+        Assert.Equal(new[] { "50", "50", "47", "50", "" }, UnityEngine.Object.FindObjectOfType<RNClearMission>().missionCounts.Take(5).Select(t => t.text));
+    }
 }

@@ -130,9 +130,9 @@ public class RNClearMission : MonoBehaviour {
                 clearConditions.Add(_condition);
                 if (gl.Type == Data.GOAL_TYPE.CRUSH_LAYER)
                     IsContainClearLayer = true;
-                // Icons are assigned before the trim below, so a fifth goal would index past the
-                // four UI slots.
-                SetMissionIcon(idx, gl);
+                // Only the first four goals get one of the four UI slots.
+                if (idx < 4)
+                    SetMissionIcon(idx, gl);
                 idx++;
             }
         }
