@@ -310,4 +310,24 @@ public class RNPlayTests
         Assert.Equal(19, Board.TouchCnt);
         Assert.Equal(new[] { "50", "50", "47", "50", "" }, UnityEngine.Object.FindObjectOfType<RNClearMission>().missionCounts.Take(5).Select(t => t.text));
     }
+
+    static bool IsCheckerboard()
+    {
+        return Board.GetRemainBlocks().Where(b => b.BlockType == RNBlockControl.BLOCK_TYPE.BLOCK).All(b => b.BlockNum == 4 + (b.X + b.Y) % 2);
+    }
+
+    [Fact]
+    public void ALoneItemIsAMoveSoTheBoardIsNotReshuffledEvenWithACagedItemAfterIt()
+    {
+        Enter(Level(20, Goal(1, 50), "- - - - - - - - 3", "23 - - - - - - - 3"));
+        Crush(8, 0);
+        Assert.True(IsCheckerboard());
+
+        LevelData level = Level(20, Goal(1, 50), "- - - - - - - - 3", "23 - - - - 21 - - 3");
+        level.layer.mapData[0] = 1;
+        level.layer.mapData[5 * 9] = 2;
+        Enter(level);
+        Crush(8, 0);
+        Assert.True(IsCheckerboard());
+    }
 }

@@ -4357,6 +4357,7 @@ public class RNBoardControl : MonoBehaviour
 		{
 			if (_blocks[i].BlockType == RNBlockControl.BLOCK_TYPE.ITEM)
 			{
+				shuffle = false;
 				for (int j = 0, count2 = _layeredBlocks.Count; j < count2; j++)
 				{
 					if (_layeredBlocks[j].X == _blocks[i].X && _layeredBlocks[j].Y == _blocks[i].Y)
@@ -4372,6 +4373,8 @@ public class RNBoardControl : MonoBehaviour
 						}
 					}
 				}
+				if (!shuffle)
+					break;
 			}
 			object[] arrList = GetMatchedBlocks(_blocks[i]);
 			CrushBlockSet<RNBlockControl> crushSet = (CrushBlockSet<RNBlockControl>)arrList[0];
