@@ -330,4 +330,16 @@ public class RNPlayTests
         Crush(8, 0);
         Assert.True(IsCheckerboard());
     }
+
+    [Fact]
+    public void MultiColourBlockersOnTheStartingBoardUseUpTheirSpawnersBudget()
+    {
+        LevelData level = Level(20, Goal(1, 50), "46 - - 3 3 3 - - 47");
+        level.isRegeneration = true;
+        level.blockerSpawnDataArray = new[] { new BlockerSpawnData { blockNum = 46, allowMultiColor = true, maxAlive = 9, spawnCount = 3,
+            minLife = 1, maxLife = 1, spawnLimit = 2, isSpawnColumn = Enumerable.Repeat(true, 9).ToArray() } };
+        Enter(level);
+        Crush(4, 0);
+        Assert.Equal(2, Board.GetRemainBlocks().Count(b => b.BlockBlocker == RNBlockControl.BLOCK_BLOCKER.SHININGCUBE));
+    }
 }

@@ -825,8 +825,8 @@ public class RNBoardControl : MonoBehaviour
 						if (aliveCount.ContainsKey(convertBlockNum))
 						{
 							aliveCount[convertBlockNum]++;
-							if (remainSpawnCount.ContainsKey(value))
-								remainSpawnCount[value]--;
+							if (remainSpawnCount.ContainsKey(convertBlockNum))
+								remainSpawnCount[convertBlockNum]--;
 						}
 					}
 					
