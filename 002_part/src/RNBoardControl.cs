@@ -4820,7 +4820,7 @@ public class RNBoardControl : MonoBehaviour
 					}
 					else if(inTelePortMap[_x, _y + 1] != 0)
 					{
-						TeleportManager partnerTp = GetPartnerTeleport(false, inTelePortMap[_x, _y]);
+						TeleportManager partnerTp = GetPartnerTeleport(false, inTelePortMap[_x, _y + 1]);
 						
 						_x = partnerTp.x;
 						_y = partnerTp.y;
