@@ -292,11 +292,11 @@ public class RNPlayTests
     public void TheGeneratorMakesA81CellBoardOfTheColoursThatNTapsClear()
     {
         Engine.Reset();
-        byte[] board = RNGenerator.Make(new[] { 0, 2, 4 }, 5, true);
+        byte[] board = RNGenerator.Make(new[] { 0, 2, 4 }, 3, true);
         Assert.Equal(81, board.Length);
         Assert.Equal(0, RNGenerator.lastHoleCnt);
         Assert.Subset(new HashSet<byte> { 1, 3, 5 }, new HashSet<byte>(board));
-        Assert.True(Clears(board, 5));
+        Assert.True(Clears(board, 3));
         Assert.False(Clears(board, 2));
     }
 
