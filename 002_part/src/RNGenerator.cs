@@ -292,8 +292,8 @@ public static class RNGenerator
 	public static int lastHoleCnt = 0;
 
 	/// <summary>
-	/// Picks a color from 1..maxVal that differs from all four neighbours; if none exists, the
-	/// return range also includes 0.
+	/// Picks a color from 1..maxVal that differs from all four neighbours; if none exists, any
+	/// color from 1..maxVal.
 	/// </summary>
 	static byte FindDisconnColor(int x, int y, int maxVal)
     {
@@ -312,7 +312,7 @@ public static class RNGenerator
 			l.Remove(board[(x + 1) * SY + y]);
 
 		if (l.Count == 0)
-			return (byte)UnityEngine.Random.Range(0, maxVal + 1);
+			return (byte)UnityEngine.Random.Range(1, maxVal + 1);
 		else
 			return (byte)l[UnityEngine.Random.Range(0, l.Count)];
 	}
