@@ -292,11 +292,11 @@ public class RNPlayTests
     public void TheGeneratorMakesA81CellBoardOfTheColoursThatNTapsClear()
     {
         Engine.Reset();
-        byte[] board = RNGenerator.Make(new[] { 0, 2, 4 }, 5, true);
+        byte[] board = RNGenerator.Make(new[] { 0, 2, 4 }, 3, true);
         Assert.Equal(81, board.Length);
         Assert.Equal(0, RNGenerator.lastHoleCnt);
         Assert.Subset(new HashSet<byte> { 1, 3, 5 }, new HashSet<byte>(board));
-        Assert.True(Clears(board, 5));
+        Assert.True(Clears(board, 3));
         Assert.False(Clears(board, 2));
     }
 
@@ -363,5 +363,48 @@ public class RNPlayTests
         Engine.RunFrames(10);
         RNBlockCrash glow = BMPool.GetUsingItems<RNBlockCrash>().Select(g => g.GetComponent<RNBlockCrash>()).Single(c => c.blockGlow.activeSelf);
         Assert.True(glow.blockGlowIce.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ALevelWithFiveGoalsPlaysWithTheFirstFourShown()
+    {
+        LevelData level = Level(20, Goal(1, 50), "3 3 3 - - - - - -");
+        level.goal = new[] { Goal(1, 50), Goal(2, 50), Goal(3, 50), Goal(4, 50), Goal(5, 50) };
+        Enter(level);
+        Crush(1, 0);
+        Assert.Equal(19, Board.TouchCnt);
+        Assert.Equal(new[] { "50", "50", "47", "50", "" }, UnityEngine.Object.FindObjectOfType<RNClearMission>().missionCounts.Take(5).Select(t => t.text));
+    }
+
+    static bool IsCheckerboard()
+    {
+        return Board.GetRemainBlocks().Where(b => b.BlockType == RNBlockControl.BLOCK_TYPE.BLOCK).All(b => b.BlockNum == 4 + (b.X + b.Y) % 2);
+    }
+
+    [Fact]
+    public void ALoneItemIsAMoveSoTheBoardIsNotReshuffledEvenWithACagedItemAfterIt()
+    {
+        Enter(Level(20, Goal(1, 50), "- - - - - - - - 3", "23 - - - - - - - 3"));
+        Crush(8, 0);
+        Assert.True(IsCheckerboard());
+
+        LevelData level = Level(20, Goal(1, 50), "- - - - - - - - 3", "23 - - - - 21 - - 3");
+        level.layer.mapData[0] = 1;
+        level.layer.mapData[5 * 9] = 2;
+        Enter(level);
+        Crush(8, 0);
+        Assert.True(IsCheckerboard());
+    }
+
+    [Fact]
+    public void MultiColourBlockersOnTheStartingBoardUseUpTheirSpawnersBudget()
+    {
+        LevelData level = Level(20, Goal(1, 50), "46 - - 3 3 3 - - 47");
+        level.isRegeneration = true;
+        level.blockerSpawnDataArray = new[] { new BlockerSpawnData { blockNum = 46, allowMultiColor = true, maxAlive = 9, spawnCount = 3,
+            minLife = 1, maxLife = 1, spawnLimit = 2, isSpawnColumn = Enumerable.Repeat(true, 9).ToArray() } };
+        Enter(level);
+        Crush(4, 0);
+        Assert.Equal(2, Board.GetRemainBlocks().Count(b => b.BlockBlocker == RNBlockControl.BLOCK_BLOCKER.SHININGCUBE));
     }
 }

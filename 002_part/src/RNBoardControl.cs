@@ -825,8 +825,8 @@ public class RNBoardControl : MonoBehaviour
 						if (aliveCount.ContainsKey(convertBlockNum))
 						{
 							aliveCount[convertBlockNum]++;
-							if (remainSpawnCount.ContainsKey(value))
-								remainSpawnCount[value]--;
+							if (remainSpawnCount.ContainsKey(convertBlockNum))
+								remainSpawnCount[convertBlockNum]--;
 						}
 					}
 					
@@ -4357,6 +4357,7 @@ public class RNBoardControl : MonoBehaviour
 		{
 			if (_blocks[i].BlockType == RNBlockControl.BLOCK_TYPE.ITEM)
 			{
+				shuffle = false;
 				for (int j = 0, count2 = _layeredBlocks.Count; j < count2; j++)
 				{
 					if (_layeredBlocks[j].X == _blocks[i].X && _layeredBlocks[j].Y == _blocks[i].Y)
@@ -4372,6 +4373,8 @@ public class RNBoardControl : MonoBehaviour
 						}
 					}
 				}
+				if (!shuffle)
+					break;
 			}
 			object[] arrList = GetMatchedBlocks(_blocks[i]);
 			CrushBlockSet<RNBlockControl> crushSet = (CrushBlockSet<RNBlockControl>)arrList[0];
@@ -4817,7 +4820,7 @@ public class RNBoardControl : MonoBehaviour
 					}
 					else if(inTelePortMap[_x, _y + 1] != 0)
 					{
-						TeleportManager partnerTp = GetPartnerTeleport(false, inTelePortMap[_x, _y]);
+						TeleportManager partnerTp = GetPartnerTeleport(false, inTelePortMap[_x, _y + 1]);
 						
 						_x = partnerTp.x;
 						_y = partnerTp.y;
