@@ -353,9 +353,9 @@ public static class RNGenerator
 		float len = (float)SXY / (float)numTouch;
 		List<int> ll = new List<int>();
 
+		int ll_limit = (int)(len * 2);
 		// Pairs of lengths sum to ll_limit so each pair averages around the mean. For SXY 81 and
 		// numTouch 10, len is 8.1, and ll_limit is (int)16.2 = 16.
-		int ll_limit = (int)(len * 2);
 		for (var t = 0; t < numTouch / 2; ++t)
 		{
 			int l0 = UnityEngine.Random.Range(UnityEngine.Mathf.Max((int)(len / 2), 2), (int)(len * 1.5f));
