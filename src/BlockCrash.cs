@@ -70,86 +70,86 @@ public class BlockCrash : BMRecycler
     {
         float scale = AccessOption.CELL_SCALE;
 
-        GameObject tmp11;
+        GameObject rocket;
         if (isBig)
         {
-            tmp11 = blockBigRocket;
+            rocket = blockBigRocket;
         }
         else
         {
-            tmp11 = blockRocket;
+            rocket = blockRocket;
         }
 
-        tmp11.SetActive(true);
-        Transform l1 = tmp11.transform.Find("CloudR");
-        Transform l2 = tmp11.transform.Find("CloudL");
-        Transform l3 = tmp11.transform.Find("CloudU");
-        Transform l4 = tmp11.transform.Find("CloudD");
+        rocket.SetActive(true);
+        Transform cloudR = rocket.transform.Find("CloudR");
+        Transform cloudL = rocket.transform.Find("CloudL");
+        Transform cloudU = rocket.transform.Find("CloudU");
+        Transform cloudD = rocket.transform.Find("CloudD");
         // Distances run from the cell to each board edge, taking indices 0..9 in both axes; e.g. x
         // = 2 gives 7 cells to the right and 2 to the left.
-        int dx1 = 9 - p.x;
-        int dx2 = p.x;
-        int dx3 = 9 - p.y;
-        int dx4 = p.y;
+        int distR = 9 - p.x;
+        int distL = p.x;
+        int distU = 9 - p.y;
+        int distD = p.y;
         // Each cloud travels its edge distance plus 7 more cells, so it always ends past the board
-        // edge; z = -1 keeps it in front of the blocks. E.g. dx1 = 7 with scale 1 gives x = 14.
-        Vector3 v1 = new Vector3(((float)dx1 + 7) * scale, 0, -1);
-        Vector3 v2 = new Vector3(-((float)dx2 + 7) * scale, 0, -1);
-        Vector3 v3 = new Vector3(0, ((float)dx3 + 7) * scale, -1);
-        Vector3 v4 = new Vector3(0, -((float)dx4 + 7) * scale, -1);
-        // Tween time grows with travel distance, so every cloud moves at the same speed: (dx + 7)
+        // edge; z = -1 keeps it in front of the blocks. E.g. distR = 7 with scale 1 gives x = 14.
+        Vector3 endR = new Vector3((distR + 7) * scale, 0, -1);
+        Vector3 endL = new Vector3(-(distL + 7) * scale, 0, -1);
+        Vector3 endU = new Vector3(0, (distU + 7) * scale, -1);
+        Vector3 endD = new Vector3(0, -(distD + 7) * scale, -1);
+        // Tween time grows with travel distance, so every cloud moves at the same speed: (dist + 7)
         // cells at dur seconds per cell.
-        float t1 = ((float)dx1 + 7) * dur;
-        float t2 = ((float)dx2 + 7) * dur;
-        float t3 = ((float)dx3 + 7) * dur;
-        float t4 = ((float)dx4 + 7) * dur;
+        float timeR = (distR + 7) * dur;
+        float timeL = (distL + 7) * dur;
+        float timeU = (distU + 7) * dur;
+        float timeD = (distD + 7) * dur;
         // Only a fallback; each branch below overwrites it.
         float dura = 1;
 
         // Clouds are reset to the cell centre because pooled objects come back with the positions
         // left by their last tween.
-        l1.transform.localPosition = Vector3.zero;
-        l2.transform.localPosition = Vector3.zero;
-        l3.transform.localPosition = Vector3.zero;
-        l4.transform.localPosition = Vector3.zero;
+        cloudR.transform.localPosition = Vector3.zero;
+        cloudL.transform.localPosition = Vector3.zero;
+        cloudU.transform.localPosition = Vector3.zero;
+        cloudD.transform.localPosition = Vector3.zero;
         Sequence anim = new Sequence();
         if (type == SHOOTINGSTAR_TYPE.CROSS)
         {
-            int[] rank = new[] { dx1, dx2, dx3, dx4 };
+            int[] rank = new[] { distR, distL, distU, distD };
             // Pool return and callback are timed on the bare edge distance without the extra 7
             // cells. The object can therefore be abandoned while the clouds are still moving
             // toward their end points.
             dura = Mathf.Max(rank) * dur;
-            l1.gameObject.SetActive(true);
-            l2.gameObject.SetActive(true);
-            l3.gameObject.SetActive(true);
-            l4.gameObject.SetActive(true);
-            anim.Insert(0f, HOTween.To(l1, t1, new TweenParms().Prop("localPosition", v1)));
-            anim.Insert(0f, HOTween.To(l2, t2, new TweenParms().Prop("localPosition", v2)));
-            anim.Insert(0f, HOTween.To(l3, t3, new TweenParms().Prop("localPosition", v3)));
-            anim.Insert(0f, HOTween.To(l4, t4, new TweenParms().Prop("localPosition", v4)));
+            cloudR.gameObject.SetActive(true);
+            cloudL.gameObject.SetActive(true);
+            cloudU.gameObject.SetActive(true);
+            cloudD.gameObject.SetActive(true);
+            anim.Insert(0f, HOTween.To(cloudR, timeR, new TweenParms().Prop("localPosition", endR)));
+            anim.Insert(0f, HOTween.To(cloudL, timeL, new TweenParms().Prop("localPosition", endL)));
+            anim.Insert(0f, HOTween.To(cloudU, timeU, new TweenParms().Prop("localPosition", endU)));
+            anim.Insert(0f, HOTween.To(cloudD, timeD, new TweenParms().Prop("localPosition", endD)));
         }
         else if (type == SHOOTINGSTAR_TYPE.ROW)
         {
-            dura = Mathf.Max(dx1 * dur, dx2 * dur);
-            l1.gameObject.SetActive(true);
-            l2.gameObject.SetActive(true);
+            dura = Mathf.Max(distR * dur, distL * dur);
+            cloudR.gameObject.SetActive(true);
+            cloudL.gameObject.SetActive(true);
             // Unused directions are switched off explicitly, since a reused object may still have
             // them active from an earlier cross or column blast.
-            l3.gameObject.SetActive(false);
-            l4.gameObject.SetActive(false);
-            anim.Insert(0f, HOTween.To(l1, t1, new TweenParms().Prop("localPosition", v1)));
-            anim.Insert(0f, HOTween.To(l2, t2, new TweenParms().Prop("localPosition", v2)));
+            cloudU.gameObject.SetActive(false);
+            cloudD.gameObject.SetActive(false);
+            anim.Insert(0f, HOTween.To(cloudR, timeR, new TweenParms().Prop("localPosition", endR)));
+            anim.Insert(0f, HOTween.To(cloudL, timeL, new TweenParms().Prop("localPosition", endL)));
         }
         else
         {
-            dura = Mathf.Max(dx3 * dur, dx4 * dur);
-            l1.gameObject.SetActive(false);
-            l2.gameObject.SetActive(false);
-            l3.gameObject.SetActive(true);
-            l4.gameObject.SetActive(true);
-            anim.Insert(0f, HOTween.To(l3, t3, new TweenParms().Prop("localPosition", v3)));
-            anim.Insert(0f, HOTween.To(l4, t4, new TweenParms().Prop("localPosition", v4)));
+            dura = Mathf.Max(distU * dur, distD * dur);
+            cloudR.gameObject.SetActive(false);
+            cloudL.gameObject.SetActive(false);
+            cloudU.gameObject.SetActive(true);
+            cloudD.gameObject.SetActive(true);
+            anim.Insert(0f, HOTween.To(cloudU, timeU, new TweenParms().Prop("localPosition", endU)));
+            anim.Insert(0f, HOTween.To(cloudD, timeD, new TweenParms().Prop("localPosition", endD)));
         }
 
         anim.Play();
