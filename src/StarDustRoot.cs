@@ -81,9 +81,9 @@ public class StarDustRoot : MonoBehaviour
 
 		// Dividing by the parent's scale makes the final visual scale 0.7 regardless of parent;
 		// with parent scale 2 the local scale is 0.35.
-		float orgScale = 0.7f / parent.transform.localScale.x;
+		float finalScale = 0.7f / parent.transform.localScale.x;
 
-		Holoville.HOTween.Sequence node = new Holoville.HOTween.Sequence(new Holoville.HOTween.SequenceParms().OnComplete( ()=> { 
+		Holoville.HOTween.Sequence flightSeq = new Holoville.HOTween.Sequence(new Holoville.HOTween.SequenceParms().OnComplete( ()=> { 
 			stardustParent.gameObject.SetActive ( false );
 			// The parent goes back to the pool only after the whole flight, so it must not be
 			// reused earlier.
@@ -95,35 +95,35 @@ public class StarDustRoot : MonoBehaviour
 
 		Holoville.HOTween.TweenParms tParms = new Holoville.HOTween.TweenParms()
 			.Prop( "position", handlePos ).Ease( Holoville.HOTween.EaseType.EaseOutSine );
-		node.Insert (0f, Holoville.HOTween.HOTween.To( stardustParent.transform, 0.4f, tParms ));
+		flightSeq.Insert (0f, Holoville.HOTween.HOTween.To( stardustParent.transform, 0.4f, tParms ));
 
 		tParms = new Holoville.HOTween.TweenParms()
 			.Prop( "position", targetPos).Ease( Holoville.HOTween.EaseType.EaseInOutQuad );
-		node.Insert (0.4f, Holoville.HOTween.HOTween.To( stardustParent.transform, 0.4f, tParms));
+		flightSeq.Insert (0.4f, Holoville.HOTween.HOTween.To( stardustParent.transform, 0.4f, tParms));
 
 		tParms = new Holoville.HOTween.TweenParms()
-			.Prop( "localScale", Vector3.one * orgScale );
-		node.Insert (0.6f, Holoville.HOTween.HOTween.To( stardustParent.transform, 0.2f, tParms ));
+			.Prop( "localScale", Vector3.one * finalScale );
+		flightSeq.Insert (0.6f, Holoville.HOTween.HOTween.To( stardustParent.transform, 0.2f, tParms ));
 
 		tParms = new Holoville.HOTween.TweenParms()
 			.Prop( "localScale", Vector3.one * 0.875f ).OnStart( ()=> {
 				stardustParent.spriteName = "ani_stardust_" + strColor + "0";
 			} );
 		// Brief 0.875 pop at 0.8s, where the sprite switches to frame 0, then settles back to
-		// orgScale with particles and sound.
-		node.Insert (0.8f, Holoville.HOTween.HOTween.To( stardustParent.transform, 0.1f, tParms ));
+		// finalScale with particles and sound.
+		flightSeq.Insert (0.8f, Holoville.HOTween.HOTween.To( stardustParent.transform, 0.1f, tParms ));
 
 		tParms = new Holoville.HOTween.TweenParms()
-			.Prop( "localScale", Vector3.one * orgScale ).OnStart( ()=> {
+			.Prop( "localScale", Vector3.one * finalScale ).OnStart( ()=> {
 				particle.gameObject.SetActive ( true );
 				BMSoundHelper.Play ( "move_target_collect" );
 			});
-		node.Insert (0.9f, Holoville.HOTween.HOTween.To( stardustParent.transform, 0.2f, tParms ));
+		flightSeq.Insert (0.9f, Holoville.HOTween.HOTween.To( stardustParent.transform, 0.2f, tParms ));
 
-		node.Insert (0f, stardustParent.gameObject.Round ( 1, 0.8f ));
+		flightSeq.Insert (0f, stardustParent.gameObject.Round ( 1, 0.8f ));
 
-		node.AppendInterval ( 0.3f );
-		node.Play ();
+		flightSeq.AppendInterval ( 0.3f );
+		flightSeq.Play ();
 
 	}
 
