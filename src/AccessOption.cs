@@ -34,10 +34,10 @@ public static class AccessOption
         // Converts banner pixels to world units by its share of the camera's pixel height.
         _bannerHeight = _bannerHeight / cam.pixelHeight * screenHeight;
 
-        float MaxCell = (screenHeight - _bannerHeight - TOP_MARGIN) / 10f;
-        float MaxHeight = screenWidth / 10f;
-        if (MaxHeight > MaxCell) _CELL_SCALE = MaxCell;
-        else _CELL_SCALE = MaxHeight;
+        float MaxCellByHeight = (screenHeight - _bannerHeight - TOP_MARGIN) / 10f;
+        float MaxCellByWidth = screenWidth / 10f;
+        if (MaxCellByWidth > MaxCellByHeight) _CELL_SCALE = MaxCellByHeight;
+        else _CELL_SCALE = MaxCellByWidth;
       }
       
       return _CELL_SCALE;
