@@ -502,8 +502,7 @@ public class BlockControl : BMRecycler
 		}
 		else if ( BlockType == BLOCK_TYPE.BLOCKER )
 		{
-			BLOCK_BLOCKER e = blockBlocker;
-			sprite = e.ToString();
+			sprite = blockBlocker.ToString();
 			stateSprite.gameObject.SetActive(false);
 			if (blockBlocker == BLOCK_BLOCKER.MOVEBOMB)
 			{

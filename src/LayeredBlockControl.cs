@@ -123,8 +123,7 @@ public class LayeredBlockControl : BMRecycler
 
 	public void SetSprite()
 	{
-		string strBlockType = BlockType.ToString();
-		image.spriteName = strBlockType.ToLower();
+		image.spriteName = BlockType.ToString().ToLower();
 	}
 	
 	/// <summary>
