@@ -56,9 +56,9 @@ public class AlertPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 	/// </summary>
 	public void OnLeavePopup()
 	{
-		tk2dSlicedSprite noSlicedSprite = confirm.transform.Find("Background").GetComponent<tk2dSlicedSprite>();
-		if (noSlicedSprite != null)
-			noSlicedSprite.spriteName = "btn_main";
+		tk2dSlicedSprite confirmSlicedSprite = confirm.transform.Find("Background").GetComponent<tk2dSlicedSprite>();
+		if (confirmSlicedSprite != null)
+			confirmSlicedSprite.spriteName = "btn_main";
 	}
 
 	#endregion
