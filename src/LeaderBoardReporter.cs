@@ -55,8 +55,8 @@ public class LeaderBoardReporter
 	    for(int i=1; i<bestStageIds.Length; i++)
 	    {
 		    string id = "com.privelio.popstarice.leaderboard."+ bestStageIds[i];
-	        int score_ = DataContainer<Data.Root>.Data.episodePackage[i].record.bestStage;
-	        PriveLio.SocialInfoReporter.ReportScore(score_, id, null);
+	        int bestStage = DataContainer<Data.Root>.Data.episodePackage[i].record.bestStage;
+	        PriveLio.SocialInfoReporter.ReportScore(bestStage, id, null);
 	    }
 
 	}
