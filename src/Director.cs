@@ -282,9 +282,7 @@ public class Director : MonoBehaviour {
       foreach (var group in DataContainer<Data.Root>.Data.groupData) {
         // Walks each group's episodes from last to first. The last open one opens the group and
         // every earlier episode in it, then stops.
-        int i = group.episodeIndex.Length;
-
-        for (int j = i - 1; j >= 0; j--) {
+        for (int j = group.episodeIndex.Length - 1; j >= 0; j--) {
           episodePackage = DataContainer<Data.Root>.Data.episodePackage[group.episodeIndex[j]];
           if (episodePackage.record.isOpen) {
             // unlock by me
@@ -342,12 +340,12 @@ public class Director : MonoBehaviour {
       saveData.bestLevel_Classic = -1;
       
       if (DataContainer<Data.Root>.Data.levelData[0].record.isClear) {
-        int ctr = 1;
+        int level = 1;
 
-        for (; ctr < DataContainer<Data.Root>.Data.levelData.Length && DataContainer<Data.Root>.Data.levelData[ctr].record.isClear; ctr++) {
+        for (; level < DataContainer<Data.Root>.Data.levelData.Length && DataContainer<Data.Root>.Data.levelData[level].record.isClear; level++) {
         }
         
-        saveData.bestLevel_Classic = ctr - 1;
+        saveData.bestLevel_Classic = level - 1;
       }
       
       DataContainer<Data.Root>.Data.gameData.SaveContext();
@@ -360,21 +358,21 @@ public class Director : MonoBehaviour {
   /// </summary>
   public static void UnlockEpisodeFromMe(Data.EpisodePackage episodePackage) {
     int episodeLength = DataContainer<Data.Root>.Data.episodePackage.Length;
-    Data.EpisodePackage tmpPackage = null;
+    Data.EpisodePackage otherPackage = null;
 
     for (int j = 1; j < episodeLength; j++) {
-      tmpPackage = DataContainer<Data.Root>.Data.episodePackage[j];
-      if (tmpPackage.record.isEntered) {
+      otherPackage = DataContainer<Data.Root>.Data.episodePackage[j];
+      if (otherPackage.record.isEntered) {
         continue;
       }
 
-      if (tmpPackage.episodeNumForUnlock != episodePackage.num) {
+      if (otherPackage.episodeNumForUnlock != episodePackage.num) {
         continue;
       }
 
-      if (tmpPackage.clearStageForUnlock <= episodePackage.record.bestStage + 1) {
-        tmpPackage.record.isOpen = true;
-        tmpPackage.SaveContext();
+      if (otherPackage.clearStageForUnlock <= episodePackage.record.bestStage + 1) {
+        otherPackage.record.isOpen = true;
+        otherPackage.SaveContext();
       }
     }
   }
