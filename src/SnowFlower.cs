@@ -13,21 +13,21 @@ public class SnowFlower : BMRecycler
     IEnumerator Run()
     {
         tk2dSprite sprite = GetComponent<tk2dSprite>();
-        Color c1 = new Color(1, 1, 1, 1);
-        Color c2 = new Color(1, 1, 1, 0);
+        Color shown = new Color(1, 1, 1, 1);
+        Color hidden = new Color(1, 1, 1, 0);
 
-        TweenParms tp1 = new TweenParms().Prop("color", c1).Ease(EaseType.Linear);
-        TweenParms tp2 = new TweenParms().Prop("localScale", Vector3.one * 1.3f).Ease(EaseType.EaseInQuart);
+        TweenParms fadeParms = new TweenParms().Prop("color", shown).Ease(EaseType.Linear);
+        TweenParms growParms = new TweenParms().Prop("localScale", Vector3.one * 1.3f).Ease(EaseType.EaseInQuart);
 
         Sequence seq = new Sequence();
 
-        seq.Insert(0, HOTween.To(transform, 0.7f, tp2));
+        seq.Insert(0, HOTween.To(transform, 0.7f, growParms));
 
-        seq.Insert(0, HOTween.To(sprite, 0.7f, tp1));
+        seq.Insert(0, HOTween.To(sprite, 0.7f, fadeParms));
 
-        tp1 = new TweenParms().Prop("color", c2).Ease(EaseType.EaseOutCubic);
+        fadeParms = new TweenParms().Prop("color", hidden).Ease(EaseType.EaseOutCubic);
 
-        seq.Insert(0.7f, HOTween.To(sprite, 1f, tp1));
+        seq.Insert(0.7f, HOTween.To(sprite, 1f, fadeParms));
 
         seq.Play();
 
