@@ -52,16 +52,16 @@ public class tk2dUIColorUpDownActive : MonoBehaviour {
 		if (target == null)
 			target = gameObject;
 		
-		tk2dBaseSprite[] Children = target.GetComponents<tk2dBaseSprite>();
+		tk2dBaseSprite[] sprites = target.GetComponents<tk2dBaseSprite>();
 		
-		foreach (tk2dBaseSprite child in Children) {
+		foreach (tk2dBaseSprite sprite in sprites) {
 			Tk2dColorSprite colorSprite = new Tk2dColorSprite();
-			colorSprite.tk2dSprite = child;
+			colorSprite.tk2dSprite = sprite;
 			// The target's own sprite returns to UpColor rather than the colour it had at Start.
 			if (colorSprite.tk2dSprite.gameObject == target.gameObject)
 				colorSprite.upColor = UpColor;
 			else
-				colorSprite.upColor = child.color;
+				colorSprite.upColor = sprite.color;
 			tk2dSprites.Add(colorSprite);
 		}
 	}
@@ -94,10 +94,10 @@ public class tk2dUIColorUpDownActive : MonoBehaviour {
 			HOTween.Kill(sprite.tk2dSprite);
 			
 			// Setting Colors for each children of the target button
-			Color tempColor = downColor * sprite.upColor; // Color.blend is just multiplying each values in color
+			Color pressedColor = downColor * sprite.upColor; // Color.blend is just multiplying each values in color
 			if (sprite.tk2dSprite.gameObject == target.gameObject)
-				tempColor = downColor;
-			HOTween.To(sprite.tk2dSprite, tweenDuration, "color", tempColor);
+				pressedColor = downColor;
+			HOTween.To(sprite.tk2dSprite, tweenDuration, "color", pressedColor);
 		}
 	}
 	
