@@ -150,11 +150,11 @@ public class RNClearMission : MonoBehaviour {
         starGaugeRatio = STAR_GAUGE_WIDTH / (starCondition[2] * 1.2f);
 
         // StarCore 의 Position 을 재설정
-        Vector3 _v3;
+        Vector3 _starPos;
         for (int i = 0; i < 3; i++) {
-            _v3 = starPositions[i].localPosition;
-            _v3.x = starCondition[i] * starGaugeRatio;
-            starPositions[i].localPosition = _v3;
+            _starPos = starPositions[i].localPosition;
+            _starPos.x = starCondition[i] * starGaugeRatio;
+            starPositions[i].localPosition = _starPos;
 
             // Gauge 가 증가할 때마다 StarCore 의 Active 를 확인하면서 변경하는데.. 활성화된 StarCore 도 있을 수 있으니 꺼두고 하는게 안전
             starCores[i].SetActive(false);
@@ -162,11 +162,11 @@ public class RNClearMission : MonoBehaviour {
 
         // StarGauge 의 폭을 배경의 StarGauge 가 질적 테두리에 붙도록 재설정 (약간 밀 때까지 하려했으나, 점수가 0 일대 짧은 Gauge가 걸리는 문제로 폐기)
         starGaugeRatio = STAR_GAUGE_DIMENSIONS_X / (starCondition[2] * 1.2f);
-		Vector2 _v2 = starGauge.dimensions;
+		Vector2 _gaugeSize = starGauge.dimensions;
 		// 21 is the starting bar width; UpdateStarUI leaves the bar unchanged until score maps
 		// above it.
-		_v2.x = 21.0f;
-		starGauge.dimensions = _v2;
+		_gaugeSize.x = 21.0f;
+		starGauge.dimensions = _gaugeSize;
         isStarGaugeFull = false;
     }
 
@@ -432,22 +432,22 @@ public class RNClearMission : MonoBehaviour {
         // 1.2f : starCond(목표점수) 보다 120% (1.2f : 20%) 만큼 starGauge 가 차도록. 즉, 기본 starGauge.dimensions.x 이 21f 를 가정으로 설정함.
         // 기준 정보 :  StarGaugeBG size = (218,17) dimensions.x = 21f
 
-        Vector2 _v2 = starGauge.dimensions;
+        Vector2 _gaugeSize = starGauge.dimensions;
         // For example, threeStar 1000 gives 164/1200; a score of 600 makes the width about 82.
-        _v2.x = score * starGaugeRatio;
+        _gaugeSize.x = score * starGaugeRatio;
 
         // 1.2f 만큼 더 차지 하도록 했으나.. 더 이상 차지 않도록 방지 처리 + Bar가 최대값을 넘어 ScissorCamera 을 넘어 표시되는 문제도 해결.
-        if (_v2.x > 21f) {
+        if (_gaugeSize.x > 21f) {
 
             // BG 와 solid 를 맞추기 위해 x를 수정 해줘야 할 때..
-            if (_v2.x >= STAR_GAUGE_DIMENSIONS_X) {
+            if (_gaugeSize.x >= STAR_GAUGE_DIMENSIONS_X) {
                 // reach star gauge bg's edge line.
                 isStarGaugeFull = true;
-                _v2.x = STAR_GAUGE_DIMENSIONS_X;
+                _gaugeSize.x = STAR_GAUGE_DIMENSIONS_X;
             }
 
             // 갱신
-            starGauge.dimensions = _v2;
+            starGauge.dimensions = _gaugeSize;
         }
     }
 
@@ -485,15 +485,15 @@ public class RNClearMission : MonoBehaviour {
     /// </summary>
     public int GetTotalRemainCount() {
         int _num = clearConditions.Count;
-        int _val = 0;
+        int _total = 0;
         for (int i = 0; i < _num; ++i) {
             if (missionCheck[i].gameObject.activeSelf) {
                 continue;
             }
-            _val += clearConditions[i].GetRemainCount(clearInfo);
+            _total += clearConditions[i].GetRemainCount(clearInfo);
         }
 
-        return _val;
+        return _total;
     }
 
     public void SetMoveCount(int remainCount) {
