@@ -178,7 +178,7 @@ public class RNStageSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 		
 		if(i > 12)
 		{
-			pos.y += (int)(i/4) * 3.5f - 7;	
+			pos.y += (i/4) * 3.5f - 7;	
 		}
 		contents.transform.localPosition = pos;
 	}
@@ -186,8 +186,7 @@ public class RNStageSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     private void CalculateContentLength(int row)
     {
         // Adds one extra row to cover the coming-soon marker; e.g. 3 rows give length 14.
-        float value = (row + 1) * 3.5f;
-        scrollArea.ContentLength = value;
+        scrollArea.ContentLength = (row + 1) * 3.5f;
     } // CalculateContentLength
 
 	
@@ -225,16 +224,16 @@ public class RNStageSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     {
         object[] _result = (object[]) result;
 
-        string val = (string)_result[ 0 ];
-        if (val == "Close")
+        string button = (string)_result[ 0 ];
+        if (button == "Close")
         {
             isChangeScene = false;
         }
-        else if (val == "Play")
+        else if (button == "Play")
         {
             // Reorders the popup result for the play scene, moving element 4 directly after the
             // play condition.
-            object item = new object[]
+            object playParam = new object[]
             {
                 RNPlaySceneHandler.PLAY_CONDITION.NEW,
                 _result[ 4 ],
@@ -243,7 +242,7 @@ public class RNStageSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                 _result[ 3 ]
             };
 
-            Scene.ChangeTo("RNPlayScene", item );
+            Scene.ChangeTo("RNPlayScene", playParam );
         }
         else
             return;
