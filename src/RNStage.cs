@@ -161,8 +161,7 @@ public class RNStage : BMRecycler
 
     private void OnClickStage()
     {
-        object param = levelData;
-        Scene.SendMessage<RNStageSceneHandler>("OnClickStage", param, SendMessageOptions.RequireReceiver);
+        Scene.SendMessage<RNStageSceneHandler>("OnClickStage", levelData, SendMessageOptions.RequireReceiver);
     }
 
     private void SetItemSprite(tk2dSprite _sprite, string spriteName)
