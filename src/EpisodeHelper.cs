@@ -348,27 +348,27 @@ public static class EpisodeHelper
 		// is a touch count and the next entry is how many slots get it. Example: {6,5,10,10,...}
 		// puts 6 in 5 random slots and 10 in 10 more. Slots not covered by the counts stay 0.
 		if (!generatorQueues.ContainsKey(episodeNum)) {
-			int[] q = new int[100];
-			int[] rate = GetGeneratorRule (episodePackage);
+			int[] queue = new int[100];
+			int[] rule = GetGeneratorRule (episodePackage);
 			
 			// Create Queue in First Time (100 banated blocks)
-			for(int i = 0; i < rate.Length; i+=2) {
-				int gv = rate[i];
-				int gc = rate[i+1];
+			for(int i = 0; i < rule.Length; i+=2) {
+				int touchCount = rule[i];
+				int slotCount = rule[i+1];
 				
 				// Retries random slots until an empty one is found. The counts in one rule must
 				// sum to at most 100, or this never ends.
-				while(gc > 0) {
-					int fi = UnityEngine.Random.Range(0, 100);			
+				while(slotCount > 0) {
+					int slot = UnityEngine.Random.Range(0, 100);			
 					
-					if (q[fi] == 0) {
-						gc--;
-						q[fi] = gv;
+					if (queue[slot] == 0) {
+						slotCount--;
+						queue[slot] = touchCount;
 					}
 				}
 			}
 
-			generatorQueues.Add(episodeNum, q);
+			generatorQueues.Add(episodeNum, queue);
 			generatorQueueIdxs.Add(episodeNum, -1);
 		}
 		
@@ -456,16 +456,16 @@ public static class EpisodeHelper
 			// Only the last column (index 9, 19, ..., 99) of the 10x10 board is changed. Cells
 			// already above 10 are skipped, so the loop needs enough cells at 10 or below in that
 			// column.
-			int fi = UnityEngine.Random.Range (0, 10) * 10 + 9;
+			int cell = UnityEngine.Random.Range (0, 10) * 10 + 9;
 			
-			if (blocks[fi] > 10) {
+			if (blocks[cell] > 10) {
 				continue;
 			}
 
 			changeCount--;
 			// Adding 10 moves a color value into the bonus-block range that the check above skips.
 			// changeCount is decremented first, so useColors is consumed from the end.
-			blocks[fi] = (byte)(useColors[changeCount] + 10);
+			blocks[cell] = (byte)(useColors[changeCount] + 10);
 		}
 
 		return blocks;
@@ -511,8 +511,8 @@ public static class EpisodeHelper
 			int prevMoveCountIndex = episodePackage.record.prevMoveCountIndex;
 			int prevBlockerCountIndex = episodePackage.record.prevBlockerCountIndex;
 
-			int mv = fullmoonTableKeys[prevMoveCountIndex];
-			int count = fullmoonCountTable [mv][prevBlockerCountIndex];
+			int moveCount = fullmoonTableKeys[prevMoveCountIndex];
+			int count = fullmoonCountTable [moveCount][prevBlockerCountIndex];
 			goalBlockers.Add((int)BLOCK_CODE.BLOCK_BLOCKER_REGENERATOR_HALFMOON, count);
 			goalBlockers.Add((int)BLOCK_CODE.BLOCK_BLOCKER_STAR, blockerCount);
 
@@ -1381,27 +1381,27 @@ public static class EpisodeHelper
 		int prevMoveCountIndex = episodePackage.record.prevMoveCountIndex;
 		int prevBlockerCountIndex = episodePackage.record.prevBlockerCountIndex;
 
-		int[] moveCountIndexes = GetMapTableIndex (episodePackage, stageNum, prevMoveCountIndex, prevBlockerCountIndex);
-		int moveCountIndex = moveCountIndexes [0];
-		int blockerCountIndex = moveCountIndexes [1];
+		int[] mapTableIndex = GetMapTableIndex (episodePackage, stageNum, prevMoveCountIndex, prevBlockerCountIndex);
+		int moveCountIndex = mapTableIndex [0];
+		int blockerCountIndex = mapTableIndex [1];
 
 		int[] mapInfo = GetMapTableInfo (episodePackage, moveCountIndex, blockerCountIndex);
 
-		int dmlTable = mapInfo[1];
+		int blockerCount = mapInfo[1];
 		int mapNum = -1;
 
 		if (episodePackage.isClearBlockerGame) {
 			if (episodePackage.blockerMapData != null) {
 				InitMap (episodePackage, "blocker");
-				mapNum = UnityEngine.Random.Range(0, blocksMapDatas[episodePackage.num][dmlTable].Count);
+				mapNum = UnityEngine.Random.Range(0, blocksMapDatas[episodePackage.num][blockerCount].Count);
 			}
 		} else if (episodePackage.isClearLayeredBlockGame) {
 			InitMap (episodePackage, "layer");
-			mapNum = UnityEngine.Random.Range(0, layerMapDatas[episodePackage.num][dmlTable].Count);
+			mapNum = UnityEngine.Random.Range(0, layerMapDatas[episodePackage.num][blockerCount].Count);
 		} else {
 			if (episodePackage.blockerMapData != null) {
 				InitMap (episodePackage, "blocker");
-				mapNum = UnityEngine.Random.Range(0, blocksMapDatas[episodePackage.num][dmlTable].Count);
+				mapNum = UnityEngine.Random.Range(0, blocksMapDatas[episodePackage.num][blockerCount].Count);
 			}
 		}
 
@@ -1423,7 +1423,7 @@ public static class EpisodeHelper
 	static void InitMap(EpisodePackage episodePackage, string type) {
 		Debugger.Assert (episodePackage != null, "EpisodeHelper.InitMap : episodePackage is null");
 
-		Dictionary<int, List<MapData>> stage = new Dictionary<int, List<MapData>>();
+		Dictionary<int, List<MapData>> mapsByDifficulty = new Dictionary<int, List<MapData>>();
 		Dictionary<int, Dictionary<int, List<MapData>>> target;
 		BlockerMapData[] maps = null;
 		
@@ -1440,16 +1440,16 @@ public static class EpisodeHelper
 		
 		if (target.Count == 0 || !target.ContainsKey(episodePackage.num)) {
 			for(int i = 0, cnt = maps.Length; i < cnt; i++) {
-				List<MapData> difficultys = new List<MapData>();
+				List<MapData> difficultyMaps = new List<MapData>();
 				
 				for (int j = 0, jCnt = maps[i].mapDatas.Length; j < jCnt; j++) {
-					difficultys.Add(maps[i].mapDatas[j]);
+					difficultyMaps.Add(maps[i].mapDatas[j]);
 				}
 				
-				stage.Add(maps[i].difficulty, difficultys);
+				mapsByDifficulty.Add(maps[i].difficulty, difficultyMaps);
 			}
 			
-			target.Add(episodePackage.num, stage);
+			target.Add(episodePackage.num, mapsByDifficulty);
 		}
 	}
 	
@@ -1467,7 +1467,7 @@ public static class EpisodeHelper
 		int[] mapInfo = GetMapTableInfo(episodePackage, prevMoveCountIndex, prevBlockerCountIndex);
 		
 		int moveCount = mapInfo[0];
-		int dmlTable = mapInfo[1];
+		int blockerCount = mapInfo[1];
 		
 		object[] result = new object[4];
 		result[3] = -1;
@@ -1475,30 +1475,30 @@ public static class EpisodeHelper
 		if (episodePackage.blockerMapData == null) {
 			result[0] = blocks;
 			result[1] = moveCount;
-			result[2] = dmlTable;
+			result[2] = blockerCount;
 		} else {
 			InitMap(episodePackage, "blocker");
 			
 			int mapNum = episodePackage.record.mapNum;
 
-			// Even shiningcube stages keep the given board and scatter dmlTable hard blockers over
+			// Even shiningcube stages keep the given board and scatter blockerCount hard blockers over
 			// plain-color cells (1..5). The board needs at least that many such cells, or the loop
 			// never ends.
 			if (episodePackage.name == "shiningcube" && (stageNum % 2 == 0)) {
-				int cnt = dmlTable;
+				int cnt = blockerCount;
 				while (cnt > 0) {
-					int fi = UnityEngine.Random.Range(0, 100);
+					int cell = UnityEngine.Random.Range(0, 100);
 					
 					// skip empty
-					if (0 < blocks[fi] && blocks[fi] <= 5) {
+					if (0 < blocks[cell] && blocks[cell] <= 5) {
 						cnt --;
-						blocks[fi] = (byte)UnityEngine.Random.Range(45, 50);
+						blocks[cell] = (byte)UnityEngine.Random.Range(45, 50);
 					} else {
 						continue;
 					}
 				}
 			} else {
-				byte[] rawBlocks = blocksMapDatas[episodePackage.num][dmlTable][mapNum].mapData;
+				byte[] rawBlocks = blocksMapDatas[episodePackage.num][blockerCount][mapNum].mapData;
 				
 				int iceCreamColor = 0;
 
@@ -1508,16 +1508,16 @@ public static class EpisodeHelper
 				}
 				
 				for(int i = 0; i < 100; i++) {
-					int bi = System.Convert.ToInt32(rawBlocks[i]);
+					int blockValue = System.Convert.ToInt32(rawBlocks[i]);
 
 					// skip empty
-					if (bi == 0) {
+					if (blockValue == 0) {
 						continue;
 					}
 					
 					// Values above 30 in a layout are ice-cream cells, replaced by the one color
 					// drawn for this stage (31 or 32).
-					if (bi > 30) {
+					if (blockValue > 30) {
 						// random ice-cream replace
 						blocks[i] = iceCreamColor == 0 ? rawBlocks[i] : (byte)iceCreamColor;
 						
@@ -1534,15 +1534,15 @@ public static class EpisodeHelper
 					int halfmoonGoal = (int)(moveCount * 0.1f);
 
 					while(regenable > 0 || halfmoonGoal > 0) {
-						int fi = UnityEngine.Random.Range(0, 100);
+						int cell = UnityEngine.Random.Range(0, 100);
 						
 						// skip empty
-						if (0 < blocks[fi] && blocks[fi] <= 5) {
+						if (0 < blocks[cell] && blocks[cell] <= 5) {
 							if (regenable > 0) {
-								blocks[fi] = (byte)BLOCK_CODE.BLOCK_BLOCKER_REGENERATOR_FULLMOON;
+								blocks[cell] = (byte)BLOCK_CODE.BLOCK_BLOCKER_REGENERATOR_FULLMOON;
 								regenable --;
 							} else {
-								blocks[fi] = (byte)BLOCK_CODE.BLOCK_BLOCKER_REGENERATOR_HALFMOON;
+								blocks[cell] = (byte)BLOCK_CODE.BLOCK_BLOCKER_REGENERATOR_HALFMOON;
 								halfmoonGoal --;
 							}
 						} else {
@@ -1550,14 +1550,14 @@ public static class EpisodeHelper
 						}
 					}					
 				} else if (episodePackage.name == "frozenstar") {
-					int cnt = dmlTable;
+					int cnt = blockerCount;
 					while (cnt > 0) {
-						int fi = UnityEngine.Random.Range(0, 100);
+						int cell = UnityEngine.Random.Range(0, 100);
 						
 						// skip empty
-						if (0 < blocks[fi] && blocks[fi] <= 5) {
+						if (0 < blocks[cell] && blocks[cell] <= 5) {
 							cnt --;
-							blocks[fi] = (byte)UnityEngine.Random.Range(45, 50);
+							blocks[cell] = (byte)UnityEngine.Random.Range(45, 50);
 						} else {
 							continue;
 						}
@@ -1571,9 +1571,9 @@ public static class EpisodeHelper
 			// For these two episodes the goal count is the table value itself, matching the hard
 			// blockers scattered above, rather than the layout's stored count.
 			if (episodePackage.name == "shiningcube" || episodePackage.name == "frozenstar") {
-				result[2] = dmlTable;
+				result[2] = blockerCount;
 			} else {
-				result[2] = blocksMapDatas[episodePackage.num][dmlTable][mapNum].blockerCount;
+				result[2] = blocksMapDatas[episodePackage.num][blockerCount][mapNum].blockerCount;
 			}
 		}
 		
@@ -1596,25 +1596,25 @@ public static class EpisodeHelper
 		int[] mapInfo = GetMapTableInfo(episodePackage, prevMoveCountIndex, prevBlockerCountIndex);
 		
 		int moveCount = mapInfo[0];
-		int dmlTable = mapInfo[1];
+		int blockerCount = mapInfo[1];
 
 		int mapNum = episodePackage.record.mapNum;
 
 		if (episodePackage.name == "shiningcube" && (stageNum % 2 == 0)) {
-			int cnt = dmlTable;
+			int cnt = blockerCount;
 			while (cnt > 0) {
-				int fi = UnityEngine.Random.Range(0, 100);
+				int cell = UnityEngine.Random.Range(0, 100);
 				
 				// skip empty
-				if (0 < blocks[fi] && blocks[fi] <= 5) {
+				if (0 < blocks[cell] && blocks[cell] <= 5) {
 					cnt --;
-					blocks[fi] = (byte)UnityEngine.Random.Range(45, 50);
+					blocks[cell] = (byte)UnityEngine.Random.Range(45, 50);
 				} else {
 					continue;
 				}
 			}
 		} else {
-			byte[] rawBlocks = blocksMapDatas[episodePackage.num][dmlTable][mapNum].mapData;
+			byte[] rawBlocks = blocksMapDatas[episodePackage.num][blockerCount][mapNum].mapData;
 			
 			int iceCreamColor = 0;
 
@@ -1625,14 +1625,14 @@ public static class EpisodeHelper
 			}
 			
 			for(int i = 0; i < 100; i++) {
-				int bi = System.Convert.ToInt32(rawBlocks[i]);
+				int blockValue = System.Convert.ToInt32(rawBlocks[i]);
 
 				// skip empty
-				if (bi == 0) {
+				if (blockValue == 0) {
 					continue;
 				}
 				
-				if (bi > 30) {
+				if (blockValue > 30) {
 					// random ice-cream replace
 					blocks[i] = iceCreamColor == 0 ? rawBlocks[i] : (byte)iceCreamColor;
 					
@@ -1647,15 +1647,15 @@ public static class EpisodeHelper
 				int halfmoonGoal = (int)(moveCount * 0.1f);
 
 				while(regenable > 0 || halfmoonGoal > 0) {
-					int fi = UnityEngine.Random.Range(0, 100);
+					int cell = UnityEngine.Random.Range(0, 100);
 					
 					// skip empty
-					if (0 < blocks[fi] && blocks[fi] <= 5) {
+					if (0 < blocks[cell] && blocks[cell] <= 5) {
 						if (regenable > 0) {
-							blocks[fi] = (byte)BLOCK_CODE.BLOCK_BLOCKER_REGENERATOR_FULLMOON;
+							blocks[cell] = (byte)BLOCK_CODE.BLOCK_BLOCKER_REGENERATOR_FULLMOON;
 							regenable --;
 						} else {
-							blocks[fi] = (byte)BLOCK_CODE.BLOCK_BLOCKER_REGENERATOR_HALFMOON;
+							blocks[cell] = (byte)BLOCK_CODE.BLOCK_BLOCKER_REGENERATOR_HALFMOON;
 							halfmoonGoal --;
 						}
 					} else {
@@ -1663,14 +1663,14 @@ public static class EpisodeHelper
 					}
 				}					
 			} else if (episodePackage.name == "frozenstar") {
-				int cnt = dmlTable;
+				int cnt = blockerCount;
 				while (cnt > 0) {
-					int fi = UnityEngine.Random.Range(0, 100);
+					int cell = UnityEngine.Random.Range(0, 100);
 					
 					// skip empty
-					if (0 < blocks[fi] && blocks[fi] <= 5) {
+					if (0 < blocks[cell] && blocks[cell] <= 5) {
 						cnt --;
-						blocks[fi] = (byte)UnityEngine.Random.Range(45, 50);
+						blocks[cell] = (byte)UnityEngine.Random.Range(45, 50);
 					} else {
 						continue;
 					}
@@ -1695,14 +1695,14 @@ public static class EpisodeHelper
 			int[] mapInfo = GetMapTableInfo(episodePackage, prevMoveCountIndex, prevBlockerCountIndex);
 			
 			int moveCount = mapInfo[0];
-			int dmlTable = mapInfo[1];
+			int blockerCount = mapInfo[1];
 			
 			int mapNum = episodePackage.record.mapNum;
 			
 			object[] result = new object[3];
-			result[0] = layerMapDatas[episodePackage.num][dmlTable][mapNum].mapData;
+			result[0] = layerMapDatas[episodePackage.num][blockerCount][mapNum].mapData;
 			result[1] = moveCount;
-			result[2] = layerMapDatas[episodePackage.num][dmlTable][mapNum].blockerCount;
+			result[2] = layerMapDatas[episodePackage.num][blockerCount][mapNum].blockerCount;
 			
 			return result;
 		}
@@ -1723,11 +1723,11 @@ public static class EpisodeHelper
 
 		int[] mapInfo = GetMapTableInfo(episodePackage, prevMoveCountIndex, prevBlockerCountIndex);
 
-		int dmlTable = mapInfo[1];
+		int blockerCount = mapInfo[1];
 		
 		int mapNum = episodePackage.record.mapNum;
 
-		return layerMapDatas[episodePackage.num][dmlTable][mapNum].mapData;
+		return layerMapDatas[episodePackage.num][blockerCount][mapNum].mapData;
 	}
 	
 	/// <summary>
@@ -1749,11 +1749,11 @@ public static class EpisodeHelper
 			
 			int[] mapInfo = GetMapTableInfo(episodePackage, prevMoveCountIndex, prevBlockerCountIndex);
 			
-			int dmlTable = mapInfo[1];
+			int blockerCount = mapInfo[1];
 			
 			int mapNum = episodePackage.record.mapNum;
 
-			rawBlockerLifes = blockerLifeMapDatas[episodePackage.num][dmlTable][mapNum].mapData;
+			rawBlockerLifes = blockerLifeMapDatas[episodePackage.num][blockerCount][mapNum].mapData;
 		}
 
 		if (episodePackage.isGenerateBomb) {
@@ -1787,30 +1787,30 @@ public static class EpisodeHelper
 				
 			} else {
 				object[] bombRate = GetBombRate (episodePackage.name, stageNum);
-				float bombRate1 = (float)bombRate [0];
-				float bombRate2 = (float)bombRate [1];
+				float bombCountRate = (float)bombRate [0];
+				float fuseRate = (float)bombRate [1];
 
 				// Bomb count and base fuse scale with the touch limit. Example: 20 touches at
 				// movebomb stage 1 gives 6 bombs with a base fuse of 16.
-				int totalBomb = (int)(touchLimit * bombRate1);
-				int bombPerTakes = (int)(touchLimit * bombRate2);
+				int totalBomb = (int)(touchLimit * bombCountRate);
+				int bombPerTakes = (int)(touchLimit * fuseRate);
 
 				int sumTouchCount = totalBomb * bombPerTakes;
 				
 				int remainTouchCount = 0;
 				while (totalBomb > 0) {
-					int fi = UnityEngine.Random.Range(0, 100);
+					int cell = UnityEngine.Random.Range(0, 100);
 					
 					// skip empty
-					if (0 < blocks[fi] && blocks[fi] <= 5) {
+					if (0 < blocks[cell] && blocks[cell] <= 5) {
 						totalBomb --;
 						
 						if (episodePackage.name == "movebomb") {
 							// A plain color 1..5 plus 39 gives a movebomb value 40..44, the same
 							// range the continue path restores.
-							blocks[fi] += 39;
+							blocks[cell] += 39;
 						} else if (episodePackage.name == "aurorabomb") {
-							blocks[fi] = 57;
+							blocks[cell] = 57;
 						}
 						
 						// Fuses come in pairs. The first is random within ±20% of the base fuse,
@@ -1819,13 +1819,13 @@ public static class EpisodeHelper
 						// 19. When one bomb remains after a pair, the next fuse is set to exactly
 						// the base.
 						if (remainTouchCount == 0) {
-							float touchRateByTake = UnityEngine.Random.Range(bombRate2 - 0.2f, bombRate2 + 0.2f);
+							float touchRateByTake = UnityEngine.Random.Range(fuseRate - 0.2f, fuseRate + 0.2f);
 							
 							remainTouchCount = (int)(touchLimit * touchRateByTake);
-							rawBlockerLifes[fi] = (byte)remainTouchCount;
+							rawBlockerLifes[cell] = (byte)remainTouchCount;
 						} else {
 							remainTouchCount = bombPerTakes * 2 - remainTouchCount;
-							rawBlockerLifes[fi] = (byte)remainTouchCount;
+							rawBlockerLifes[cell] = (byte)remainTouchCount;
 							
 							if (totalBomb == 1) {
 								remainTouchCount = bombPerTakes;
@@ -1849,43 +1849,43 @@ public static class EpisodeHelper
 	/// (float).
 	/// </summary>
 	static object[] GetBombRate (string episodeName, int stageNum) {
-		float bombRate1 = 0.3f;
-		float bombRate2 = 0.8f;
+		float bombCountRate = 0.3f;
+		float fuseRate = 0.8f;
 
 		if(episodeName == "movebomb") { 
 			if (stageNum <= 5) {
-				bombRate1 = 0.3f;
-				bombRate2 = 0.8f;
+				bombCountRate = 0.3f;
+				fuseRate = 0.8f;
 			} else if (stageNum <= 10) {
-				bombRate1 = 0.3f;
-				bombRate2 = 0.7f;
+				bombCountRate = 0.3f;
+				fuseRate = 0.7f;
 			} else if (stageNum <= 15) {
-				bombRate1 = 0.4f;
-				bombRate2 = 0.8f;
+				bombCountRate = 0.4f;
+				fuseRate = 0.8f;
 			} else {
-				bombRate1 = 0.4f;
-				bombRate2 = 0.7f;
+				bombCountRate = 0.4f;
+				fuseRate = 0.7f;
 			}
 			
 		} else if (episodeName == "aurorabomb") {
 			if (stageNum <= 5) {
-				bombRate1 = 0.5f;
-				bombRate2 = 0.6f;
+				bombCountRate = 0.5f;
+				fuseRate = 0.6f;
 			} else if (stageNum <= 10) {
-				bombRate1 = 0.5f;
-				bombRate2 = 0.6f;
+				bombCountRate = 0.5f;
+				fuseRate = 0.6f;
 			} else if (stageNum <= 15) {
-				bombRate1 = 0.55f;
-				bombRate2 = 0.6f;
+				bombCountRate = 0.55f;
+				fuseRate = 0.6f;
 			} else {
-				bombRate1 = 0.55f;
-				bombRate2 = 0.55f;
+				bombCountRate = 0.55f;
+				fuseRate = 0.55f;
 			}
 		}
 
 		object[] result = new object[2];
-		result [0] = bombRate1;
-		result [1] = bombRate2;
+		result [0] = bombCountRate;
+		result [1] = fuseRate;
 
 		return result;
 	}
