@@ -25,11 +25,11 @@ public class BlockerMission : MonoBehaviour
 		this.keys = null;
 		if (this.icons == null)
 		{
-			int num = this.objBlockers.Length;
-			this.icons = new tk2dSprite[num];
-			this.states = new tk2dSprite[num];
-			this.texts = new tk2dTextMesh[num];
-			for (int i = 0; i < num; i++)
+			int count = this.objBlockers.Length;
+			this.icons = new tk2dSprite[count];
+			this.states = new tk2dSprite[count];
+			this.texts = new tk2dTextMesh[count];
+			for (int i = 0; i < count; i++)
 			{
 				this.icons[i] = this.objBlockers[i].transform.Find("Icon").GetComponent<tk2dSprite>();
 				this.states[i] = this.objBlockers[i].transform.Find("Icon/State").GetComponent<tk2dSprite>();
@@ -60,21 +60,21 @@ public class BlockerMission : MonoBehaviour
 	/// </summary>
 	public void LoadBlockerMission(string blockerMissions)
 	{
-		string[] array = blockerMissions.Split(new char[]
+		string[] goals = blockerMissions.Split(new char[]
 		{
 			'/'
 		});
 		this.blockers = new Dictionary<int, int[]>();
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < goals.Length; i++)
 		{
-			string[] array2 = array[i].Split(new char[]
+			string[] fields = goals[i].Split(new char[]
 			{
 				','
 			});
-			this.blockers.Add(Convert.ToInt32(array2[0]), new int[]
+			this.blockers.Add(Convert.ToInt32(fields[0]), new int[]
 			{
-				Convert.ToInt32(array2[1]),
-				Convert.ToInt32(array2[2])
+				Convert.ToInt32(fields[1]),
+				Convert.ToInt32(fields[2])
 			});
 		}
 		this.keys = this.blockers.Keys.ToArray<int>();
@@ -96,10 +96,9 @@ public class BlockerMission : MonoBehaviour
 		{
 			if (i == 0)
 			{
-				string text2 = text;
 				text = string.Concat(new object[]
 				{
-					text2,
+					text,
 					this.keys[i],
 					",",
 					this.blockers[this.keys[i]][0],
@@ -109,10 +108,9 @@ public class BlockerMission : MonoBehaviour
 			}
 			else
 			{
-				string text2 = text;
 				text = string.Concat(new object[]
 				{
-					text2,
+					text,
 					"/",
 					this.keys[i],
 					",",
@@ -124,21 +122,21 @@ public class BlockerMission : MonoBehaviour
 		}
 		return text;
 	}
-	public void Set(tk2dTextMesh text, int remainCount, int targetCount)
+	public void Set(tk2dTextMesh text, int collectedCount, int targetCount)
 	{
 		Debugger.Assert(text != null, "BlockerMission.Set : text is null");
 		// The collected count is clamped for display only, so 12 collected of 10 shows "10/10".
-		remainCount = Mathf.Min(remainCount, targetCount);
-		text.text = string.Format("{0}/{1}", remainCount, targetCount);
+		collectedCount = Mathf.Min(collectedCount, targetCount);
+		text.text = string.Format("{0}/{1}", collectedCount, targetCount);
 		text.Commit();
 	}
 	public GameObject GetBlockerIcon(int blockNum)
 	{
 		blockNum = this.ChangeBlockNum(blockNum);
-		int num = Array.IndexOf<int>(this.keys, blockNum);
-		if (num > -1)
+		int index = Array.IndexOf<int>(this.keys, blockNum);
+		if (index > -1)
 		{
-			return this.icons[num].gameObject;
+			return this.icons[index].gameObject;
 		}
 		return null;
 	}
@@ -154,11 +152,11 @@ public class BlockerMission : MonoBehaviour
 	public void CollectBlocker(int blockNum)
 	{
 		blockNum = this.ChangeBlockNum(blockNum);
-		int num = Array.IndexOf<int>(this.keys, blockNum);
-		if (num > -1)
+		int index = Array.IndexOf<int>(this.keys, blockNum);
+		if (index > -1)
 		{
 			this.blockers[blockNum][1]++;
-			this.Set(this.texts[num], this.blockers[blockNum][1], this.blockers[blockNum][0]);
+			this.Set(this.texts[index], this.blockers[blockNum][1], this.blockers[blockNum][0]);
 		}
 	}
 	public bool IsMissionComplete()
@@ -181,12 +179,12 @@ public class BlockerMission : MonoBehaviour
 	}
 	public int TotalBlockerCount()
 	{
-		int num = 0;
+		int total = 0;
 		for (int i = 0; i < this.keys.Length; i++)
 		{
-			num += this.blockers[this.keys[i]][0];
+			total += this.blockers[this.keys[i]][0];
 		}
-		return num;
+		return total;
 	}
 	private void ResetGoalUI()
 	{
@@ -199,8 +197,8 @@ public class BlockerMission : MonoBehaviour
 	{
 		// Icons are centred on zero with a 3.34 step. For 3 goals the x positions are -3.34, 0 and
 		// 3.34. The number of keys must not exceed objBlockers.Length.
-		float num = -1.67f * (float)this.blockers.Count + 1.67f;
-		Vector3 localPosition = new Vector3(num, 0f, 0f);
+		float left = -1.67f * this.blockers.Count + 1.67f;
+		Vector3 localPosition = new Vector3(left, 0f, 0f);
 		for (int i = 0; i < this.keys.Length; i++)
 		{
 			this.objBlockers[i].SetActive(true);
