@@ -115,7 +115,7 @@ public class StartInfo : MonoBehaviour
 		transform.localPosition = Vector3.zero;
 		// Episode 0 uses a key without the episode prefix; the key must match the one the best
 		// score was saved under.
-		string bestScoreMessage = episodePackage.num == 0 ? string.Format( "Stage{0}_BestScore", stageNum )
+		string bestScoreKey = episodePackage.num == 0 ? string.Format( "Stage{0}_BestScore", stageNum )
 			: string.Format("Episode{0}_Stage{1}_BestScore", episodePackage.num, stageNum);
 		if( episodePackage.isScoreGame ) {
 			episodeName.text = episodePackage.display;
@@ -129,10 +129,10 @@ public class StartInfo : MonoBehaviour
 			targetText.Commit();
 			targetText.gameObject.SetActive( true );
 
-			int bestScSc = PlayerPrefs.GetInt(bestScoreMessage, 0);
+			int bestScore = PlayerPrefs.GetInt(bestScoreKey, 0);
 			// Only argument 1 is printed; stageNum fills the unused slot 0. N0 adds group
 			// separators.
-			stageBestScoreText.text = string.Format( "Best {1:N0}", stageNum, bestScSc );
+			stageBestScoreText.text = string.Format( "Best {1:N0}", stageNum, bestScore );
 			
 			stageBestScoreText.Commit();
 			stageBestScoreText.gameObject.SetActive( true );
@@ -169,7 +169,7 @@ public class StartInfo : MonoBehaviour
 		PriveLio.Diagnostics.Debugger.Assert(blockerMission != null, "StartInfo.ReArrangeGoalUI : blockerMission is null");
 
 		var blockers = blockerMission.blockers;
-		var objCnt = blockers.Keys.ToArray();
+		var blockerKeys = blockers.Keys.ToArray();
 		
 		// Centres the row: slots are 2.6 apart, so with 3 goals the first sits at -2.6 and the
 		// last at 2.6.
@@ -180,7 +180,7 @@ public class StartInfo : MonoBehaviour
 		touchLimit.Commit();
 
 		// A single goal gets a fixed layout with the move count beside it.
-		if( objCnt.Length == 1 ) {
+		if( blockerKeys.Length == 1 ) {
 			touchLimit.transform.localPosition = new Vector3( -0.53f, -0.99f, -1 );
 			_pivot = new Vector3( 2.06f, 1.28f, 0 );
 		} else {
@@ -188,7 +188,7 @@ public class StartInfo : MonoBehaviour
 		}
 
 		// objBlockers must have at least as many slots as the mission has blocker types.
-		for (int i = 0; i < objCnt.Length; i++)
+		for (int i = 0; i < blockerKeys.Length; i++)
 		{
 			objBlockers[ i ].SetActive( true );
 			objBlockers[ i ].transform.localPosition = _pivot;
@@ -198,15 +198,15 @@ public class StartInfo : MonoBehaviour
 			
 			// Positive keys are plain blocks and the rest are layered blocks, each with its own
 			// sprite lookup.
-			if( objCnt[ i ] > 0 ) {
-				spriteArr = BlockControl.GetSprite( objCnt[ i ] );
+			if( blockerKeys[ i ] > 0 ) {
+				spriteArr = BlockControl.GetSprite( blockerKeys[ i ] );
             } else {
-				spriteArr = LayeredBlockControl.GetSprite( objCnt[ i ] );
+				spriteArr = LayeredBlockControl.GetSprite( blockerKeys[ i ] );
             }
 
 			// Element 0 is the icon and element 1 an optional state overlay; an empty overlay
 			// hides the State child.
-			PriveLio.Diagnostics.Debugger.Assert( spriteArr[ 0 ] != string.Empty, "BlockerMission.ReArrangeGoalUI- " + objCnt[ i ] );
+			PriveLio.Diagnostics.Debugger.Assert( spriteArr[ 0 ] != string.Empty, "BlockerMission.ReArrangeGoalUI- " + blockerKeys[ i ] );
 
 			icons[ i ].spriteName = spriteArr[ 0 ];
 			
@@ -222,7 +222,7 @@ public class StartInfo : MonoBehaviour
 			}
 
 			// Only the first count stored for each blocker type is shown.
-			texts[ i ].text = blockers[objCnt[i]][0].ToString();
+			texts[ i ].text = blockers[blockerKeys[i]][0].ToString();
 			texts[ i ].Commit();
 		}
 	}
