@@ -89,16 +89,16 @@ public class ResultSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         currentBestStage = (int)parameters[3];
         episodePackage = (EpisodePackage)parameters[4];		
 
-		int coin = PriveLio.Wallet.GetItemCount("coin");
+		int coinCount = PriveLio.Wallet.GetItemCount("coin");
 
 		// Coin label scale is refreshed from the wallet total so larger counts still fit the
 		// label.
-		coinText.scale = AccessOption.GetCoinTextScale(coin,10);
+		coinText.scale = AccessOption.GetCoinTextScale(coinCount,10);
 
-        currentCoin = coin;
+        currentCoin = coinCount;
         // Both the target and the displayed counter start equal, so UpdateCoin has nothing to
         // count until a reward changes currentCoin.
-        txCurrentCoin.Value = coin;
+        txCurrentCoin.Value = coinCount;
 
 
         if (episodePackage.isScoreGame)
@@ -361,8 +361,8 @@ public class ResultSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         isAnimating = true;
         while (isAnimating)
         {
-            Vector3 pos = new Vector3(0, 0, -20);
-            shine.transform.Rotate(pos * Time.deltaTime);
+            Vector3 rotationSpeed = new Vector3(0, 0, -20);
+            shine.transform.Rotate(rotationSpeed * Time.deltaTime);
             yield return null;
         }
     }
@@ -394,8 +394,8 @@ public class ResultSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 				int rateCnt = PlayerPrefs.GetInt("RATE", -1);
 				if(rateCnt < 1)
                 {
-					Scene.ShowPopup("AlertPopup", new object[] { AlertPopupHandler.POPUP_TYPE.RATE, "Having Fun?" },  (hasResult)=>{
-						object[] param = (object[])hasResult;
+					Scene.ShowPopup("AlertPopup", new object[] { AlertPopupHandler.POPUP_TYPE.RATE, "Having Fun?" },  (popupResult)=>{
+						object[] param = (object[])popupResult;
 						bool isOk = (bool)param[1];
 
 						if(isOk)
@@ -445,8 +445,8 @@ public class ResultSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
         GameObject objCoin = BMPool.GetItem("PopCoin", null);
         objCoin.transform.position = scoreText.transform.position;
-        PopCoin messageObj = objCoin.GetComponent<PopCoin>();
-        messageObj.SetText(reward);
+        PopCoin popCoin = objCoin.GetComponent<PopCoin>();
+        popCoin.SetText(reward);
         tk2dTextMesh objText = objCoin.transform.Find("Text").gameObject.GetComponent<tk2dTextMesh>();
         tk2dTextMesh objSign = objCoin.transform.Find("Sign").gameObject.GetComponent<tk2dTextMesh>();
         tk2dSprite objCoinIcon = objCoin.transform.Find("Coin").gameObject.GetComponent<tk2dSprite>();
@@ -475,9 +475,9 @@ public class ResultSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         Debugger.Assert(param != null, "ResultSceneHandler.OnCompleteFlyCoin : param is null");
 		BMSoundHelper.Play("coin2");
 
-        int coin = PriveLio.Wallet.GetItemCount("coin");
-        coinText.scale = AccessOption.GetCoinTextScale(coin,10);
-        currentCoin = coin;
+        int coinCount = PriveLio.Wallet.GetItemCount("coin");
+        coinText.scale = AccessOption.GetCoinTextScale(coinCount,10);
+        currentCoin = coinCount;
 
         StartCoroutine("CoCoinBlink");
         StartCoroutine("UpdateCoin");
@@ -528,14 +528,14 @@ public class ResultSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     private void DailyShareReward()
     {
         string rewardDateStr = PlayerPrefs.GetString("dailyShareRewardDate", "none");
-        DateTime rewardDate = DateTime.Now;
+        DateTime now = DateTime.Now;
 
         if (rewardDateStr == "none")
         {
             Wallet.Gain("coin", 100);
             Wallet.Save();
             FlyCoin(100);
-            PlayerPrefs.SetString("dailyShareRewardDate", rewardDate.ToString("yyyy/MM/dd HH:mm:ss"));
+            PlayerPrefs.SetString("dailyShareRewardDate", now.ToString("yyyy/MM/dd HH:mm:ss"));
         }
         else
         {            
@@ -546,13 +546,13 @@ public class ResultSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
             if(DateTime.TryParse(rewardDateStr, out before))
             {
-                diffInDay = rewardDate - before;                
+                diffInDay = now - before;                
             }
             else
             {
                 // A stored date that cannot be parsed counts as exactly one day old, so the reward
                 // is granted and the date rewritten.
-                diffInDay = rewardDate - rewardDate.AddDays(-1);
+                diffInDay = now - now.AddDays(-1);
             }
 
             if (diffInDay.Days >= 1)
@@ -560,7 +560,7 @@ public class ResultSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                 Wallet.Gain("coin", 100);
                 Wallet.Save();
                 FlyCoin(100);
-                PlayerPrefs.SetString("dailyShareRewardDate", rewardDate.ToString("yyyy/MM/dd HH:mm:ss"));
+                PlayerPrefs.SetString("dailyShareRewardDate", now.ToString("yyyy/MM/dd HH:mm:ss"));
             }
 
         }
