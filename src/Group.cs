@@ -64,12 +64,12 @@ public class Group : BMRecycler {
 
 			for ( int i = 0; i < packageCount; i++) {
 				GameObject g = BMPool.GetItem("Episode", transform);
-				Episode epData = g.GetComponent<Episode>();
+				Episode episode = g.GetComponent<Episode>();
 
                 if (sentinel && i == packageCount - 1) {
-                    epData.SetEmpty();
+                    episode.SetEmpty();
                 } else {
-					epData.SetData(DataContainer<Data.Root>.Data.episodePackage[groupData.episodeIndex[i]],
+					episode.SetData(DataContainer<Data.Root>.Data.episodePackage[groupData.episodeIndex[i]],
 						i, () => {
 							groupData.record.isOpen = true;
 							groupData.SaveContext();
@@ -83,12 +83,12 @@ public class Group : BMRecycler {
 				// With four episodes the first one sits alone on the top row at x 0, and the other
 				// three go one row lower, starting at -4.3 and spaced 4.3 apart.
 				if ( packageCount == 4 && i == 0) {
-					h = epData.GetHeight();
+					h = episode.GetHeight();
 					epPosition.x = SetFirstEpPosXAtRow( packageCount - (i + 1) );
 					epPosition.y -= h;
 					height += h;
 				}
-				episodeList.Add( epData );
+				episodeList.Add( episode );
 			}
 		} else {
 			for ( int i = 0; i < packageCount; i++) {
@@ -112,12 +112,12 @@ public class Group : BMRecycler {
 		int idx = groupData.num;
 		// From group 3 on, the title image comes from the group's last episode package.
 		if ( idx >= 3 ) {
-			int count = groupData.episodeIndex[groupData.episodeIndex.Length-1];
+			int lastPackageIndex = groupData.episodeIndex[groupData.episodeIndex.Length-1];
 
 			Vector3 pos = new Vector3( -2.99f, 6.71f, 0f );
             if (groupImage.transform.localPosition != pos)
                 groupImage.transform.localPosition = pos;
-			return "img_ep_" + DataContainer<Data.Root>.Data.episodePackage[count].name;
+			return "img_ep_" + DataContainer<Data.Root>.Data.episodePackage[lastPackageIndex].name;
 		}
 		else if ( idx >= 1) {
 			Vector3 pos = new Vector3( -2.99f, 7.56f, 0f );
