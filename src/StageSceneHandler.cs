@@ -149,17 +149,17 @@ public class StageSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
             pos.x = 0;
             // Counts rows, rounding a partial row up, so "coming soon" sits one row below the last
             // item, e.g. 10 items give 3 rows.
-            int yCount = itemList.Count / 4;
+            int rowCount = itemList.Count / 4;
 
             if (itemList.Count % 4 != 0)
             {
-                yCount++;
+                rowCount++;
             }
 
-            pos.y = 5 + yCount * -3.5f;
+            pos.y = 5 + rowCount * -3.5f;
             comingsoon.localPosition = pos;
 
-            CalculateContentLength(yCount);
+            CalculateContentLength(rowCount);
         }
         else
         {
