@@ -783,7 +783,7 @@ public class BoardControl : MonoBehaviour
         int idx = 0;
         object[] retArr = new object[ 2 ];
         byte[] retArrB = new byte[ AccessOption.CELL_X * AccessOption.CELL_Y ];
-        byte[] retArrPenalty = new byte[AccessOption.CELL_X * AccessOption.CELL_Y];
+        byte[] retArrLifes = new byte[AccessOption.CELL_X * AccessOption.CELL_Y];
         for ( int x = 0; x < AccessOption.CELL_X; x++ )
         {
             for ( int y = 0; y < AccessOption.CELL_Y; y++ )
@@ -794,24 +794,24 @@ public class BoardControl : MonoBehaviour
                     retArrB[ idx ] = ( byte )block.BlockNum;
                     if ( block.BlockType == BlockControl.BLOCK_TYPE.BLOCKER )
                     {
-                        retArrPenalty[idx] = ( byte )block.Life;
+                        retArrLifes[idx] = ( byte )block.Life;
                     }
                     else
                     {
-                        retArrPenalty[idx] = 0;
+                        retArrLifes[idx] = 0;
                     }
                 }
                 else
                 {
                     retArrB[ idx ] = 0;
-                    retArrPenalty[idx] = 0;
+                    retArrLifes[idx] = 0;
                 }
                 idx++;
             }
         }
 
         retArr[ 0 ] = retArrB;
-        retArr[ 1 ] = retArrPenalty;
+        retArr[ 1 ] = retArrLifes;
         return retArr;
     }
 
@@ -1182,7 +1182,7 @@ public class BoardControl : MonoBehaviour
     private List< BlockControl > GetMatchedBlocksByItems( ref int[] aItemCount, List< BlockControl > itemSet, ref BlockControl bc )
     {
         var ufoColor = 0;
-        var bcTemp      = bc;
+        var effectOrigin = bc;
         for ( int i = 0, itemSetCount = itemSet.Count; i < itemSetCount; i++ )
         {
             if ( itemSet[i].BlockItem == BlockControl.BLOCK_ITEM.SHOOTINGSTAR_COL ||
@@ -1197,12 +1197,12 @@ public class BoardControl : MonoBehaviour
             else if ( itemSet[i].BlockItem == BlockControl.BLOCK_ITEM.UFO )
             {
                 ufoColor = itemSet[ i ].ColorType;
-                bcTemp = itemSet[ i ];
+                effectOrigin = itemSet[ i ];
                 aItemCount[ 2 ]++;
             }
         }
 
-        bc = bcTemp;
+        bc = effectOrigin;
         var retSet = new List< BlockControl >();
         // Precedence: two or more UFOs take the whole board in random order. A UFO plus any other
         // item takes every block of the UFO's colour. After that, two bigbangs take a 7x7 square,
@@ -2387,8 +2387,8 @@ public class BoardControl : MonoBehaviour
         var ret = new object[ 2 ];
         var retSet = new CrushBlockSet< BlockControl >();
         var retSetLayeredBlock = new CrushBlockSet< LayeredBlockControl >();
-        var queue = new Stack< BlockControl >();
-        queue.Push( bc );
+        var stack = new Stack< BlockControl >();
+        stack.Push( bc );
 
         // 펭귄블록은 터트리지 않는다.
         if ( bc.BlockType == BlockControl.BLOCK_TYPE.PENGUIN || bc.IsClearNeighbor )
@@ -2398,9 +2398,9 @@ public class BoardControl : MonoBehaviour
             return ret;
         }
 
-        while ( queue.Count > 0 )
+        while ( stack.Count > 0 )
         {
-            var cur = queue.Pop();
+            var cur = stack.Pop();
             var layeredBlockControl = LayeredBlockControl.Get( cur.X, cur.Y );
             if ( layeredBlockControl != null && layeredBlockControl.BlockType == LayeredBlockControl.BLOCK_TYPE.CAGE )
             {
@@ -2421,8 +2421,8 @@ public class BoardControl : MonoBehaviour
 
             for ( int i = -1; i <= 1; i += 2 )
             {
-                AddMatchedBlock( bc, ref queue, ref retSetLayeredBlock, cur.X + i, cur.Y );
-                AddMatchedBlock( bc, ref queue, ref retSetLayeredBlock, cur.X, cur.Y + i );
+                AddMatchedBlock( bc, ref stack, ref retSetLayeredBlock, cur.X + i, cur.Y );
+                AddMatchedBlock( bc, ref stack, ref retSetLayeredBlock, cur.X, cur.Y + i );
             }
         }
 
@@ -2611,21 +2611,21 @@ public class BoardControl : MonoBehaviour
         {
             var maxDistance = Mathf.Max( bc.X, 10 - bc.X );
 
-            BlockControl block = null;
-            BlockControl blockDiff = null;
+            BlockControl blockControlRight = null;
+            BlockControl blockControlLeft = null;
 
             for ( int i = 1; i <= maxDistance; i++ )
             {
-                block = BlockControl.Get( bc.X + i, bc.Y );
-                blockDiff = BlockControl.Get( bc.X - i, bc.Y );
-                if ( block != null )
+                blockControlRight = BlockControl.Get( bc.X + i, bc.Y );
+                blockControlLeft = BlockControl.Get( bc.X - i, bc.Y );
+                if ( blockControlRight != null )
                 {
-                    retSet.Add( block );
+                    retSet.Add( blockControlRight );
                 }
 
-                if ( blockDiff != null )
+                if ( blockControlLeft != null )
                 {
-                    retSet.Add( blockDiff );
+                    retSet.Add( blockControlLeft );
                 }
             }
         }
@@ -2847,10 +2847,10 @@ public class BoardControl : MonoBehaviour
     {
         // Score grows with the square of the group: n*n*5. For example, 2 blocks score 20, 4 score
         // 80, and 10 score 500.
-        var factor = blockCount * blockCount * 5;
+        var score = blockCount * blockCount * 5;
 
-        totalScore += factor;
-        stageScore += factor;
+        totalScore += score;
+        stageScore += score;
 
         if (null != onComputeScore)
             onComputeScore(totalScore, blockCount);
@@ -3290,13 +3290,13 @@ public class BoardControl : MonoBehaviour
             return;
         }
         this.prevTouchCnt = this.TouchCnt;
-        var cr = BlockControl.aurorabombs;
-        for ( int i = 0, cnt = cr.Count; i < cnt; i++ )
+        var aurorabombs = BlockControl.aurorabombs;
+        for ( int i = 0, cnt = aurorabombs.Count; i < cnt; i++ )
         {
-            if ( cr[ i ].Life <= 0 )
+            if ( aurorabombs[ i ].Life <= 0 )
             {
-                var crushList = GetNeighboringBlocks( cr[ i ], 1 );
-                StartCoroutine( CoEffectAurora( crushList, cr[ i ] ) );
+                var crushList = GetNeighboringBlocks( aurorabombs[ i ], 1 );
+                StartCoroutine( CoEffectAurora( crushList, aurorabombs[ i ] ) );
                 StateElpSec = 0f;
             }
         }
@@ -3545,10 +3545,10 @@ public class BoardControl : MonoBehaviour
                 {
                     for ( int y = 0; y < AccessOption.CELL_Y; y++ )
                     {
-                        var temp = BlockControl.Get( x, y );
-                        if ( temp != null )
+                        var block = BlockControl.Get( x, y );
+                        if ( block != null )
                         {
-                            retData.Add( temp );
+                            retData.Add( block );
                         }
                     }
                 }
@@ -3556,22 +3556,22 @@ public class BoardControl : MonoBehaviour
                 break;
             case 1 :
             {
-                var tmpSet = new List< BlockControl >();
+                var remainBlocks = new List< BlockControl >();
                 for ( int x = 0; x < AccessOption.CELL_X; x++ )
                 {
                     for ( int y = 0; y < AccessOption.CELL_Y; y++ )
                     {
-                        var temp = BlockControl.Get( x, y );
-                        if ( temp != null )
+                        var block = BlockControl.Get( x, y );
+                        if ( block != null )
                         {
-                            tmpSet.Add( temp );
+                            remainBlocks.Add( block );
                         }
                     }
                 }
 
-                BMCommon.BMTool.ExecuteForEachRandomIndex( 0, tmpSet.Count - 1, i =>
+                BMCommon.BMTool.ExecuteForEachRandomIndex( 0, remainBlocks.Count - 1, i =>
                 {
-                    retData.Add( tmpSet[ i ] );
+                    retData.Add( remainBlocks[ i ] );
                     return true;
                 } );
             }
@@ -3582,10 +3582,10 @@ public class BoardControl : MonoBehaviour
                 {
                     for ( int y = 0; y < AccessOption.CELL_Y; y++ )
                     {
-                        var temp = BlockControl.Get( x, y );
-                        if ( temp != null )
+                        var block = BlockControl.Get( x, y );
+                        if ( block != null )
                         {
-                            retData.Add( temp );
+                            retData.Add( block );
                         }
                     }
                 }
@@ -3604,10 +3604,10 @@ public class BoardControl : MonoBehaviour
         {
             for ( int y = 0; y < AccessOption.CELL_Y; y++ )
             {
-                var temp = LayeredBlockControl.Get( x, y );
-                if ( temp != null )
+                var block = LayeredBlockControl.Get( x, y );
+                if ( block != null )
                 {
-                    retData.Add( temp );
+                    retData.Add( block );
                 }
             }
         }
@@ -3720,22 +3720,22 @@ public class BoardControl : MonoBehaviour
         {
             for ( int y = 0; y < AccessOption.CELL_Y; y++ )
             {
-                var temp = BlockControl.Get( x, y );
-                if ( temp == null )
+                var block = BlockControl.Get( x, y );
+                if ( block == null )
                 {
                     continue;
                 }
 
-                if ( temp.ColorType != color )
+                if ( block.ColorType != color )
                 {
                     continue;
                 }
 
-                var matchedBlocks = this.GetMatchedBlocks(temp);
-                var retSet2 = ( CrushBlockSet< BlockControl > )matchedBlocks[0];
-                if ( retSet2.Count >= count )
+                var matchedBlocks = this.GetMatchedBlocks(block);
+                var matchedBlockSet = ( CrushBlockSet< BlockControl > )matchedBlocks[0];
+                if ( matchedBlockSet.Count >= count )
                 {
-                    retSet = retSet2;
+                    retSet = matchedBlockSet;
                     break;
                 }
             }
@@ -3816,22 +3816,22 @@ public class BoardControl : MonoBehaviour
         {
             for ( int y = 0; y < AccessOption.CELL_Y; y++ )
             {
-                var top = BlockControl.Get( x, y );
-                if ( top == null )
+                var block = BlockControl.Get( x, y );
+                if ( block == null )
                 {
                     continue;
                 }
 
-                if ( temp.Contains( top ) )
+                if ( temp.Contains( block ) )
                 {
                     continue;
                 }
 
-                var matchedBlocks = this.GetMatchedBlocks(top);
-                var retSet2 = ( CrushBlockSet< BlockControl > )matchedBlocks[0];
-                if ( retSet2.Count > retSet.Count )
+                var matchedBlocks = this.GetMatchedBlocks(block);
+                var matchedBlockSet = ( CrushBlockSet< BlockControl > )matchedBlocks[0];
+                if ( matchedBlockSet.Count > retSet.Count )
                 {
-                    retSet = retSet2;
+                    retSet = matchedBlockSet;
                 }
             }
         }
@@ -3845,8 +3845,8 @@ public class BoardControl : MonoBehaviour
     /// </summary>
     public object[] GetBiggestMatchedBlockItems()
     {
-        var resultSet1 = new List< BlockControl >();
-        var resultSet2 = new List< BlockControl >();
+        var biggestItemSet = new List< BlockControl >();
+        var biggestMatchedBlocks = new List< BlockControl >();
         var temp = new List< BlockControl >();
         var rtnMatchedItems = new List<BlockControl>();
 
@@ -3854,23 +3854,23 @@ public class BoardControl : MonoBehaviour
         {
             for ( int y = 0; y < AccessOption.CELL_Y; y++ )
             {
-                var top = BlockControl.Get( x, y );
-                if ( top == null )
+                var block = BlockControl.Get( x, y );
+                if ( block == null )
                 {
                     continue;
                 }
 
-                if ( temp.Contains( top ) )
+                if ( temp.Contains( block ) )
                 {
                     continue;
                 }
 
-                if ( top.BlockType != BlockControl.BLOCK_TYPE.ITEM )
+                if ( block.BlockType != BlockControl.BLOCK_TYPE.ITEM )
                 {
                     continue;
                 }
 
-                var matchedBlocks = GetMatchedBlocks( top );
+                var matchedBlocks = GetMatchedBlocks( block );
                 var itemSet = (( CrushBlockSet< BlockControl > )matchedBlocks[ 0 ]).ToList();
                 if ( itemSet.Count > 1 )
                 {
@@ -3906,15 +3906,15 @@ public class BoardControl : MonoBehaviour
                     {
                         if ( aItemCount[ 1 ] >= 2 )
                         {
-                            rtnMatchedItems = this.GetNeighboringBlocks( top, 3 ).ToList();
+                            rtnMatchedItems = this.GetNeighboringBlocks( block, 3 ).ToList();
                         }
                         else if ( aItemCount[ 1 ] > 0 && aItemCount[ 0 ] > 0 )
                         {
-                            rtnMatchedItems = this.GetBlocksByShootingstarAndBigbang( top );
+                            rtnMatchedItems = this.GetBlocksByShootingstarAndBigbang( block );
                         }
                         else if ( aItemCount[ 0 ] >= 2 )
                         {
-                            rtnMatchedItems = this.GetBlocksByShootingstarItem( top );
+                            rtnMatchedItems = this.GetBlocksByShootingstarItem( block );
                         }
                     }
                 }
@@ -3924,17 +3924,17 @@ public class BoardControl : MonoBehaviour
                     rtnMatchedItems = this.GetMatchedBlocksByItem( itemSet[ 0 ], ref animatedBlockCountAtOnce );
                 }
 
-                if ( resultSet2.Count < rtnMatchedItems.Count )
+                if ( biggestMatchedBlocks.Count < rtnMatchedItems.Count )
                 {
-                    resultSet1 = itemSet;
-                    resultSet2 = rtnMatchedItems;
+                    biggestItemSet = itemSet;
+                    biggestMatchedBlocks = rtnMatchedItems;
                 }
             }
         }
 
         var retVal = new object[2];
-        retVal[ 0 ] = resultSet1;
-        retVal[ 1 ] = resultSet2;
+        retVal[ 0 ] = biggestItemSet;
+        retVal[ 1 ] = biggestMatchedBlocks;
         return retVal;
     }
 
@@ -3954,14 +3954,14 @@ public class BoardControl : MonoBehaviour
     private void RefreshBlocker()
     {
         // 움직이는 폭탄
-        var arr = BlockControl.movebombs;
-        if ( arr.Count > 0 && endStage == false )
+        var movebombs = BlockControl.movebombs;
+        if ( movebombs.Count > 0 && endStage == false )
         {
-            for ( int i = 0, cnt = arr.Count; i < cnt; i++ )
+            for ( int i = 0, cnt = movebombs.Count; i < cnt; i++ )
             {
-                if ( arr[ i ].Life > 0 )
+                if ( movebombs[ i ].Life > 0 )
                 {
-                    arr[ i ].ReduceLife( false );
+                    movebombs[ i ].ReduceLife( false );
                 }
             }
         }
@@ -3987,10 +3987,10 @@ public class BoardControl : MonoBehaviour
     {
         this.isAnimationShiningCube = true;
         
-        var sce = BlockControl.shiningcubes;
+        var shiningcubes = BlockControl.shiningcubes;
         
         // shiningCube가 없다면 애니메이션이 끝난것임
-        if ( sce.Count == 0 )
+        if ( shiningcubes.Count == 0 )
         {
             this.isAnimationShiningCube = false;
         }
@@ -4001,25 +4001,25 @@ public class BoardControl : MonoBehaviour
             Invoke( "InvokeSetBlockState", 0.7f );
         }
         
-        for ( int i = 0, cnt = sce.Count; i < cnt; i++ )
+        for ( int i = 0, cnt = shiningcubes.Count; i < cnt; i++ )
         {
-            sce[ i ].ChangeShiningCube();
+            shiningcubes[ i ].ChangeShiningCube();
         }
     }
 
     public void RefreshFrozenStar()
     {
-        var cr = BlockControl.frozenstars;
+        var frozenstars = BlockControl.frozenstars;
 
         // The count dropped, so a star was cleared. This resyncs the count and skips spreading
         // this turn.
-        if ( prevFrozenStarCount != 0 && prevFrozenStarCount > cr.Count )
+        if ( prevFrozenStarCount != 0 && prevFrozenStarCount > frozenstars.Count )
         {
             prevFrozenStarCount = BlockControl.frozenstars.Count;
             return;
         }
 
-        if ( cr.Count > 0 )
+        if ( frozenstars.Count > 0 )
         {
             if ( this.episodePackage.name == "frozenstar" && this.StageNum == 1 && GameObject.Find( "TutorialHandler" ) != null )
             {
@@ -4030,23 +4030,23 @@ public class BoardControl : MonoBehaviour
             {
                 // A frozen star spreads to one random plain, uncovered block beside any star.
                 var retList = new List< BlockControl >();
-                for ( int j = 0, count = cr.Count; j < count; j++ )
+                for ( int j = 0, count = frozenstars.Count; j < count; j++ )
                 {
-                    var temp = GetUpDownLeftAndRight( cr[ j ] );
-                    for ( int i = 0; i < temp.Count; i++ )
+                    var neighbors = GetUpDownLeftAndRight( frozenstars[ j ] );
+                    for ( int i = 0; i < neighbors.Count; i++ )
                     {
-                        if ( temp[ i ] == cr[ j ] )
+                        if ( neighbors[ i ] == frozenstars[ j ] )
                         {
                             continue;
                         }
 
-                        if ( temp[ i ].BlockType == BlockControl.BLOCK_TYPE.BLOCK && !retList.Contains( temp[ i ] ) )
+                        if ( neighbors[ i ].BlockType == BlockControl.BLOCK_TYPE.BLOCK && !retList.Contains( neighbors[ i ] ) )
                         {
-                            var lbc = LayeredBlockControl.Get(temp[i].X, temp[i].Y);
+                            var lbc = LayeredBlockControl.Get(neighbors[i].X, neighbors[i].Y);
 
                             if ( lbc == null )
                             {
-                                retList.Add( temp[ i ] );
+                                retList.Add( neighbors[ i ] );
                             }
                         }
                     }
