@@ -309,8 +309,7 @@ public class BoardControl : MonoBehaviour
                     string.Format( "Stage{0}_Score", this.stageNum - 1 ) : 
                     string.Format( "Episode{0}_Stage{1}_Score", this.episodePackage.num, this.stageNum - 1 );
 
-                var scoreForStage = PlayerPrefs.GetInt( keyForStageScore, 0 );
-                this.totalScore = scoreForStage;
+                this.totalScore = PlayerPrefs.GetInt( keyForStageScore, 0 );
             }
             break;
             
@@ -611,12 +610,10 @@ public class BoardControl : MonoBehaviour
     /// </summary>
     public void LoadGameForEditor( string strBlock )
     {
-        byte[] blocks = null;
-        blocks = new byte[AccessOption.CELL_X * AccessOption.CELL_Y];
+        byte[] blocks = new byte[AccessOption.CELL_X * AccessOption.CELL_Y];
         for ( int i = 0; i < blocks.Length; i++ )
         {
-            int temp = System.Convert.ToInt32( strBlock[ i ] ) - '0';
-            blocks[ i ] = ( byte )temp;
+            blocks[ i ] = ( byte )( System.Convert.ToInt32( strBlock[ i ] ) - '0' );
         }
 
         this.totalScore = 0;
@@ -3227,8 +3224,7 @@ public class BoardControl : MonoBehaviour
         var isClearLayeredBlockGame = this.episodePackage != null && this.episodePackage.isClearLayeredBlockGame;
         this.state = STATE.ANIMATE;
 
-        var soundName = "item_ice";
-        BMSoundHelper.Play(soundName, false, 1f);
+        BMSoundHelper.Play("item_ice", false, 1f);
 
         foreach ( var crush in _crushSet )
         {
@@ -3259,8 +3255,7 @@ public class BoardControl : MonoBehaviour
     {
         this.state = STATE.ANIMATE;
 
-        var soundName = "item_magic";
-        BMSoundHelper.Play(soundName, false, 1f);
+        BMSoundHelper.Play("item_magic", false, 1f);
 
         var go = BMPool.GetItem("SnowFlower",null);
         var pos = _touchedBlock.transform.position;
@@ -3306,8 +3301,7 @@ public class BoardControl : MonoBehaviour
     {
         this.state = STATE.ANIMATE;
         
-        var soundName = "item_magic";
-        BMSoundHelper.Play(soundName, false, 1f);
+        BMSoundHelper.Play("item_magic", false, 1f);
 
         int colorCount = System.Enum.GetNames( typeof(BlockControl.BLOCK_COLOR)).Length;
         var color = UnityEngine.Random.Range( 1, colorCount );
@@ -3627,8 +3621,7 @@ public class BoardControl : MonoBehaviour
 
         state = STATE.ANIMATE;
 
-        var soundName = "item_change";
-        BMSoundHelper.Play(soundName, false, 1f);
+        BMSoundHelper.Play("item_change", false, 1f);
 
         int groupCount = _blockSet.Count / 5;
         if ( groupCount < 1 )
@@ -4023,8 +4016,7 @@ public class BoardControl : MonoBehaviour
         {
             if ( this.episodePackage.name == "frozenstar" && this.StageNum == 1 && GameObject.Find( "TutorialHandler" ) != null )
             {
-                var temp = BlockControl.Get( 3, 7 );
-                temp.AnimationFrozenStar();
+                BlockControl.Get( 3, 7 ).AnimationFrozenStar();
             }
             else
             {
@@ -4535,14 +4527,12 @@ public class BoardControl : MonoBehaviour
 
         if ( layeredBlocks != null )
         {
-            var stageBakedLayeredBlocks = Block2String(layeredBlocks);
-            this.episodePackage.record.stageBakedLayeredBlocks = stageBakedLayeredBlocks;
+            this.episodePackage.record.stageBakedLayeredBlocks = Block2String(layeredBlocks);
         }
         
         if ( lifes != null )
         {
-            var stageBakedBlocksLifes = Block2String(lifes);
-            this.episodePackage.record.stageBakedBlockerLifes = stageBakedBlocksLifes;
+            this.episodePackage.record.stageBakedBlockerLifes = Block2String(lifes);
         }
         
         this.episodePackage.record.stageBakedBlocks = stageBakedBlocks;
