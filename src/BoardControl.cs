@@ -944,7 +944,7 @@ public class BoardControl : MonoBehaviour
                 this.episodePackage.SaveContext();
                 
                 this.touchLimit      = this.episodePackage.tutorialMapData.touchLimit;
-                this.TouchCnt        = (int)this.touchLimit;
+                this.TouchCnt        = this.touchLimit;
                 
                 this.blockerMission.LoadBlockerMission( this.episodePackage.tutorialMapData.blockerMissions );
             }
@@ -2348,7 +2348,7 @@ public class BoardControl : MonoBehaviour
     {
         var x = 0;
         var index = 0;
-        for ( ; x < 10; x++ )
+        for ( ; x < AccessOption.CELL_X; x++ )
         {
             var bc = BlockControl.Get(x, 0);
             if ( bc != null && bc.BlockType == BlockControl.BLOCK_TYPE.PENGUIN )
@@ -2585,7 +2585,7 @@ public class BoardControl : MonoBehaviour
 
         if ( isCol )
         {
-            var maxDistance = Mathf.Max( bc.Y, 10 - bc.Y );
+            var maxDistance = Mathf.Max( bc.Y, AccessOption.CELL_Y - bc.Y );
             BlockControl blockControlBottom = null;
             BlockControl blockControlTop = null;
 
@@ -2606,7 +2606,7 @@ public class BoardControl : MonoBehaviour
         }
         else
         {
-            var maxDistance = Mathf.Max( bc.X, 10 - bc.X );
+            var maxDistance = Mathf.Max( bc.X, AccessOption.CELL_X - bc.X );
 
             BlockControl blockControlRight = null;
             BlockControl blockControlLeft = null;
@@ -2638,7 +2638,7 @@ public class BoardControl : MonoBehaviour
         var retSet = new List< BlockControl >();
         retSet.Add( bc );
         
-        var distances = new[]{ bc.Y, 10 - bc.Y, bc.X, 10 - bc.X };
+        var distances = new[]{ bc.Y, AccessOption.CELL_Y - bc.Y, bc.X, AccessOption.CELL_X - bc.X };
         var maxDistance = Mathf.Max( distances );
 
         BlockControl blockControlBottom = null;
@@ -2684,7 +2684,7 @@ public class BoardControl : MonoBehaviour
         var retSet = new List<BlockControl>();
         retSet.Add(bc);
 
-        var distances = new[] {bc.Y, 10 - bc.Y, bc.X, 10 - bc.X};
+        var distances = new[] {bc.Y, AccessOption.CELL_Y - bc.Y, bc.X, AccessOption.CELL_X - bc.X};
         var maxDistance = Mathf.Max(distances);
 
         BlockControl blockControlBottom = null;
@@ -3054,7 +3054,7 @@ public class BoardControl : MonoBehaviour
             bool bcOnColumn = true;
             // A column whose every cell is either empty or part of this group gets item 22.
             // Otherwise 21 or 22 is picked at random.
-            for ( int i = 0; i < 10; i++ )
+            for ( int i = 0; i < AccessOption.CELL_Y; i++ )
             {
                 BlockControl blockControl = BlockControl.Get( bcX, i );
                 if ( _crushSet.Contains( blockControl ) || blockControl == null )
