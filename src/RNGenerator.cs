@@ -350,7 +350,7 @@ public static class RNGenerator
 		UnityEngine.Debug.Log("Generator.Make maxVal:" + maxVal + " numTouch:" + numTouch);
 
 		// segment 길이 구하기
-		float len = (float)SXY / (float)numTouch;
+		float len = (float)SXY / numTouch;
 		List<int> ll = new List<int>();
 
 		int ll_limit = (int)(len * 2);
@@ -447,7 +447,7 @@ public static class RNGenerator
 		UnityEngine.Debug.Log("Generator.Make _ numTouch:" + numTouch);
 
 		// segment 길이 구하기
-		float len = (float)SXY / (float)numTouch;
+		float len = (float)SXY / numTouch;
 		List<int> ll = new List<int>();
 
 		int ll_limit = (int)(len * 2);
