@@ -801,9 +801,9 @@ public class RNBoardControl : MonoBehaviour
 				{
 					if (bc == null)
 					{
-						GameObject t = BMPool.GetItem("RNBlock", transform);
-						t.name = "RNBLOCK_" + index;
-						bc = t.GetComponent<RNBlockControl>();
+						GameObject go = BMPool.GetItem("RNBlock", transform);
+						go.name = "RNBLOCK_" + index;
+						bc = go.GetComponent<RNBlockControl>();
 					}
 					bc.Reset();
 
@@ -879,9 +879,9 @@ public class RNBoardControl : MonoBehaviour
 				{
 					if (bc == null)
 					{
-						GameObject t = BMPool.GetItem("RNLayeredBlock", transform);
-						t.name = "RNLAYERED_BLOCK_" + index;
-						bc = t.GetComponent<RNLayeredBlockControl>();
+						GameObject go = BMPool.GetItem("RNLayeredBlock", transform);
+						go.name = "RNLAYERED_BLOCK_" + index;
+						bc = go.GetComponent<RNLayeredBlockControl>();
 					}
 					bc.Reset();
 					bc.Init(x, y, value);
@@ -919,11 +919,11 @@ public class RNBoardControl : MonoBehaviour
 				
 				if (inTelePorters[index] != 0 || outTelePorters[index] != 0)
 				{
-					GameObject t = BMPool.GetItem("Teleport", transform);
-					t.name = "Teleport_" + index;
-					t.GetComponent<TeleportManager>().Init(inTelePorters[index], outTelePorters[index], x, y);
-					teleportList.Add(t.GetComponent<TeleportManager>());
-					teleportManagerList[x, y] = t.GetComponent<TeleportManager>();
+					GameObject go = BMPool.GetItem("Teleport", transform);
+					go.name = "Teleport_" + index;
+					go.GetComponent<TeleportManager>().Init(inTelePorters[index], outTelePorters[index], x, y);
+					teleportList.Add(go.GetComponent<TeleportManager>());
+					teleportManagerList[x, y] = go.GetComponent<TeleportManager>();
 				}
 				
 				index++;
@@ -4689,9 +4689,9 @@ public class RNBoardControl : MonoBehaviour
 							//탐색해서 false가 나오면 boardblockers에 넣어주는 형식이다. 
 							if (WillBeRegenerated(i, j))
 							{
-								GameObject temp = BMPool.GetItem("RNBlock", transform);
-								temp.name = "RNBLOCK_" + key;
-								bc = temp.GetComponent<RNBlockControl>();
+								GameObject go = BMPool.GetItem("RNBlock", transform);
+								go.name = "RNBLOCK_" + key;
+								bc = go.GetComponent<RNBlockControl>();
 								
 								byte color = (byte)GetRandomColorIndex(-1);
 								
@@ -4703,9 +4703,9 @@ public class RNBoardControl : MonoBehaviour
 						else//sercingStage일떄는 블록의 상태값 도달시간 빠르게 insert해줌
 						{
 
-							GameObject temp = BMPool.GetItem("RNBlock", transform);
-							temp.name = "RNBLOCK_" + key;
-							bc = temp.GetComponent<RNBlockControl>();
+							GameObject go = BMPool.GetItem("RNBlock", transform);
+							go.name = "RNBLOCK_" + key;
+							bc = go.GetComponent<RNBlockControl>();
 							
 							byte color = (byte)GetRandomColorIndex(-1);
 							
@@ -4717,9 +4717,9 @@ public class RNBoardControl : MonoBehaviour
 					else
 					{
 						
-						GameObject temp = BMPool.GetItem("RNBlock", transform);
-						temp.name = "RNBLOCK_" + key;
-						bc = temp.GetComponent<RNBlockControl>();
+						GameObject go = BMPool.GetItem("RNBlock", transform);
+						go.name = "RNBLOCK_" + key;
+						bc = go.GetComponent<RNBlockControl>();
 						
 						byte color = (byte)GetRandomColorIndex(-1);
 						
