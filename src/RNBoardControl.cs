@@ -940,7 +940,7 @@ public class RNBoardControl : MonoBehaviour
 	public object[] Board2Byte()
 	{
 		int idx = 0;
-		object[] _array2 = new object[2];
+		object[] _result = new object[2];
 		byte[] _board = new byte[RNAccessOption.CELL_X * RNAccessOption.CELL_Y];
 		byte[] _lifes = new byte[RNAccessOption.CELL_X * RNAccessOption.CELL_Y];
 
@@ -966,10 +966,10 @@ public class RNBoardControl : MonoBehaviour
 			}
 		}
 		
-		_array2[0] = _board;
-		_array2[1] = _lifes;
+		_result[0] = _board;
+		_result[1] = _lifes;
 
-		return _array2;
+		return _result;
 	}
 	
 	public byte[] LayeredBoard2Byte()
@@ -1910,8 +1910,8 @@ public class RNBoardControl : MonoBehaviour
 								prevCrushSet.Add(crushSet[i]);
 						}
 					}
-					CrushBlockSet<RNLayeredBlockControl> crushSet2 = (CrushBlockSet<RNLayeredBlockControl>)arrList[1];
-					int cnt2 = crushSet2.Count;
+					CrushBlockSet<RNLayeredBlockControl> layeredCrushSet = (CrushBlockSet<RNLayeredBlockControl>)arrList[1];
+					int cnt2 = layeredCrushSet.Count;
 
 					// A group smaller than MinCrushBlockCount is greyed and refused. No move is
 					// spent and no score is given.
@@ -1933,18 +1933,18 @@ public class RNBoardControl : MonoBehaviour
 						// 소리 출력
 						for (int i = 0; i < cnt2; i++)
 						{
-							RNBlockControl VisibleblockControll = RNBlockControl.Get(crushSet2[i].X, crushSet2[i].Y);
+							RNBlockControl VisibleblockControll = RNBlockControl.Get(layeredCrushSet[i].X, layeredCrushSet[i].Y);
 							VisibleblockControll.AnimationNotMove(true);
-							crushSet2[i].AnimationNotMove();
+							layeredCrushSet[i].AnimationNotMove();
 						}
 						break;
 					}
 					for (int i = 0; i < cnt2; i++)
 					{
-						crushSet2[i].Crush(clearMission.GetBlockerIcon(-crushSet2[i].BlockNum));
+						layeredCrushSet[i].Crush(clearMission.GetBlockerIcon(-layeredCrushSet[i].BlockNum));
 						if (clearMission.IsContainClearLayer)
 						{
-							UpdateLayerdBlockTartgetBoard(crushSet2[i]);
+							UpdateLayerdBlockTartgetBoard(layeredCrushSet[i]);
 						}
 					}
 					List<RNBlockControl> listSet = crushSet.ToList();
@@ -1986,9 +1986,9 @@ public class RNBoardControl : MonoBehaviour
 				{
 					object[] arrList = GetMatchedBlocks(bc);
 					touchedSet = (CrushBlockSet<RNBlockControl>)arrList[0];
-					CrushBlockSet<RNLayeredBlockControl> crushSet2 = (CrushBlockSet<RNLayeredBlockControl>)arrList[1];
+					CrushBlockSet<RNLayeredBlockControl> layeredCrushSet = (CrushBlockSet<RNLayeredBlockControl>)arrList[1];
 					int cnt = touchedSet.Count;
-					int cnt2 = crushSet2.Count;
+					int cnt2 = layeredCrushSet.Count;
 
 					if (cnt > 0 && cnt < MinCrushBlockCount)
 					{
@@ -2006,10 +2006,10 @@ public class RNBoardControl : MonoBehaviour
 						BMSoundHelper.Play("non_match", false, 1f);		// 소리 출력
 						for (int i = 0; i < cnt2; i++)
 						{
-							RNBlockControl VisibleblockControll = RNBlockControl.Get(crushSet2[i].X, crushSet2[i].Y);
+							RNBlockControl VisibleblockControll = RNBlockControl.Get(layeredCrushSet[i].X, layeredCrushSet[i].Y);
 							VisibleblockControll.Select(false);
 							VisibleblockControll.AnimationNotMove(true);
-							crushSet2[i].AnimationNotMove();
+							layeredCrushSet[i].AnimationNotMove();
 						}
 						touchedSet = null;
 						return;
@@ -2028,9 +2028,9 @@ public class RNBoardControl : MonoBehaviour
 				{
 					object[] arrList = GetMatchedBlocks(bc);
 					crushSet = (CrushBlockSet<RNBlockControl>)arrList[0];
-					CrushBlockSet<RNLayeredBlockControl> crushSet2 = (CrushBlockSet<RNLayeredBlockControl>)arrList[1];
+					CrushBlockSet<RNLayeredBlockControl> layeredCrushSet = (CrushBlockSet<RNLayeredBlockControl>)arrList[1];
 					int cnt = crushSet.Count;
-					int cnt2 = crushSet2.Count;
+					int cnt2 = layeredCrushSet.Count;
 
 					if (cnt > 0 && cnt < MinCrushBlockCount)
 					{
@@ -2053,9 +2053,9 @@ public class RNBoardControl : MonoBehaviour
 
 						for (int i = 0; i < cnt2; i++)
 						{
-							RNBlockControl VisibleblockControll = RNBlockControl.Get(crushSet2[i].X, crushSet2[i].Y);
+							RNBlockControl VisibleblockControll = RNBlockControl.Get(layeredCrushSet[i].X, layeredCrushSet[i].Y);
 							VisibleblockControll.AnimationNotMove(true);
-							crushSet2[i].AnimationNotMove();
+							layeredCrushSet[i].AnimationNotMove();
 						}
 						return;
 					}
@@ -2089,10 +2089,10 @@ public class RNBoardControl : MonoBehaviour
 						}
 						for (int i = 0; i < cnt2; i++)
 						{
-							crushSet2[i].Crush(clearMission.GetBlockerIcon(-crushSet2[i].BlockNum));
+							layeredCrushSet[i].Crush(clearMission.GetBlockerIcon(-layeredCrushSet[i].BlockNum));
 							if (clearMission.IsContainClearLayer)
 							{
-								UpdateLayerdBlockTartgetBoard(crushSet2[i]);
+								UpdateLayerdBlockTartgetBoard(layeredCrushSet[i]);
 							}
 						}
 						CrushBlockSet<RNBlockControl> neighborSet = GetNeighborBlocker(crushSet);
@@ -3685,14 +3685,14 @@ public class RNBoardControl : MonoBehaviour
 				}
 			}
 			List<RNBlockControl> moveBombs = RNBlockControl.movebombs;
-			int count2 = 0;
+			int explodedCount = 0;
 			for (int i = 0, cnt = moveBombs.Count; i < cnt; ++i)
 			{
 				if (moveBombs[i].Life <= 0)
 				{
 					Scene.Lock();
 					moveBombs[i].AnimationExplosion(OnCompleteAnimationExplosion);
-					count2++;
+					explodedCount++;
 					isClear = false;
 				}
 			}
@@ -3915,16 +3915,16 @@ public class RNBoardControl : MonoBehaviour
 	{
 		if (blockSet1.Count == blockSet2.Count)
 		{
-			List<RNBlockControl> lbc1 = blockSet1.ToList();
-			lbc1.Sort((e1, e2) =>
+			List<RNBlockControl> sortedSet1 = blockSet1.ToList();
+			sortedSet1.Sort((e1, e2) =>
 			{
 				if (e1.Y == e2.Y)
 					return e1.X.CompareTo(e2.X);
 				else
 					return e2.Y.CompareTo(e1.Y);
 			});
-			List<RNBlockControl> lbc2 = blockSet2.ToList();
-			lbc2.Sort((e1, e2) =>
+			List<RNBlockControl> sortedSet2 = blockSet2.ToList();
+			sortedSet2.Sort((e1, e2) =>
 			{
 				if (e1.Y == e2.Y)
 					return e1.X.CompareTo(e2.X);
@@ -3933,16 +3933,16 @@ public class RNBoardControl : MonoBehaviour
 			});
 
 
-			for (int i = 0; i < lbc1.Count; ++i)
+			for (int i = 0; i < sortedSet1.Count; ++i)
 			{
-				RNBlockControl re1 = lbc1[i].GetComponent<RNBlockControl>();
-				RNBlockControl re2 = lbc2[i].GetComponent<RNBlockControl>();
+				RNBlockControl re1 = sortedSet1[i].GetComponent<RNBlockControl>();
+				RNBlockControl re2 = sortedSet2[i].GetComponent<RNBlockControl>();
 
 				if (re1.X != re2.X || re1.Y != re2.Y || re1.ColorType != re2.ColorType)
 					return null;
 			}
 
-			return lbc2;
+			return sortedSet2;
 		}
 		return null;
 	}
@@ -4139,8 +4139,8 @@ public class RNBoardControl : MonoBehaviour
 				}
 				else
 				{
-					int a = 0;
-					remainBlockListByshootingStar = GetMatchedBlocksByItem(tempSetItems[0], ref a);
+					int animateCountAtOnce = 0;
+					remainBlockListByshootingStar = GetMatchedBlocksByItem(tempSetItems[0], ref animateCountAtOnce);
 				}
 				
 				if (biggestSet.Count < remainBlockListByshootingStar.Count)
@@ -4150,10 +4150,10 @@ public class RNBoardControl : MonoBehaviour
 				}
 			}
 		}
-		object[] arrList2 = new object[2];
-		arrList2[0] = biggestSetItems;
-		arrList2[1] = biggestSet;
-		return arrList2;
+		object[] result = new object[2];
+		result[0] = biggestSetItems;
+		result[1] = biggestSet;
+		return result;
 	}
 
 	public void ResetSelectedBlock()
@@ -4454,13 +4454,13 @@ public class RNBoardControl : MonoBehaviour
 	{
 		if (marchingBlks != null)
 			HOTween.Kill(marchingBlks);
-		List<GameObject> objs = BMPool.GetUsingItems<BlockShine>();
-		foreach (var item in objs)
+		List<GameObject> shines = BMPool.GetUsingItems<BlockShine>();
+		foreach (var item in shines)
 		{
 			BMPool.Abandon(item);
 		}
-		List<GameObject> objs2 = BMPool.GetUsingItems<SnowFlower>();
-		foreach (var item in objs2)
+		List<GameObject> snowFlowers = BMPool.GetUsingItems<SnowFlower>();
+		foreach (var item in snowFlowers)
 		{
 			BMPool.Abandon(item);
 		}
