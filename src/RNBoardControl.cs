@@ -4268,8 +4268,7 @@ public class RNBoardControl : MonoBehaviour
 					}
 					else
 					{
-						int temp = UnityEngine.Random.Range(0, 2);
-						if (temp == 0)
+						if (UnityEngine.Random.Range(0, 2) == 0)
 							CreateFrozenStar(RNBlockControl.freezers);
 						else
 							CreateFrozenStar(RNBlockControl.frozenstars);
@@ -4911,13 +4910,11 @@ public class RNBoardControl : MonoBehaviour
 
 		if (layeredBlocks != null)
 		{
-			string layerdCopy = Block2String(layeredBlocks);
-			levelData.record.stageBakedLayeredBlocks = layerdCopy;
+			levelData.record.stageBakedLayeredBlocks = Block2String(layeredBlocks);
 		}
 		if (lifes != null)
 		{
-			string lifesCopy = Block2String(lifes);
-			levelData.record.stageBakedBlockerLifes = lifesCopy;
+			levelData.record.stageBakedBlockerLifes = Block2String(lifes);
 		}
 		levelData.record.stageBakedBlocks = blocksCopy;
 
