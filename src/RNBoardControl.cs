@@ -2970,36 +2970,36 @@ public class RNBoardControl : MonoBehaviour
 		if(isTeleporting == false)
 		{
 			isTeleporting = true;
-			List<RNBlockControl> removedList = GetRemainBlocksForTeleportStage();
+			List<RNBlockControl> remainBlocks = GetRemainBlocksForTeleportStage();
 		
-			RNBlockControl removed = new RNBlockControl();
+			RNBlockControl lastBlock = new RNBlockControl();
 
 			// Looks backward for a block that can move freely and is not caged, and hands it to
 			// MoveDownForTeleportStage as a reference. Index 0 is never checked.
-			for (int i = 1; i < removedList.Count; i++)
+			for (int i = 1; i < remainBlocks.Count; i++)
 			{
-				removed = removedList[removedList.Count - i];
+				lastBlock = remainBlocks[remainBlocks.Count - i];
 
-				RNLayeredBlockControl layeredBc = RNLayeredBlockControl.blocks[removed.X, removed.Y];
+				RNLayeredBlockControl layeredBc = RNLayeredBlockControl.blocks[lastBlock.X, lastBlock.Y];
 
-				if (!removed.IsFixed && (layeredBc == null || layeredBc.BlockType != RNLayeredBlockControl.BLOCK_TYPE.CAGE))
+				if (!lastBlock.IsFixed && (layeredBc == null || layeredBc.BlockType != RNLayeredBlockControl.BLOCK_TYPE.CAGE))
 				{
 					break;
 				}
 			}
 
-			foreach (RNBlockControl bc1 in removedList)
+			foreach (RNBlockControl bc1 in remainBlocks)
 			{
 				RNLayeredBlockControl layeredBc = RNLayeredBlockControl.blocks[bc1.X, bc1.Y];
 				if (bc1 != null && !bc1.IsFixed)
 				{
 					if (layeredBc == null)
 					{
-						dropped |= bc1.MoveDownForTeleportStage(removed);
+						dropped |= bc1.MoveDownForTeleportStage(lastBlock);
 					}
 					else if (layeredBc.BlockType != RNLayeredBlockControl.BLOCK_TYPE.CAGE)
 					{
-						dropped |= bc1.MoveDownForTeleportStage(removed);
+						dropped |= bc1.MoveDownForTeleportStage(lastBlock);
 					}
 				}
 			}
@@ -3018,7 +3018,7 @@ public class RNBoardControl : MonoBehaviour
 	/// </summary>
 	public List<RNBlockControl> GetRemainBlocksForTeleportStage()
 	{
-		List<RNBlockControl> removedList = new List<RNBlockControl>();
+		List<RNBlockControl> remainBlocks = new List<RNBlockControl>();
 
 		for (int i = 0; i < teleportPathList.Count; i++)
 		{
@@ -3030,7 +3030,7 @@ public class RNBoardControl : MonoBehaviour
 
 				if (bc != null)
 				{
-					removedList.Add(bc);
+					remainBlocks.Add(bc);
 				}
 			}
 		}
@@ -3041,13 +3041,13 @@ public class RNBoardControl : MonoBehaviour
 			{
 				RNBlockControl bc = RNBlockControl.Get(x, y);
 
-				if (bc != null && !removedList.Contains(bc))
+				if (bc != null && !remainBlocks.Contains(bc))
 				{
-					removedList.Add(bc);
+					remainBlocks.Add(bc);
 				}
 			}
 		}
-		return removedList;
+		return remainBlocks;
 	}
 
 	/// <summary>
@@ -5292,7 +5292,7 @@ public class RNBoardControl : MonoBehaviour
 		
 		for (int i = 0; i < lastInTeleportList.Count; i++)
 		{
-			List<TeleportPath> teleTemp = new List<TeleportPath>();
+			List<TeleportPath> teleportPath = new List<TeleportPath>();
 			TeleportManager nextStepIn = lastInTeleportList[i];
 			int propertyY = 0;
 			
@@ -5301,7 +5301,7 @@ public class RNBoardControl : MonoBehaviour
 			{
 				if(nextStepIn.y - propertyY == bottomRowNumForPenguin[nextStepIn.x])
 				{
-					teleTemp.Add(new TeleportPath(nextStepIn.x, nextStepIn.y - propertyY));
+					teleportPath.Add(new TeleportPath(nextStepIn.x, nextStepIn.y - propertyY));
 					break;
 				}
 				
@@ -5310,7 +5310,7 @@ public class RNBoardControl : MonoBehaviour
 				
 				if(tempLayer != null && tempLayer.BlockType == RNLayeredBlockControl.BLOCK_TYPE.EMPTY)
 				{
-					teleTemp.Add(new TeleportPath(nextStepIn.x, nextStepIn.y - propertyY + 1));
+					teleportPath.Add(new TeleportPath(nextStepIn.x, nextStepIn.y - propertyY + 1));
 					break;
 				}
 				
@@ -5318,12 +5318,12 @@ public class RNBoardControl : MonoBehaviour
 				
 				if(tempBlock != null && tempBlock.IsFixed && tempBlock.BlockBlocker != RNBlockControl.BLOCK_BLOCKER.FROZENSTAR)
 				{
-					teleTemp.Add(new TeleportPath(nextStepIn.x, nextStepIn.y - propertyY + 1));
+					teleportPath.Add(new TeleportPath(nextStepIn.x, nextStepIn.y - propertyY + 1));
 					break;
 				}
 			}
 			
-			teleportPathList.Add(teleTemp);
+			teleportPathList.Add(teleportPath);
 		}
 		
 		//배치 시키기
@@ -5404,13 +5404,13 @@ public class RNBoardControl : MonoBehaviour
 		
 		for(int i = 0; i < inTeleportList.Count; i++)
 		{
-			TeleportManager bc = inTeleportList[i];	// x, y
-			int xx = bc.x;
-			int yy = bc.y;
+			TeleportManager teleport = inTeleportList[i];	// x, y
+			int xx = teleport.x;
+			int yy = teleport.y;
 			
 			if(yy == bottomRowNumForPenguin[xx])
 			{
-				lastInTeleportList.Add(bc);
+				lastInTeleportList.Add(teleport);
 			}
 			else
 			{
@@ -5423,7 +5423,7 @@ public class RNBoardControl : MonoBehaviour
 					{
 						if(tempBlock.IsFixed)
 						{
-							lastInTeleportList.Add(bc);
+							lastInTeleportList.Add(teleport);
 							break;
 						}
 						else if(outTelePortMap[tempBlock.X, tempBlock.Y] != 0)
@@ -5433,12 +5433,12 @@ public class RNBoardControl : MonoBehaviour
 					}
 					if(tempLayer != null && tempLayer.BlockType == RNLayeredBlockControl.BLOCK_TYPE.EMPTY)
 					{
-						lastInTeleportList.Add(bc);
+						lastInTeleportList.Add(teleport);
 						break;
 					}
 					if(yy - y == bottomRowNumForPenguin[xx])
 					{
-						lastInTeleportList.Add(bc);
+						lastInTeleportList.Add(teleport);
 						break;
 					}
 				}
