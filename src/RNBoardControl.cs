@@ -707,9 +707,9 @@ public class RNBoardControl : MonoBehaviour
 		if (layeredBlocks == null)
 			return;
 		
-		int yModel = RNAccessOption.CELL_X;
-		bool[] layerFilled = new bool[yModel];
-		for (int i = 0; i < yModel; i++)
+		int columnCount = RNAccessOption.CELL_X;
+		bool[] layerFilled = new bool[columnCount];
+		for (int i = 0; i < columnCount; i++)
 		{
 			layerFilled[i] = false;
 		}
@@ -724,12 +724,12 @@ public class RNBoardControl : MonoBehaviour
 			{
 				// Maps are stored column-major, CELL_Y cells per column, so i / CELL_X is the
 				// column only because the board is square.
-				layerFilled[i / yModel] = true;
+				layerFilled[i / columnCount] = true;
 			}
 		}
 
 		int minX = 0;		
-		for (int x = 0; x < yModel; x++)
+		for (int x = 0; x < columnCount; x++)
 		{
 			if (layerFilled[x])
 			{
@@ -738,7 +738,7 @@ public class RNBoardControl : MonoBehaviour
 			}
 		}
 
-		int maxX = yModel - 1;
+		int maxX = columnCount - 1;
 		for (int x = maxX; x >= minX; x--)
 		{
 			if (layerFilled[x])
@@ -1216,7 +1216,7 @@ public class RNBoardControl : MonoBehaviour
 	List<RNBlockControl> GetMatchedBlocksByItems(ref int[] aItemCount, List<RNBlockControl> itemSet, ref RNBlockControl bc)
 	{
 		int ufoColor = 0;
-		RNBlockControl tempBc = bc;
+		RNBlockControl origin = bc;
 		for (int i = 0, count = itemSet.Count; i < count; i++)
 		{
 			if (itemSet[i].BlockItem == RNBlockControl.BLOCK_ITEM.SHOOTINGSTAR_COL ||
@@ -1231,11 +1231,11 @@ public class RNBoardControl : MonoBehaviour
 			else if (itemSet[i].BlockItem == RNBlockControl.BLOCK_ITEM.UFO)
 			{
 				ufoColor = itemSet[i].ColorType;
-				tempBc = itemSet[i];
+				origin = itemSet[i];
 				aItemCount[2]++;
 			}
 		}
-		bc = tempBc;
+		bc = origin;
 		List<RNBlockControl> madeItemList = new List<RNBlockControl>();
 		// Rules are checked in order, first match wins: 2 or more UFOs hit every block; a UFO with
 		// any other item hits all blocks of its color; 2 or more bigbangs hit a 7x7 area; a
@@ -2759,22 +2759,22 @@ public class RNBoardControl : MonoBehaviour
 			// square board.
 			int distance = Mathf.Max(bc.X, RNAccessOption.CELL_Y - bc.X);
 
-			RNBlockControl a = null;
-			RNBlockControl b = null;
+			RNBlockControl right = null;
+			RNBlockControl left = null;
 
 			for (int i = 1; i <= distance; i++)
 			{
-				a = RNBlockControl.Get(bc.X + i, bc.Y);
-				b = RNBlockControl.Get(bc.X - i, bc.Y);
+				right = RNBlockControl.Get(bc.X + i, bc.Y);
+				left = RNBlockControl.Get(bc.X - i, bc.Y);
 
-				if (a != null)
+				if (right != null)
 				{
-					crushSet.Add(a);
+					crushSet.Add(right);
 				}
 
-				if (b != null)
+				if (left != null)
 				{
-					crushSet.Add(b);
+					crushSet.Add(left);
 				}
 			}
 		}
@@ -2793,16 +2793,16 @@ public class RNBoardControl : MonoBehaviour
 
 		RNBlockControl up = null;
 		RNBlockControl down = null;
-		RNBlockControl a = null;
-		RNBlockControl b = null;
+		RNBlockControl right = null;
+		RNBlockControl left = null;
 
 
 		for (int i = 1; i <= distance; i++)
 		{
 			up = RNBlockControl.Get(bc.X , bc.Y + i);
 			down = RNBlockControl.Get(bc.X , bc.Y - i);
-			a = RNBlockControl.Get(bc.X + i, bc.Y );
-			b = RNBlockControl.Get(bc.X - i, bc.Y );
+			right = RNBlockControl.Get(bc.X + i, bc.Y );
+			left = RNBlockControl.Get(bc.X - i, bc.Y );
 
 			if (up != null)
 			{
@@ -2814,14 +2814,14 @@ public class RNBoardControl : MonoBehaviour
 				crushSet.Add(down);
 			}
 
-			if (a != null)
+			if (right != null)
 			{
-				crushSet.Add(a);
+				crushSet.Add(right);
 			}
 
-			if (b != null)
+			if (left != null)
 			{
-				crushSet.Add(b);
+				crushSet.Add(left);
 			}
 		}
 		return crushSet;
@@ -3901,10 +3901,10 @@ public class RNBoardControl : MonoBehaviour
 	/// </summary>
 	void PlayPopSound(int combo)
 	{
-		string temp = combo.ToString();
+		string comboNum = combo.ToString();
 		if (combo >= 9)
-			temp = "9";
-		BMSoundHelper.Play("combo" + temp, false , 1f);
+			comboNum = "9";
+		BMSoundHelper.Play("combo" + comboNum, false , 1f);
 	}
 	#region util_func
 	/// <summary>
@@ -4317,11 +4317,11 @@ public class RNBoardControl : MonoBehaviour
 					!frozenPossibleList.Contains(crushSet[j]))
 					)
 				{
-					RNLayeredBlockControl hasBubble = 
+					RNLayeredBlockControl layeredBlock = 
 						RNLayeredBlockControl.Get(crushSet[j].X, crushSet[j].Y);
-					if (hasBubble != null)
+					if (layeredBlock != null)
 					{
-						if(hasBubble.BlockType == RNLayeredBlockControl.BLOCK_TYPE.BUBBLE)
+						if(layeredBlock.BlockType == RNLayeredBlockControl.BLOCK_TYPE.BUBBLE)
 						{
 							frozenPossibleList.Add(crushSet[j]);
 						}
@@ -4336,9 +4336,9 @@ public class RNBoardControl : MonoBehaviour
 
 		if (frozenPossibleList.Count > 0)
 		{
-			int temp = UnityEngine.Random.Range(0, frozenPossibleList.Count);
+			int index = UnityEngine.Random.Range(0, frozenPossibleList.Count);
 
-			frozenPossibleList[temp].ChangeBlockToFrozenStar();
+			frozenPossibleList[index].ChangeBlockToFrozenStar();
 			prevFrozenStarCount++;
 		}
 	}
