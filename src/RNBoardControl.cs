@@ -2988,18 +2988,18 @@ public class RNBoardControl : MonoBehaviour
 				}
 			}
 
-			foreach (RNBlockControl bc1 in remainBlocks)
+			foreach (RNBlockControl bc in remainBlocks)
 			{
-				RNLayeredBlockControl layeredBc = RNLayeredBlockControl.blocks[bc1.X, bc1.Y];
-				if (bc1 != null && !bc1.IsFixed)
+				RNLayeredBlockControl layeredBc = RNLayeredBlockControl.blocks[bc.X, bc.Y];
+				if (bc != null && !bc.IsFixed)
 				{
 					if (layeredBc == null)
 					{
-						dropped |= bc1.MoveDownForTeleportStage(lastBlock);
+						dropped |= bc.MoveDownForTeleportStage(lastBlock);
 					}
 					else if (layeredBc.BlockType != RNLayeredBlockControl.BLOCK_TYPE.CAGE)
 					{
-						dropped |= bc1.MoveDownForTeleportStage(lastBlock);
+						dropped |= bc.MoveDownForTeleportStage(lastBlock);
 					}
 				}
 			}
