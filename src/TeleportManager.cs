@@ -95,17 +95,17 @@ public class TeleportManager : BMRecycler
 	int GetColorNum( int myTeleNum )
 	{
 		// Numbers outside 1-16 fall back to colour 0.
-		int num = 0;
+		int colorIndex = 0;
 
-		if( myTeleNum == 1 || myTeleNum == 9 ) 			num = 0;
-		else if( myTeleNum == 2 || myTeleNum == 10 ) 	num = 1;
-		else if( myTeleNum == 3 || myTeleNum == 11 ) 	num = 2;
-		else if( myTeleNum == 4 || myTeleNum == 12 ) 	num = 3;
-		else if( myTeleNum == 5 || myTeleNum == 13 ) 	num = 4;
-		else if( myTeleNum == 6 || myTeleNum == 14 ) 	num = 5;
-		else if( myTeleNum == 7 || myTeleNum == 15 ) 	num = 6;
-		else if( myTeleNum == 8 || myTeleNum == 16 ) 	num = 7;
+		if( myTeleNum == 1 || myTeleNum == 9 ) 			colorIndex = 0;
+		else if( myTeleNum == 2 || myTeleNum == 10 ) 	colorIndex = 1;
+		else if( myTeleNum == 3 || myTeleNum == 11 ) 	colorIndex = 2;
+		else if( myTeleNum == 4 || myTeleNum == 12 ) 	colorIndex = 3;
+		else if( myTeleNum == 5 || myTeleNum == 13 ) 	colorIndex = 4;
+		else if( myTeleNum == 6 || myTeleNum == 14 ) 	colorIndex = 5;
+		else if( myTeleNum == 7 || myTeleNum == 15 ) 	colorIndex = 6;
+		else if( myTeleNum == 8 || myTeleNum == 16 ) 	colorIndex = 7;
 
-		return num;
+		return colorIndex;
 	}
 }
