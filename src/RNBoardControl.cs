@@ -707,9 +707,9 @@ public class RNBoardControl : MonoBehaviour
 		if (layeredBlocks == null)
 			return;
 		
-		int yModel = RNAccessOption.CELL_X;
-		bool[] layerFilled = new bool[yModel];
-		for (int i = 0; i < yModel; i++)
+		int columnCount = RNAccessOption.CELL_X;
+		bool[] layerFilled = new bool[columnCount];
+		for (int i = 0; i < columnCount; i++)
 		{
 			layerFilled[i] = false;
 		}
@@ -724,12 +724,12 @@ public class RNBoardControl : MonoBehaviour
 			{
 				// Maps are stored column-major, CELL_Y cells per column, so i / CELL_X is the
 				// column only because the board is square.
-				layerFilled[i / yModel] = true;
+				layerFilled[i / columnCount] = true;
 			}
 		}
 
 		int minX = 0;		
-		for (int x = 0; x < yModel; x++)
+		for (int x = 0; x < columnCount; x++)
 		{
 			if (layerFilled[x])
 			{
@@ -738,7 +738,7 @@ public class RNBoardControl : MonoBehaviour
 			}
 		}
 
-		int maxX = yModel - 1;
+		int maxX = columnCount - 1;
 		for (int x = maxX; x >= minX; x--)
 		{
 			if (layerFilled[x])
@@ -801,9 +801,9 @@ public class RNBoardControl : MonoBehaviour
 				{
 					if (bc == null)
 					{
-						GameObject t = BMPool.GetItem("RNBlock", transform);
-						t.name = "RNBLOCK_" + index;
-						bc = t.GetComponent<RNBlockControl>();
+						GameObject go = BMPool.GetItem("RNBlock", transform);
+						go.name = "RNBLOCK_" + index;
+						bc = go.GetComponent<RNBlockControl>();
 					}
 					bc.Reset();
 
@@ -879,9 +879,9 @@ public class RNBoardControl : MonoBehaviour
 				{
 					if (bc == null)
 					{
-						GameObject t = BMPool.GetItem("RNLayeredBlock", transform);
-						t.name = "RNLAYERED_BLOCK_" + index;
-						bc = t.GetComponent<RNLayeredBlockControl>();
+						GameObject go = BMPool.GetItem("RNLayeredBlock", transform);
+						go.name = "RNLAYERED_BLOCK_" + index;
+						bc = go.GetComponent<RNLayeredBlockControl>();
 					}
 					bc.Reset();
 					bc.Init(x, y, value);
@@ -919,11 +919,11 @@ public class RNBoardControl : MonoBehaviour
 				
 				if (inTelePorters[index] != 0 || outTelePorters[index] != 0)
 				{
-					GameObject t = BMPool.GetItem("Teleport", transform);
-					t.name = "Teleport_" + index;
-					t.GetComponent<TeleportManager>().Init(inTelePorters[index], outTelePorters[index], x, y);
-					teleportList.Add(t.GetComponent<TeleportManager>());
-					teleportManagerList[x, y] = t.GetComponent<TeleportManager>();
+					GameObject go = BMPool.GetItem("Teleport", transform);
+					go.name = "Teleport_" + index;
+					go.GetComponent<TeleportManager>().Init(inTelePorters[index], outTelePorters[index], x, y);
+					teleportList.Add(go.GetComponent<TeleportManager>());
+					teleportManagerList[x, y] = go.GetComponent<TeleportManager>();
 				}
 				
 				index++;
@@ -940,7 +940,7 @@ public class RNBoardControl : MonoBehaviour
 	public object[] Board2Byte()
 	{
 		int idx = 0;
-		object[] _array2 = new object[2];
+		object[] _result = new object[2];
 		byte[] _board = new byte[RNAccessOption.CELL_X * RNAccessOption.CELL_Y];
 		byte[] _lifes = new byte[RNAccessOption.CELL_X * RNAccessOption.CELL_Y];
 
@@ -966,10 +966,10 @@ public class RNBoardControl : MonoBehaviour
 			}
 		}
 		
-		_array2[0] = _board;
-		_array2[1] = _lifes;
+		_result[0] = _board;
+		_result[1] = _lifes;
 
-		return _array2;
+		return _result;
 	}
 	
 	public byte[] LayeredBoard2Byte()
@@ -1216,7 +1216,7 @@ public class RNBoardControl : MonoBehaviour
 	List<RNBlockControl> GetMatchedBlocksByItems(ref int[] aItemCount, List<RNBlockControl> itemSet, ref RNBlockControl bc)
 	{
 		int ufoColor = 0;
-		RNBlockControl tempBc = bc;
+		RNBlockControl origin = bc;
 		for (int i = 0, count = itemSet.Count; i < count; i++)
 		{
 			if (itemSet[i].BlockItem == RNBlockControl.BLOCK_ITEM.SHOOTINGSTAR_COL ||
@@ -1231,11 +1231,11 @@ public class RNBoardControl : MonoBehaviour
 			else if (itemSet[i].BlockItem == RNBlockControl.BLOCK_ITEM.UFO)
 			{
 				ufoColor = itemSet[i].ColorType;
-				tempBc = itemSet[i];
+				origin = itemSet[i];
 				aItemCount[2]++;
 			}
 		}
-		bc = tempBc;
+		bc = origin;
 		List<RNBlockControl> madeItemList = new List<RNBlockControl>();
 		// Rules are checked in order, first match wins: 2 or more UFOs hit every block; a UFO with
 		// any other item hits all blocks of its color; 2 or more bigbangs hit a 7x7 area; a
@@ -1910,8 +1910,8 @@ public class RNBoardControl : MonoBehaviour
 								prevCrushSet.Add(crushSet[i]);
 						}
 					}
-					CrushBlockSet<RNLayeredBlockControl> crushSet2 = (CrushBlockSet<RNLayeredBlockControl>)arrList[1];
-					int cnt2 = crushSet2.Count;
+					CrushBlockSet<RNLayeredBlockControl> layeredCrushSet = (CrushBlockSet<RNLayeredBlockControl>)arrList[1];
+					int cnt2 = layeredCrushSet.Count;
 
 					// A group smaller than MinCrushBlockCount is greyed and refused. No move is
 					// spent and no score is given.
@@ -1933,18 +1933,18 @@ public class RNBoardControl : MonoBehaviour
 						// 소리 출력
 						for (int i = 0; i < cnt2; i++)
 						{
-							RNBlockControl VisibleblockControll = RNBlockControl.Get(crushSet2[i].X, crushSet2[i].Y);
+							RNBlockControl VisibleblockControll = RNBlockControl.Get(layeredCrushSet[i].X, layeredCrushSet[i].Y);
 							VisibleblockControll.AnimationNotMove(true);
-							crushSet2[i].AnimationNotMove();
+							layeredCrushSet[i].AnimationNotMove();
 						}
 						break;
 					}
 					for (int i = 0; i < cnt2; i++)
 					{
-						crushSet2[i].Crush(clearMission.GetBlockerIcon(-crushSet2[i].BlockNum));
+						layeredCrushSet[i].Crush(clearMission.GetBlockerIcon(-layeredCrushSet[i].BlockNum));
 						if (clearMission.IsContainClearLayer)
 						{
-							UpdateLayerdBlockTartgetBoard(crushSet2[i]);
+							UpdateLayerdBlockTartgetBoard(layeredCrushSet[i]);
 						}
 					}
 					List<RNBlockControl> listSet = crushSet.ToList();
@@ -1986,9 +1986,9 @@ public class RNBoardControl : MonoBehaviour
 				{
 					object[] arrList = GetMatchedBlocks(bc);
 					touchedSet = (CrushBlockSet<RNBlockControl>)arrList[0];
-					CrushBlockSet<RNLayeredBlockControl> crushSet2 = (CrushBlockSet<RNLayeredBlockControl>)arrList[1];
+					CrushBlockSet<RNLayeredBlockControl> layeredCrushSet = (CrushBlockSet<RNLayeredBlockControl>)arrList[1];
 					int cnt = touchedSet.Count;
-					int cnt2 = crushSet2.Count;
+					int cnt2 = layeredCrushSet.Count;
 
 					if (cnt > 0 && cnt < MinCrushBlockCount)
 					{
@@ -2006,10 +2006,10 @@ public class RNBoardControl : MonoBehaviour
 						BMSoundHelper.Play("non_match", false, 1f);		// 소리 출력
 						for (int i = 0; i < cnt2; i++)
 						{
-							RNBlockControl VisibleblockControll = RNBlockControl.Get(crushSet2[i].X, crushSet2[i].Y);
+							RNBlockControl VisibleblockControll = RNBlockControl.Get(layeredCrushSet[i].X, layeredCrushSet[i].Y);
 							VisibleblockControll.Select(false);
 							VisibleblockControll.AnimationNotMove(true);
-							crushSet2[i].AnimationNotMove();
+							layeredCrushSet[i].AnimationNotMove();
 						}
 						touchedSet = null;
 						return;
@@ -2028,9 +2028,9 @@ public class RNBoardControl : MonoBehaviour
 				{
 					object[] arrList = GetMatchedBlocks(bc);
 					crushSet = (CrushBlockSet<RNBlockControl>)arrList[0];
-					CrushBlockSet<RNLayeredBlockControl> crushSet2 = (CrushBlockSet<RNLayeredBlockControl>)arrList[1];
+					CrushBlockSet<RNLayeredBlockControl> layeredCrushSet = (CrushBlockSet<RNLayeredBlockControl>)arrList[1];
 					int cnt = crushSet.Count;
-					int cnt2 = crushSet2.Count;
+					int cnt2 = layeredCrushSet.Count;
 
 					if (cnt > 0 && cnt < MinCrushBlockCount)
 					{
@@ -2053,9 +2053,9 @@ public class RNBoardControl : MonoBehaviour
 
 						for (int i = 0; i < cnt2; i++)
 						{
-							RNBlockControl VisibleblockControll = RNBlockControl.Get(crushSet2[i].X, crushSet2[i].Y);
+							RNBlockControl VisibleblockControll = RNBlockControl.Get(layeredCrushSet[i].X, layeredCrushSet[i].Y);
 							VisibleblockControll.AnimationNotMove(true);
-							crushSet2[i].AnimationNotMove();
+							layeredCrushSet[i].AnimationNotMove();
 						}
 						return;
 					}
@@ -2089,10 +2089,10 @@ public class RNBoardControl : MonoBehaviour
 						}
 						for (int i = 0; i < cnt2; i++)
 						{
-							crushSet2[i].Crush(clearMission.GetBlockerIcon(-crushSet2[i].BlockNum));
+							layeredCrushSet[i].Crush(clearMission.GetBlockerIcon(-layeredCrushSet[i].BlockNum));
 							if (clearMission.IsContainClearLayer)
 							{
-								UpdateLayerdBlockTartgetBoard(crushSet2[i]);
+								UpdateLayerdBlockTartgetBoard(layeredCrushSet[i]);
 							}
 						}
 						CrushBlockSet<RNBlockControl> neighborSet = GetNeighborBlocker(crushSet);
@@ -2759,22 +2759,22 @@ public class RNBoardControl : MonoBehaviour
 			// square board.
 			int distance = Mathf.Max(bc.X, RNAccessOption.CELL_Y - bc.X);
 
-			RNBlockControl a = null;
-			RNBlockControl b = null;
+			RNBlockControl right = null;
+			RNBlockControl left = null;
 
 			for (int i = 1; i <= distance; i++)
 			{
-				a = RNBlockControl.Get(bc.X + i, bc.Y);
-				b = RNBlockControl.Get(bc.X - i, bc.Y);
+				right = RNBlockControl.Get(bc.X + i, bc.Y);
+				left = RNBlockControl.Get(bc.X - i, bc.Y);
 
-				if (a != null)
+				if (right != null)
 				{
-					crushSet.Add(a);
+					crushSet.Add(right);
 				}
 
-				if (b != null)
+				if (left != null)
 				{
-					crushSet.Add(b);
+					crushSet.Add(left);
 				}
 			}
 		}
@@ -2793,16 +2793,16 @@ public class RNBoardControl : MonoBehaviour
 
 		RNBlockControl up = null;
 		RNBlockControl down = null;
-		RNBlockControl a = null;
-		RNBlockControl b = null;
+		RNBlockControl right = null;
+		RNBlockControl left = null;
 
 
 		for (int i = 1; i <= distance; i++)
 		{
 			up = RNBlockControl.Get(bc.X , bc.Y + i);
 			down = RNBlockControl.Get(bc.X , bc.Y - i);
-			a = RNBlockControl.Get(bc.X + i, bc.Y );
-			b = RNBlockControl.Get(bc.X - i, bc.Y );
+			right = RNBlockControl.Get(bc.X + i, bc.Y );
+			left = RNBlockControl.Get(bc.X - i, bc.Y );
 
 			if (up != null)
 			{
@@ -2814,14 +2814,14 @@ public class RNBoardControl : MonoBehaviour
 				crushSet.Add(down);
 			}
 
-			if (a != null)
+			if (right != null)
 			{
-				crushSet.Add(a);
+				crushSet.Add(right);
 			}
 
-			if (b != null)
+			if (left != null)
 			{
-				crushSet.Add(b);
+				crushSet.Add(left);
 			}
 		}
 		return crushSet;
@@ -2970,36 +2970,36 @@ public class RNBoardControl : MonoBehaviour
 		if(isTeleporting == false)
 		{
 			isTeleporting = true;
-			List<RNBlockControl> removedList = GetRemainBlocksForTeleportStage();
+			List<RNBlockControl> remainBlocks = GetRemainBlocksForTeleportStage();
 		
-			RNBlockControl removed = new RNBlockControl();
+			RNBlockControl lastBlock = new RNBlockControl();
 
 			// Looks backward for a block that can move freely and is not caged, and hands it to
 			// MoveDownForTeleportStage as a reference. Index 0 is never checked.
-			for (int i = 1; i < removedList.Count; i++)
+			for (int i = 1; i < remainBlocks.Count; i++)
 			{
-				removed = removedList[removedList.Count - i];
+				lastBlock = remainBlocks[remainBlocks.Count - i];
 
-				RNLayeredBlockControl layeredBc = RNLayeredBlockControl.blocks[removed.X, removed.Y];
+				RNLayeredBlockControl layeredBc = RNLayeredBlockControl.blocks[lastBlock.X, lastBlock.Y];
 
-				if (!removed.IsFixed && (layeredBc == null || layeredBc.BlockType != RNLayeredBlockControl.BLOCK_TYPE.CAGE))
+				if (!lastBlock.IsFixed && (layeredBc == null || layeredBc.BlockType != RNLayeredBlockControl.BLOCK_TYPE.CAGE))
 				{
 					break;
 				}
 			}
 
-			foreach (RNBlockControl bc1 in removedList)
+			foreach (RNBlockControl bc in remainBlocks)
 			{
-				RNLayeredBlockControl layeredBc = RNLayeredBlockControl.blocks[bc1.X, bc1.Y];
-				if (bc1 != null && !bc1.IsFixed)
+				RNLayeredBlockControl layeredBc = RNLayeredBlockControl.blocks[bc.X, bc.Y];
+				if (bc != null && !bc.IsFixed)
 				{
 					if (layeredBc == null)
 					{
-						dropped |= bc1.MoveDownForTeleportStage(removed);
+						dropped |= bc.MoveDownForTeleportStage(lastBlock);
 					}
 					else if (layeredBc.BlockType != RNLayeredBlockControl.BLOCK_TYPE.CAGE)
 					{
-						dropped |= bc1.MoveDownForTeleportStage(removed);
+						dropped |= bc.MoveDownForTeleportStage(lastBlock);
 					}
 				}
 			}
@@ -3018,7 +3018,7 @@ public class RNBoardControl : MonoBehaviour
 	/// </summary>
 	public List<RNBlockControl> GetRemainBlocksForTeleportStage()
 	{
-		List<RNBlockControl> removedList = new List<RNBlockControl>();
+		List<RNBlockControl> remainBlocks = new List<RNBlockControl>();
 
 		for (int i = 0; i < teleportPathList.Count; i++)
 		{
@@ -3030,7 +3030,7 @@ public class RNBoardControl : MonoBehaviour
 
 				if (bc != null)
 				{
-					removedList.Add(bc);
+					remainBlocks.Add(bc);
 				}
 			}
 		}
@@ -3041,13 +3041,13 @@ public class RNBoardControl : MonoBehaviour
 			{
 				RNBlockControl bc = RNBlockControl.Get(x, y);
 
-				if (bc != null && !removedList.Contains(bc))
+				if (bc != null && !remainBlocks.Contains(bc))
 				{
-					removedList.Add(bc);
+					remainBlocks.Add(bc);
 				}
 			}
 		}
-		return removedList;
+		return remainBlocks;
 	}
 
 	/// <summary>
@@ -3685,14 +3685,14 @@ public class RNBoardControl : MonoBehaviour
 				}
 			}
 			List<RNBlockControl> moveBombs = RNBlockControl.movebombs;
-			int count2 = 0;
+			int explodedCount = 0;
 			for (int i = 0, cnt = moveBombs.Count; i < cnt; ++i)
 			{
 				if (moveBombs[i].Life <= 0)
 				{
 					Scene.Lock();
 					moveBombs[i].AnimationExplosion(OnCompleteAnimationExplosion);
-					count2++;
+					explodedCount++;
 					isClear = false;
 				}
 			}
@@ -3901,10 +3901,10 @@ public class RNBoardControl : MonoBehaviour
 	/// </summary>
 	void PlayPopSound(int combo)
 	{
-		string temp = combo.ToString();
+		string comboNum = combo.ToString();
 		if (combo >= 9)
-			temp = "9";
-		BMSoundHelper.Play("combo" + temp, false , 1f);
+			comboNum = "9";
+		BMSoundHelper.Play("combo" + comboNum, false , 1f);
 	}
 	#region util_func
 	/// <summary>
@@ -3915,16 +3915,16 @@ public class RNBoardControl : MonoBehaviour
 	{
 		if (blockSet1.Count == blockSet2.Count)
 		{
-			List<RNBlockControl> lbc1 = blockSet1.ToList();
-			lbc1.Sort((e1, e2) =>
+			List<RNBlockControl> sortedSet1 = blockSet1.ToList();
+			sortedSet1.Sort((e1, e2) =>
 			{
 				if (e1.Y == e2.Y)
 					return e1.X.CompareTo(e2.X);
 				else
 					return e2.Y.CompareTo(e1.Y);
 			});
-			List<RNBlockControl> lbc2 = blockSet2.ToList();
-			lbc2.Sort((e1, e2) =>
+			List<RNBlockControl> sortedSet2 = blockSet2.ToList();
+			sortedSet2.Sort((e1, e2) =>
 			{
 				if (e1.Y == e2.Y)
 					return e1.X.CompareTo(e2.X);
@@ -3933,16 +3933,16 @@ public class RNBoardControl : MonoBehaviour
 			});
 
 
-			for (int i = 0; i < lbc1.Count; ++i)
+			for (int i = 0; i < sortedSet1.Count; ++i)
 			{
-				RNBlockControl re1 = lbc1[i].GetComponent<RNBlockControl>();
-				RNBlockControl re2 = lbc2[i].GetComponent<RNBlockControl>();
+				RNBlockControl re1 = sortedSet1[i].GetComponent<RNBlockControl>();
+				RNBlockControl re2 = sortedSet2[i].GetComponent<RNBlockControl>();
 
 				if (re1.X != re2.X || re1.Y != re2.Y || re1.ColorType != re2.ColorType)
 					return null;
 			}
 
-			return lbc2;
+			return sortedSet2;
 		}
 		return null;
 	}
@@ -4139,8 +4139,8 @@ public class RNBoardControl : MonoBehaviour
 				}
 				else
 				{
-					int a = 0;
-					remainBlockListByshootingStar = GetMatchedBlocksByItem(tempSetItems[0], ref a);
+					int animateCountAtOnce = 0;
+					remainBlockListByshootingStar = GetMatchedBlocksByItem(tempSetItems[0], ref animateCountAtOnce);
 				}
 				
 				if (biggestSet.Count < remainBlockListByshootingStar.Count)
@@ -4150,10 +4150,10 @@ public class RNBoardControl : MonoBehaviour
 				}
 			}
 		}
-		object[] arrList2 = new object[2];
-		arrList2[0] = biggestSetItems;
-		arrList2[1] = biggestSet;
-		return arrList2;
+		object[] result = new object[2];
+		result[0] = biggestSetItems;
+		result[1] = biggestSet;
+		return result;
 	}
 
 	public void ResetSelectedBlock()
@@ -4268,8 +4268,7 @@ public class RNBoardControl : MonoBehaviour
 					}
 					else
 					{
-						int temp = UnityEngine.Random.Range(0, 2);
-						if (temp == 0)
+						if (UnityEngine.Random.Range(0, 2) == 0)
 							CreateFrozenStar(RNBlockControl.freezers);
 						else
 							CreateFrozenStar(RNBlockControl.frozenstars);
@@ -4318,11 +4317,11 @@ public class RNBoardControl : MonoBehaviour
 					!frozenPossibleList.Contains(crushSet[j]))
 					)
 				{
-					RNLayeredBlockControl hasBubble = 
+					RNLayeredBlockControl layeredBlock = 
 						RNLayeredBlockControl.Get(crushSet[j].X, crushSet[j].Y);
-					if (hasBubble != null)
+					if (layeredBlock != null)
 					{
-						if(hasBubble.BlockType == RNLayeredBlockControl.BLOCK_TYPE.BUBBLE)
+						if(layeredBlock.BlockType == RNLayeredBlockControl.BLOCK_TYPE.BUBBLE)
 						{
 							frozenPossibleList.Add(crushSet[j]);
 						}
@@ -4337,9 +4336,9 @@ public class RNBoardControl : MonoBehaviour
 
 		if (frozenPossibleList.Count > 0)
 		{
-			int temp = UnityEngine.Random.Range(0, frozenPossibleList.Count);
+			int index = UnityEngine.Random.Range(0, frozenPossibleList.Count);
 
-			frozenPossibleList[temp].ChangeBlockToFrozenStar();
+			frozenPossibleList[index].ChangeBlockToFrozenStar();
 			prevFrozenStarCount++;
 		}
 	}
@@ -4454,13 +4453,13 @@ public class RNBoardControl : MonoBehaviour
 	{
 		if (marchingBlks != null)
 			HOTween.Kill(marchingBlks);
-		List<GameObject> objs = BMPool.GetUsingItems<BlockShine>();
-		foreach (var item in objs)
+		List<GameObject> shines = BMPool.GetUsingItems<BlockShine>();
+		foreach (var item in shines)
 		{
 			BMPool.Abandon(item);
 		}
-		List<GameObject> objs2 = BMPool.GetUsingItems<SnowFlower>();
-		foreach (var item in objs2)
+		List<GameObject> snowFlowers = BMPool.GetUsingItems<SnowFlower>();
+		foreach (var item in snowFlowers)
 		{
 			BMPool.Abandon(item);
 		}
@@ -4689,9 +4688,9 @@ public class RNBoardControl : MonoBehaviour
 							//탐색해서 false가 나오면 boardblockers에 넣어주는 형식이다. 
 							if (WillBeRegenerated(i, j))
 							{
-								GameObject temp = BMPool.GetItem("RNBlock", transform);
-								temp.name = "RNBLOCK_" + key;
-								bc = temp.GetComponent<RNBlockControl>();
+								GameObject go = BMPool.GetItem("RNBlock", transform);
+								go.name = "RNBLOCK_" + key;
+								bc = go.GetComponent<RNBlockControl>();
 								
 								byte color = (byte)GetRandomColorIndex(-1);
 								
@@ -4703,9 +4702,9 @@ public class RNBoardControl : MonoBehaviour
 						else//sercingStage일떄는 블록의 상태값 도달시간 빠르게 insert해줌
 						{
 
-							GameObject temp = BMPool.GetItem("RNBlock", transform);
-							temp.name = "RNBLOCK_" + key;
-							bc = temp.GetComponent<RNBlockControl>();
+							GameObject go = BMPool.GetItem("RNBlock", transform);
+							go.name = "RNBLOCK_" + key;
+							bc = go.GetComponent<RNBlockControl>();
 							
 							byte color = (byte)GetRandomColorIndex(-1);
 							
@@ -4717,9 +4716,9 @@ public class RNBoardControl : MonoBehaviour
 					else
 					{
 						
-						GameObject temp = BMPool.GetItem("RNBlock", transform);
-						temp.name = "RNBLOCK_" + key;
-						bc = temp.GetComponent<RNBlockControl>();
+						GameObject go = BMPool.GetItem("RNBlock", transform);
+						go.name = "RNBLOCK_" + key;
+						bc = go.GetComponent<RNBlockControl>();
 						
 						byte color = (byte)GetRandomColorIndex(-1);
 						
@@ -4911,13 +4910,11 @@ public class RNBoardControl : MonoBehaviour
 
 		if (layeredBlocks != null)
 		{
-			string layerdCopy = Block2String(layeredBlocks);
-			levelData.record.stageBakedLayeredBlocks = layerdCopy;
+			levelData.record.stageBakedLayeredBlocks = Block2String(layeredBlocks);
 		}
 		if (lifes != null)
 		{
-			string lifesCopy = Block2String(lifes);
-			levelData.record.stageBakedBlockerLifes = lifesCopy;
+			levelData.record.stageBakedBlockerLifes = Block2String(lifes);
 		}
 		levelData.record.stageBakedBlocks = blocksCopy;
 
@@ -5295,7 +5292,7 @@ public class RNBoardControl : MonoBehaviour
 		
 		for (int i = 0; i < lastInTeleportList.Count; i++)
 		{
-			List<TeleportPath> teleTemp = new List<TeleportPath>();
+			List<TeleportPath> teleportPath = new List<TeleportPath>();
 			TeleportManager nextStepIn = lastInTeleportList[i];
 			int propertyY = 0;
 			
@@ -5304,7 +5301,7 @@ public class RNBoardControl : MonoBehaviour
 			{
 				if(nextStepIn.y - propertyY == bottomRowNumForPenguin[nextStepIn.x])
 				{
-					teleTemp.Add(new TeleportPath(nextStepIn.x, nextStepIn.y - propertyY));
+					teleportPath.Add(new TeleportPath(nextStepIn.x, nextStepIn.y - propertyY));
 					break;
 				}
 				
@@ -5313,7 +5310,7 @@ public class RNBoardControl : MonoBehaviour
 				
 				if(tempLayer != null && tempLayer.BlockType == RNLayeredBlockControl.BLOCK_TYPE.EMPTY)
 				{
-					teleTemp.Add(new TeleportPath(nextStepIn.x, nextStepIn.y - propertyY + 1));
+					teleportPath.Add(new TeleportPath(nextStepIn.x, nextStepIn.y - propertyY + 1));
 					break;
 				}
 				
@@ -5321,12 +5318,12 @@ public class RNBoardControl : MonoBehaviour
 				
 				if(tempBlock != null && tempBlock.IsFixed && tempBlock.BlockBlocker != RNBlockControl.BLOCK_BLOCKER.FROZENSTAR)
 				{
-					teleTemp.Add(new TeleportPath(nextStepIn.x, nextStepIn.y - propertyY + 1));
+					teleportPath.Add(new TeleportPath(nextStepIn.x, nextStepIn.y - propertyY + 1));
 					break;
 				}
 			}
 			
-			teleportPathList.Add(teleTemp);
+			teleportPathList.Add(teleportPath);
 		}
 		
 		//배치 시키기
@@ -5407,13 +5404,13 @@ public class RNBoardControl : MonoBehaviour
 		
 		for(int i = 0; i < inTeleportList.Count; i++)
 		{
-			TeleportManager bc = inTeleportList[i];	// x, y
-			int xx = bc.x;
-			int yy = bc.y;
+			TeleportManager teleport = inTeleportList[i];	// x, y
+			int xx = teleport.x;
+			int yy = teleport.y;
 			
 			if(yy == bottomRowNumForPenguin[xx])
 			{
-				lastInTeleportList.Add(bc);
+				lastInTeleportList.Add(teleport);
 			}
 			else
 			{
@@ -5426,7 +5423,7 @@ public class RNBoardControl : MonoBehaviour
 					{
 						if(tempBlock.IsFixed)
 						{
-							lastInTeleportList.Add(bc);
+							lastInTeleportList.Add(teleport);
 							break;
 						}
 						else if(outTelePortMap[tempBlock.X, tempBlock.Y] != 0)
@@ -5436,12 +5433,12 @@ public class RNBoardControl : MonoBehaviour
 					}
 					if(tempLayer != null && tempLayer.BlockType == RNLayeredBlockControl.BLOCK_TYPE.EMPTY)
 					{
-						lastInTeleportList.Add(bc);
+						lastInTeleportList.Add(teleport);
 						break;
 					}
 					if(yy - y == bottomRowNumForPenguin[xx])
 					{
-						lastInTeleportList.Add(bc);
+						lastInTeleportList.Add(teleport);
 						break;
 					}
 				}
