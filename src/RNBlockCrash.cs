@@ -98,17 +98,17 @@ public class RNBlockCrash : BMRecycler
 
         // Each cloud targets 7 cells past its edge so it leaves the board before stopping. With r
         // = 7 the right cloud ends at 14 * CELL_SCALE; z = -1 keeps it in front of the board.
-        Vector3 p1 = new Vector3((r + 7) * cellsize, 0.0f, -1.0f);
-        Vector3 p2 = new Vector3(-(l + 7) * cellsize, 0.0f, -1.0f);
-        Vector3 p3 = new Vector3(0.0f, (u + 7) * cellsize, -1.0f);
-        Vector3 p4 = new Vector3(0.0f, -(d + 7) * cellsize, -1.0f);
+        Vector3 targetR = new Vector3((r + 7) * cellsize, 0.0f, -1.0f);
+        Vector3 targetL = new Vector3(-(l + 7) * cellsize, 0.0f, -1.0f);
+        Vector3 targetU = new Vector3(0.0f, (u + 7) * cellsize, -1.0f);
+        Vector3 targetD = new Vector3(0.0f, -(d + 7) * cellsize, -1.0f);
 
         // Tween time grows with the travel distance, so every cloud moves at the same speed of one
-        // cell per dur. For r = 7: t1 = 14 * dur.
-        float t1 = (r + 7) * dur;
-        float t2 = (l + 7) * dur;
-        float t3 = (u + 7) * dur;
-        float t4 = (d + 7) * dur;
+        // cell per dur. For r = 7: timeR = 14 * dur.
+        float timeR = (r + 7) * dur;
+        float timeL = (l + 7) * dur;
+        float timeU = (u + 7) * dur;
+        float timeD = (d + 7) * dur;
         float duration = 1f;
 
         // Pooled objects keep their last positions and may still be tweened by an earlier play, so
@@ -126,21 +126,21 @@ public class RNBlockCrash : BMRecycler
 
         if (type == SHOOTINGSTAR_TYPE.CROSS)
         {
-            int[] a = { r, l, u, d };
+            int[] edges = { r, l, u, d };
             // Pool return and callback fire after the longest edge distance times dur, which
             // leaves out the 7-cell overshoot. The clouds are still tweening then, so the return
             // cuts the sweep short.
-            duration = Mathf.Max(a) * dur;
+            duration = Mathf.Max(edges) * dur;
 
             _cloudR.gameObject.SetActive(true);
             _cloudL.gameObject.SetActive(true);
             _cloudU.gameObject.SetActive(true);
             _cloudD.gameObject.SetActive(true);
 
-            s.Insert(0.0f, HOTween.To(_cloudR, t1, new TweenParms().Prop("localPosition", p1)));
-            s.Insert(0.0f, HOTween.To(_cloudL, t2, new TweenParms().Prop("localPosition", p2)));
-            s.Insert(0.0f, HOTween.To(_cloudU, t3, new TweenParms().Prop("localPosition", p3)));
-            s.Insert(0.0f, HOTween.To(_cloudD, t4, new TweenParms().Prop("localPosition", p4)));
+            s.Insert(0.0f, HOTween.To(_cloudR, timeR, new TweenParms().Prop("localPosition", targetR)));
+            s.Insert(0.0f, HOTween.To(_cloudL, timeL, new TweenParms().Prop("localPosition", targetL)));
+            s.Insert(0.0f, HOTween.To(_cloudU, timeU, new TweenParms().Prop("localPosition", targetU)));
+            s.Insert(0.0f, HOTween.To(_cloudD, timeD, new TweenParms().Prop("localPosition", targetD)));
         }
         else if (type == SHOOTINGSTAR_TYPE.ROW)
         {
@@ -153,8 +153,8 @@ public class RNBlockCrash : BMRecycler
             _cloudU.gameObject.SetActive(false);
             _cloudD.gameObject.SetActive(false);
 
-            s.Insert(0.0f, HOTween.To(_cloudR, t1, new TweenParms().Prop("localPosition", p1)));
-            s.Insert(0.0f, HOTween.To(_cloudL, t2, new TweenParms().Prop("localPosition", p2)));
+            s.Insert(0.0f, HOTween.To(_cloudR, timeR, new TweenParms().Prop("localPosition", targetR)));
+            s.Insert(0.0f, HOTween.To(_cloudL, timeL, new TweenParms().Prop("localPosition", targetL)));
         }
         else
         {
@@ -166,8 +166,8 @@ public class RNBlockCrash : BMRecycler
             _cloudU.gameObject.SetActive(true);
             _cloudD.gameObject.SetActive(true);
 
-            s.Insert(0.0f, HOTween.To(_cloudU, t3, new TweenParms().Prop("localPosition", p3)));
-            s.Insert(0.0f, HOTween.To(_cloudD, t4, new TweenParms().Prop("localPosition", p4)));
+            s.Insert(0.0f, HOTween.To(_cloudU, timeU, new TweenParms().Prop("localPosition", targetU)));
+            s.Insert(0.0f, HOTween.To(_cloudD, timeD, new TweenParms().Prop("localPosition", targetD)));
         }
 
         s.Play();
