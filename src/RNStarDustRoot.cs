@@ -23,8 +23,8 @@ public class RNStarDustRoot : MonoBehaviour
 	private void Set()
 	{
 		int i = 0;
-		int num = this.starDusts.Length;
-		while (i < num)
+		int count = this.starDusts.Length;
+		while (i < count)
 		{
 			// Only life - 1 small dusts are shown. With life 3, indices 0 and 1 are active. The
 			// last life is shown by stardustParent.
@@ -58,10 +58,10 @@ public class RNStarDustRoot : MonoBehaviour
 		this.life--;
 		this.stardustParent.gameObject.SetActive(true);
 		this.stardustParent.spriteName = "ani_stardust_" + this.strColor + "1";
-		Vector3 orgPos = this.stardustParent.transform.position;
+		Vector3 startPos = this.stardustParent.transform.position;
 		// The z value is copied from the current position so the flight stays at one depth. The y
 		// value is raised by half of size; size 1 lifts it by 0.5.
-		targetPos.z = orgPos.z;
+		targetPos.z = startPos.z;
 		targetPos.y += size * 0.5f;
 		targetPos.x -= 0.04f;
 		// This is 0.7 divided by the parent's x scale. A parent scale of 0.5 gives 1.4, and a
@@ -74,9 +74,9 @@ public class RNStarDustRoot : MonoBehaviour
 			this.stardustParent.gameObject.SetActive(false);
 			BMPool.Abandon(parent);
 		}));
-		Vector3 vector = orgPos;
-		vector.y -= RNAccessOption.CELL_SCALE * 1.5f;
-		TweenParms parm = new TweenParms().Prop("position", vector).Ease(EaseType.EaseOutSine);
+		Vector3 targetMiddlePos = startPos;
+		targetMiddlePos.y -= RNAccessOption.CELL_SCALE * 1.5f;
+		TweenParms parm = new TweenParms().Prop("position", targetMiddlePos).Ease(EaseType.EaseOutSine);
 		blockerSeq.Insert(0f, HOTween.To(this.stardustParent.transform, 0.4f, parm));
 		parm = new TweenParms().Prop("position", targetPos).Ease(EaseType.EaseInOutQuad);
 		blockerSeq.Insert(0.4f, HOTween.To(this.stardustParent.transform, 0.4f, parm));
@@ -118,8 +118,8 @@ public class RNStarDustRoot : MonoBehaviour
 		this.life--;
 		this.stardustParent.gameObject.SetActive(true);
 		this.stardustParent.spriteName = "ani_stardust_" + this.strColor + "1";
-		Vector3 orgPos = this.stardustParent.transform.position;
-		targetPos.z = orgPos.z;
+		Vector3 startPos = this.stardustParent.transform.position;
+		targetPos.z = startPos.z;
 		targetPos.y += size * 0.5f;
 		targetPos.x -= 0.04f;
 		float scaleParent = 0.7f / parent.transform.localScale.x;
@@ -128,9 +128,9 @@ public class RNStarDustRoot : MonoBehaviour
 			this.stardustParent.gameObject.SetActive(false);
 			BMPool.Abandon(parent);
 		}));
-		Vector3 vector = orgPos;
-		vector.y -= RNAccessOption.CELL_SCALE * 1.5f;
-		TweenParms parm = new TweenParms().Prop("position", vector).Ease(EaseType.EaseOutSine);
+		Vector3 targetMiddlePos = startPos;
+		targetMiddlePos.y -= RNAccessOption.CELL_SCALE * 1.5f;
+		TweenParms parm = new TweenParms().Prop("position", targetMiddlePos).Ease(EaseType.EaseOutSine);
 		blockerSeq.Insert(0f, HOTween.To(this.stardustParent.transform, 0.4f, parm));
 		parm = new TweenParms().Prop("position", targetPos).Ease(EaseType.EaseInOutQuad);
 		blockerSeq.Insert(0.4f, HOTween.To(this.stardustParent.transform, 0.4f, parm));
