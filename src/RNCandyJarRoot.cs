@@ -27,11 +27,11 @@ public class RNCandyJarRoot : MonoBehaviour {
 
         // Candy slots map to BLOCK_COLOR values starting at 1, so candies[0] is color 1; the
         // sprite suffix is the first letter of the lower-cased color name.
-        int count = 1;
+        int color = 1;
         foreach (var _candy in candies) {
-            string _name = ((RNBlockControl.BLOCK_COLOR)count).ToString().ToLower();
+            string _name = ((RNBlockControl.BLOCK_COLOR)color).ToString().ToLower();
             _candy.spriteName = "block_candyjar_blank_" + _name[0];
-            count++;
+            color++;
         }
 
         this.life = _life;
