@@ -128,8 +128,7 @@ public class RNLayeredBlockControl : BMRecycler
 		}
 		else
 		{
-			var pos = GetPos(x,y);
-			transform.localPosition = pos;
+			transform.localPosition = GetPos(x,y);
 	        transform.localScale = Vector3.one * (RNAccessOption.CELL_SCALE / 1.33f);
 	        image.transform.localScale = Vector3.one;
 	        image.transform.localPosition = new Vector3(0f, -0.1f, -3f);
@@ -491,7 +490,7 @@ public class RNLayeredBlockControl : BMRecycler
         // 한곳으로 날라간다.
         parm = new TweenParms().Prop("localPosition", pos).Ease(EaseType.EaseInOutQuad).OnComplete(delegate()
         {
-            Init(target.X, target.Y, 1);
+            Init(target.X, target.Y, (byte)BLOCK_TYPE.BUBBLE);
         });
         seq.Insert(0.4f, HOTween.To(gameObject.transform, 0.4f, parm));
 
