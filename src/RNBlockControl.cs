@@ -566,8 +566,7 @@ public class RNBlockControl : BMRecycler {
         // cleaned up.
         blocks[_x, _y] = this;
 
-        Vector3 p = GetPos(x, y);
-        transform.localPosition = p;
+        transform.localPosition = GetPos(x, y);
         // The 1.33 divisor sets the size of one piece relative to the cell pitch. Reset uses the
         // same value, so keep them matched.
         transform.localScale = Vector3.one * RNAccessOption.CELL_SCALE / 1.33f;
@@ -597,8 +596,7 @@ public class RNBlockControl : BMRecycler {
         else if(21 <= blockNum && blockNum <= 23) {
             blockType = BLOCK_TYPE.ITEM;
             // Codes 21..23 map to BLOCK_ITEM 1..3: column star, row star and big bang.
-            int n = blockNum - 20;
-            blockItem = (BLOCK_ITEM)n;
+            blockItem = (BLOCK_ITEM)(blockNum - 20);
         }
         //ufo
         else if(24 <= blockNum && blockNum <= 29) {
@@ -666,9 +664,9 @@ public class RNBlockControl : BMRecycler {
                 // Code 112 is a shining cube of random colour. It takes a colour from the board's
                 // regen palette, then rewrites blockNum to the matching 46..51 code, so later code
                 // never sees 112.
-                int i_tmp = RNBoardControl.Instance.regenColors[UnityEngine.Random.Range(0, RNBoardControl.Instance.regenColors.Length)];
-                SetColor(i_tmp);
-                blockNum = i_tmp + 45;
+                int color = RNBoardControl.Instance.regenColors[UnityEngine.Random.Range(0, RNBoardControl.Instance.regenColors.Length)];
+                SetColor(color);
+                blockNum = color + 45;
             }
                         
             blockType = RNBlockControl.BLOCK_TYPE.BLOCKER;
@@ -943,20 +941,20 @@ public class RNBlockControl : BMRecycler {
                 SetStateSprite(false, BLOCK_ITEM.NONE);
             }
             else if(blockBlocker == BLOCK_BLOCKER.STARDUST) {
-                string temp;
+                string strColor;
                 if(ColorType == 0)
                 {
                     // A white stardust (colour 0) uses the enum name "stardust"; coloured ones use
                     // "stardust_<colour>".
-                    temp = "white";
+                    strColor = "white";
                     blockImage.spriteName = spriteName.ToLower();
                 }
                 else
                 { 
-                    temp = ((RNBlockControl.BLOCK_COLOR)ColorType).ToString().ToLower();
-                    blockImage.spriteName = "stardust_" + temp;
+                    strColor = ((RNBlockControl.BLOCK_COLOR)ColorType).ToString().ToLower();
+                    blockImage.spriteName = "stardust_" + strColor;
                 }
-                starDust.Init(life, ColorType, temp);
+                starDust.Init(life, ColorType, strColor);
             }
             else if(blockBlocker == BLOCK_BLOCKER.AURORABOMB) {
                 blockImage.spriteName = "aurora_00";
