@@ -2458,22 +2458,22 @@ public class RNBlockControl : BMRecycler {
 
         Sequence seq = new Sequence();
 
-        Vector3 p;
-        Vector3 p1;
+        Vector3 targetMiddlePos;
+        Vector3 targetPos;
 
-        p = pos;
-        p.y += RNAccessOption.CELL_SCALE * 1.5f;
+        targetMiddlePos = pos;
+        targetMiddlePos.y += RNAccessOption.CELL_SCALE * 1.5f;
         // On the left half of the board (x < 5) it moves right, otherwise left; for a fake piece X
         // is -1, so it moves right.
-        p.x += posx < 5 ? RNAccessOption.CELL_SCALE * 0.7f : -RNAccessOption.CELL_SCALE * 2.0f;
-        p1 = p;
-        p1.y -= RNAccessOption.CELL_SCALE * 3.3f;
+        targetMiddlePos.x += posx < 5 ? RNAccessOption.CELL_SCALE * 0.7f : -RNAccessOption.CELL_SCALE * 2.0f;
+        targetPos = targetMiddlePos;
+        targetPos.y -= RNAccessOption.CELL_SCALE * 3.3f;
 
-        TweenParms tp = new TweenParms().Prop("localPosition", p).Ease(EaseType.EaseOutSine);
+        TweenParms tp = new TweenParms().Prop("localPosition", targetMiddlePos).Ease(EaseType.EaseOutSine);
         seq.Insert(0.0f, HOTween.To(transform, 0.4f, tp));
         seq.Insert(0.0f, gameObject.Rotate(180f, 1.0f));
 
-        tp = new TweenParms().Prop("localPosition", p1).Ease(EaseType.EaseInOutQuad).OnComplete(delegate() {
+        tp = new TweenParms().Prop("localPosition", targetPos).Ease(EaseType.EaseInOutQuad).OnComplete(delegate() {
             LogicalCrashBlock();
         });
         seq.Insert(0.4f, HOTween.To(transform, 0.6f, tp));
@@ -2587,11 +2587,11 @@ public class RNBlockControl : BMRecycler {
                 limit.gameObject.SetActive(false);
                 bombFire.SetActive(false);
 
-                RNBlockCrash blockCrash1 = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
-                blockCrash1.Init(transform.localPosition);
+                RNBlockCrash moveBombCrash = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
+                moveBombCrash.Init(transform.localPosition);
                 // colorType - 1 picks the 0-based colour index for the effect; a colourless piece
                 // passes -1.
-                blockCrash1.PlayCrashDefault(colorType - 1, LogicalCrashBlock);
+                moveBombCrash.PlayCrashDefault(colorType - 1, LogicalCrashBlock);
 
                 if(target != null) {
                     GainedMission obj = BMPool.GetItem("GainedMission", transform.parent).GetComponent<GainedMission>();
@@ -2600,9 +2600,9 @@ public class RNBlockControl : BMRecycler {
                 }
                 break;
             case BLOCK_BLOCKER.SHININGCUBE:
-                RNBlockCrash blockCrash3 = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
-                blockCrash3.Init(transform.localPosition);
-                blockCrash3.PlayCrashDefault(colorType - 1, LogicalCrashBlock);
+                RNBlockCrash cubeCrash = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
+                cubeCrash.Init(transform.localPosition);
+                cubeCrash.PlayCrashDefault(colorType - 1, LogicalCrashBlock);
 
                 if(target != null) {
                     GainedMission obj = BMPool.GetItem("GainedMission", transform.parent).GetComponent<GainedMission>();
@@ -2615,9 +2615,9 @@ public class RNBlockControl : BMRecycler {
                 bombFire.SetActive(false);
                 aniBlockImage.gameObject.SetActive(false);
 
-                RNBlockCrash blockCrash4 = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
-                blockCrash4.Init(transform.localPosition);
-                blockCrash4.PlayCrashAuroraBomb(LogicalCrashBlock);
+                RNBlockCrash auroraCrash = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
+                auroraCrash.Init(transform.localPosition);
+                auroraCrash.PlayCrashAuroraBomb(LogicalCrashBlock);
 
                 if(target != null) {
                     GainedMission obj = BMPool.GetItem("GainedMission", transform.parent).GetComponent<GainedMission>();
@@ -2626,9 +2626,9 @@ public class RNBlockControl : BMRecycler {
                 }
                 break;
             case BLOCK_BLOCKER.FROZENSTAR:
-                RNBlockCrash blockCrash5 = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
-                blockCrash5.Init(transform.localPosition);
-                blockCrash5.PlayCrashFrozenstar(LogicalCrashBlock);
+                RNBlockCrash frozenStarCrash = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
+                frozenStarCrash.Init(transform.localPosition);
+                frozenStarCrash.PlayCrashFrozenstar(LogicalCrashBlock);
 
                 if(target != null) {
                     GainedMission obj = BMPool.GetItem("GainedMission", transform.parent).GetComponent<GainedMission>();
@@ -2637,9 +2637,9 @@ public class RNBlockControl : BMRecycler {
                 }
                 break;
             case BLOCK_BLOCKER.GINGERMAN:
-                RNBlockCrash blockCrash6 = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
-                blockCrash6.Init(transform.localPosition);
-                blockCrash6.PlayCrashGingerMan(life, LogicalCrashBlock);
+                RNBlockCrash gingerManCrash = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
+                gingerManCrash.Init(transform.localPosition);
+                gingerManCrash.PlayCrashGingerMan(life, LogicalCrashBlock);
 
                 if(target != null) {
                     GainedMission obj = BMPool.GetItem("GainedMission", transform.parent).GetComponent<GainedMission>();
@@ -2648,9 +2648,9 @@ public class RNBlockControl : BMRecycler {
                 }
                 break;
             case BLOCK_BLOCKER.GINGERMAN_WHITE:
-                RNBlockCrash blockCrash7 = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
-                blockCrash7.Init(transform.localPosition);
-                blockCrash7.PlayCrashGingerMan(life, null);
+                RNBlockCrash whiteGingerManCrash = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
+                whiteGingerManCrash.Init(transform.localPosition);
+                whiteGingerManCrash.PlayCrashGingerMan(life, null);
 
                 // A white gingerman loses one layer and becomes a normal gingerman in place; it
                 // stays in the grid.
@@ -2662,9 +2662,9 @@ public class RNBlockControl : BMRecycler {
             case BLOCK_BLOCKER.CAKE:
                 break;
             case BLOCK_BLOCKER.POPCORN:
-                RNBlockCrash blockCrash10 = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
-                blockCrash10.Init(transform.localPosition);
-                blockCrash10.PlayPopcorn();
+                RNBlockCrash popcornCrash = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
+                popcornCrash.Init(transform.localPosition);
+                popcornCrash.PlayPopcorn();
 
                 if (target != null)
                 {
