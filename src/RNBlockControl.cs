@@ -3097,22 +3097,22 @@ public class RNBlockControl : BMRecycler {
     /// Gets the pop effect color.
     /// </summary>
     public Color GetPopEffectColor() {
-        if(ColorType == 1) {
+        if(ColorType == (int)BLOCK_COLOR.BLUE) {
             return new Color(28f/255f, 200f/255f, 1f, 1f);
         }
-        if(ColorType == 2) {
+        if(ColorType == (int)BLOCK_COLOR.RED) {
             return new Color(1f, 79f/255f, 126f/255f, 1f);
         }
-        if(ColorType == 4) {
+        if(ColorType == (int)BLOCK_COLOR.YELLOW) {
             return new Color(1f, 220f/255f, 31f/255f, 1f);
         }
-        if(ColorType == 5) {
+        if(ColorType == (int)BLOCK_COLOR.GREEN) {
             return new Color(95f/255f, 241f/255f, 73f/255f, 1f);
         }
-        if(ColorType == 3) {
+        if(ColorType == (int)BLOCK_COLOR.PURPLE) {
             return new Color(188f/255f, 108f/255f, 1f, 1f);
         }
-        if(ColorType == 6) {
+        if(ColorType == (int)BLOCK_COLOR.ORANGE) {
             return new Color(1f, 132f/255f, 0f, 1f);
         }
         return Color.white;
