@@ -566,8 +566,7 @@ public class RNBlockControl : BMRecycler {
         // cleaned up.
         blocks[_x, _y] = this;
 
-        Vector3 p = GetPos(x, y);
-        transform.localPosition = p;
+        transform.localPosition = GetPos(x, y);
         // The 1.33 divisor sets the size of one piece relative to the cell pitch. Reset uses the
         // same value, so keep them matched.
         transform.localScale = Vector3.one * RNAccessOption.CELL_SCALE / 1.33f;
@@ -597,8 +596,7 @@ public class RNBlockControl : BMRecycler {
         else if(21 <= blockNum && blockNum <= 23) {
             blockType = BLOCK_TYPE.ITEM;
             // Codes 21..23 map to BLOCK_ITEM 1..3: column star, row star and big bang.
-            int n = blockNum - 20;
-            blockItem = (BLOCK_ITEM)n;
+            blockItem = (BLOCK_ITEM)(blockNum - 20);
         }
         //ufo
         else if(24 <= blockNum && blockNum <= 29) {
@@ -666,9 +664,9 @@ public class RNBlockControl : BMRecycler {
                 // Code 112 is a shining cube of random colour. It takes a colour from the board's
                 // regen palette, then rewrites blockNum to the matching 46..51 code, so later code
                 // never sees 112.
-                int i_tmp = RNBoardControl.Instance.regenColors[UnityEngine.Random.Range(0, RNBoardControl.Instance.regenColors.Length)];
-                SetColor(i_tmp);
-                blockNum = i_tmp + 45;
+                int color = RNBoardControl.Instance.regenColors[UnityEngine.Random.Range(0, RNBoardControl.Instance.regenColors.Length)];
+                SetColor(color);
+                blockNum = color + 45;
             }
                         
             blockType = RNBlockControl.BLOCK_TYPE.BLOCKER;
@@ -943,20 +941,20 @@ public class RNBlockControl : BMRecycler {
                 SetStateSprite(false, BLOCK_ITEM.NONE);
             }
             else if(blockBlocker == BLOCK_BLOCKER.STARDUST) {
-                string temp;
+                string strColor;
                 if(ColorType == 0)
                 {
                     // A white stardust (colour 0) uses the enum name "stardust"; coloured ones use
                     // "stardust_<colour>".
-                    temp = "white";
+                    strColor = "white";
                     blockImage.spriteName = spriteName.ToLower();
                 }
                 else
                 { 
-                    temp = ((RNBlockControl.BLOCK_COLOR)ColorType).ToString().ToLower();
-                    blockImage.spriteName = "stardust_" + temp;
+                    strColor = ((RNBlockControl.BLOCK_COLOR)ColorType).ToString().ToLower();
+                    blockImage.spriteName = "stardust_" + strColor;
                 }
-                starDust.Init(life, ColorType, temp);
+                starDust.Init(life, ColorType, strColor);
             }
             else if(blockBlocker == BLOCK_BLOCKER.AURORABOMB) {
                 blockImage.spriteName = "aurora_00";
@@ -2460,22 +2458,22 @@ public class RNBlockControl : BMRecycler {
 
         Sequence seq = new Sequence();
 
-        Vector3 p;
-        Vector3 p1;
+        Vector3 targetMiddlePos;
+        Vector3 targetPos;
 
-        p = pos;
-        p.y += RNAccessOption.CELL_SCALE * 1.5f;
+        targetMiddlePos = pos;
+        targetMiddlePos.y += RNAccessOption.CELL_SCALE * 1.5f;
         // On the left half of the board (x < 5) it moves right, otherwise left; for a fake piece X
         // is -1, so it moves right.
-        p.x += posx < 5 ? RNAccessOption.CELL_SCALE * 0.7f : -RNAccessOption.CELL_SCALE * 2.0f;
-        p1 = p;
-        p1.y -= RNAccessOption.CELL_SCALE * 3.3f;
+        targetMiddlePos.x += posx < 5 ? RNAccessOption.CELL_SCALE * 0.7f : -RNAccessOption.CELL_SCALE * 2.0f;
+        targetPos = targetMiddlePos;
+        targetPos.y -= RNAccessOption.CELL_SCALE * 3.3f;
 
-        TweenParms tp = new TweenParms().Prop("localPosition", p).Ease(EaseType.EaseOutSine);
+        TweenParms tp = new TweenParms().Prop("localPosition", targetMiddlePos).Ease(EaseType.EaseOutSine);
         seq.Insert(0.0f, HOTween.To(transform, 0.4f, tp));
         seq.Insert(0.0f, gameObject.Rotate(180f, 1.0f));
 
-        tp = new TweenParms().Prop("localPosition", p1).Ease(EaseType.EaseInOutQuad).OnComplete(delegate() {
+        tp = new TweenParms().Prop("localPosition", targetPos).Ease(EaseType.EaseInOutQuad).OnComplete(delegate() {
             LogicalCrashBlock();
         });
         seq.Insert(0.4f, HOTween.To(transform, 0.6f, tp));
@@ -2589,11 +2587,11 @@ public class RNBlockControl : BMRecycler {
                 limit.gameObject.SetActive(false);
                 bombFire.SetActive(false);
 
-                RNBlockCrash blockCrash1 = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
-                blockCrash1.Init(transform.localPosition);
+                RNBlockCrash moveBombCrash = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
+                moveBombCrash.Init(transform.localPosition);
                 // colorType - 1 picks the 0-based colour index for the effect; a colourless piece
                 // passes -1.
-                blockCrash1.PlayCrashDefault(colorType - 1, LogicalCrashBlock);
+                moveBombCrash.PlayCrashDefault(colorType - 1, LogicalCrashBlock);
 
                 if(target != null) {
                     GainedMission obj = BMPool.GetItem("GainedMission", transform.parent).GetComponent<GainedMission>();
@@ -2602,9 +2600,9 @@ public class RNBlockControl : BMRecycler {
                 }
                 break;
             case BLOCK_BLOCKER.SHININGCUBE:
-                RNBlockCrash blockCrash3 = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
-                blockCrash3.Init(transform.localPosition);
-                blockCrash3.PlayCrashDefault(colorType - 1, LogicalCrashBlock);
+                RNBlockCrash cubeCrash = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
+                cubeCrash.Init(transform.localPosition);
+                cubeCrash.PlayCrashDefault(colorType - 1, LogicalCrashBlock);
 
                 if(target != null) {
                     GainedMission obj = BMPool.GetItem("GainedMission", transform.parent).GetComponent<GainedMission>();
@@ -2617,9 +2615,9 @@ public class RNBlockControl : BMRecycler {
                 bombFire.SetActive(false);
                 aniBlockImage.gameObject.SetActive(false);
 
-                RNBlockCrash blockCrash4 = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
-                blockCrash4.Init(transform.localPosition);
-                blockCrash4.PlayCrashAuroraBomb(LogicalCrashBlock);
+                RNBlockCrash auroraCrash = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
+                auroraCrash.Init(transform.localPosition);
+                auroraCrash.PlayCrashAuroraBomb(LogicalCrashBlock);
 
                 if(target != null) {
                     GainedMission obj = BMPool.GetItem("GainedMission", transform.parent).GetComponent<GainedMission>();
@@ -2628,9 +2626,9 @@ public class RNBlockControl : BMRecycler {
                 }
                 break;
             case BLOCK_BLOCKER.FROZENSTAR:
-                RNBlockCrash blockCrash5 = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
-                blockCrash5.Init(transform.localPosition);
-                blockCrash5.PlayCrashFrozenstar(LogicalCrashBlock);
+                RNBlockCrash frozenStarCrash = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
+                frozenStarCrash.Init(transform.localPosition);
+                frozenStarCrash.PlayCrashFrozenstar(LogicalCrashBlock);
 
                 if(target != null) {
                     GainedMission obj = BMPool.GetItem("GainedMission", transform.parent).GetComponent<GainedMission>();
@@ -2639,9 +2637,9 @@ public class RNBlockControl : BMRecycler {
                 }
                 break;
             case BLOCK_BLOCKER.GINGERMAN:
-                RNBlockCrash blockCrash6 = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
-                blockCrash6.Init(transform.localPosition);
-                blockCrash6.PlayCrashGingerMan(life, LogicalCrashBlock);
+                RNBlockCrash gingerManCrash = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
+                gingerManCrash.Init(transform.localPosition);
+                gingerManCrash.PlayCrashGingerMan(life, LogicalCrashBlock);
 
                 if(target != null) {
                     GainedMission obj = BMPool.GetItem("GainedMission", transform.parent).GetComponent<GainedMission>();
@@ -2650,9 +2648,9 @@ public class RNBlockControl : BMRecycler {
                 }
                 break;
             case BLOCK_BLOCKER.GINGERMAN_WHITE:
-                RNBlockCrash blockCrash7 = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
-                blockCrash7.Init(transform.localPosition);
-                blockCrash7.PlayCrashGingerMan(life, null);
+                RNBlockCrash whiteGingerManCrash = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
+                whiteGingerManCrash.Init(transform.localPosition);
+                whiteGingerManCrash.PlayCrashGingerMan(life, null);
 
                 // A white gingerman loses one layer and becomes a normal gingerman in place; it
                 // stays in the grid.
@@ -2664,9 +2662,9 @@ public class RNBlockControl : BMRecycler {
             case BLOCK_BLOCKER.CAKE:
                 break;
             case BLOCK_BLOCKER.POPCORN:
-                RNBlockCrash blockCrash10 = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
-                blockCrash10.Init(transform.localPosition);
-                blockCrash10.PlayPopcorn();
+                RNBlockCrash popcornCrash = BMPool.GetItem("RNBlockCrash", transform.parent).GetComponent<RNBlockCrash>();
+                popcornCrash.Init(transform.localPosition);
+                popcornCrash.PlayPopcorn();
 
                 if (target != null)
                 {
@@ -3099,22 +3097,22 @@ public class RNBlockControl : BMRecycler {
     /// Gets the pop effect color.
     /// </summary>
     public Color GetPopEffectColor() {
-        if(ColorType == 1) {
+        if(ColorType == (int)BLOCK_COLOR.BLUE) {
             return new Color(28f/255f, 200f/255f, 1f, 1f);
         }
-        if(ColorType == 2) {
+        if(ColorType == (int)BLOCK_COLOR.RED) {
             return new Color(1f, 79f/255f, 126f/255f, 1f);
         }
-        if(ColorType == 4) {
+        if(ColorType == (int)BLOCK_COLOR.YELLOW) {
             return new Color(1f, 220f/255f, 31f/255f, 1f);
         }
-        if(ColorType == 5) {
+        if(ColorType == (int)BLOCK_COLOR.GREEN) {
             return new Color(95f/255f, 241f/255f, 73f/255f, 1f);
         }
-        if(ColorType == 3) {
+        if(ColorType == (int)BLOCK_COLOR.PURPLE) {
             return new Color(188f/255f, 108f/255f, 1f, 1f);
         }
-        if(ColorType == 6) {
+        if(ColorType == (int)BLOCK_COLOR.ORANGE) {
             return new Color(1f, 132f/255f, 0f, 1f);
         }
         return Color.white;
